@@ -1,0 +1,18 @@
+using Microsoft.AspNetCore.Components;
+using Fenrerix.Client.Commands;
+using Fenrerix.Client.Shared;
+using Fenrerix.Models.CaseCards;
+
+namespace Fenrerix.Client.CaseCards
+{
+    public partial class InspectionAppointmentDisplayCard : CaseCardComponent<InspectionAppointmentCaseCardModel>
+    {
+        [Inject] private ICaseCardCrudApi<InspectionAppointmentCaseCardModel> CaseCardCrudApi { get; set; } = null!;
+        public DelegateCommand EditCommand = new();
+
+        private void Delete(InspectionAppointmentCaseCardModel model)
+        {
+            _ = CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using Microsoft.AspNetCore.Authorization;
+
+namespace Fenrerix.Client.Shared.Policies;
+
+public class ProfileCompleteRequirement : IAuthorizationRequirement
+{
+}

@@ -1,0 +1,5 @@
+namespace Fenrerix.Client.Services;
+public class PendingErrorService
+{
+    public string? PendingError { get; set; }
+}

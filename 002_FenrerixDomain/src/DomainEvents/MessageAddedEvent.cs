@@ -1,0 +1,11 @@
+namespace Fenrerix.Domain.DomainEvents;
+
+public class MessageAddedEvent : IDomainEvent
+{
+    public Message Message { get; }
+    
+    public MessageAddedEvent(Message message)
+    {
+        Message = message;
+    }
+}

@@ -1,0 +1,11 @@
+namespace Fenrerix.Domain.DomainEvents;
+
+public class RepresentativeAcceptedEvent : IDomainEvent
+{
+    public RepresentativeCaseCard RepresentativeCaseCard { get; }
+
+    public RepresentativeAcceptedEvent(RepresentativeCaseCard caseCard)
+    {
+        RepresentativeCaseCard = caseCard;
+    }
+}

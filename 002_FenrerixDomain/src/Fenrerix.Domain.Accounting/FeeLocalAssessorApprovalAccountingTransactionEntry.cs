@@ -1,0 +1,25 @@
+using Fenrerix.Domain.CaseCards;
+using Fenrerix.Domain.Core;
+
+namespace Fenrerix.Domain.Accounting;
+
+public class FeeLocalAssessorApprovalAccountingTransactionEntry : AbstractActivityAccountingTransactionEntry
+{
+    public FeeLocalAssessorApprovalAccountingTransactionEntry()  
+    {   
+    }
+
+    public FeeLocalAssessorApprovalAccountingTransactionEntry(FeeLocalAssessorApprovalCaseCard feeLocalAssessorApprovalCaseCard,
+        string description)
+    {
+        ActivityType = ActivityType.LocalAssessorFee;
+        CaseCardId = feeLocalAssessorApprovalCaseCard.CaseCardId;
+        Amount = feeLocalAssessorApprovalCaseCard.Amount;
+        Description = description;
+    }
+
+    public override void Accept(IAccountingTransactionVisitor visitor)
+    {
+        visitor.Visit(this);
+    }
+}

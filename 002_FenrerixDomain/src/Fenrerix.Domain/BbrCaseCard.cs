@@ -1,0 +1,20 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using Fenrerix.Domain.Core;
+
+namespace Fenrerix.Domain;
+
+[CaseCardType(CaseCardType.BbrCaseCard)]
+public class BbrCaseCard : CaseCard
+{
+    [Required] public BbrStatusEnum Status { get; set; }
+
+    [Required] public DateTimeOffset StartedTime { get; set; }
+
+    public override string CaseCardHeader => CaseCardType.BbrCaseCard.GetDisplayName();
+
+    public override bool AllowAttachments() => false;
+    public override bool IsAuthorizedToRead(CaseFileRole caseFileRole) => false;
+    public override bool IsAuthorizedToModify(CaseFileRole caseFileRole) => false;
+    public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole) => false;
+}

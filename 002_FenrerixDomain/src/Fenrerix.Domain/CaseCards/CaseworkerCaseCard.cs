@@ -1,0 +1,38 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using Fenrerix.Domain.Core;
+
+namespace Fenrerix.Domain.CaseCards;
+
+[CaseCardType(CaseCardType.CaseworkerCaseCard)]
+public class CaseworkerCaseCard : CaseCard
+{
+    public Guid UserId { get; set; }
+    public User User { get; set; }
+
+    [Required]
+    public DateTimeOffset? AssociationDate { get; set; }
+
+    public override string CaseCardHeader => CaseCardType.CaseworkerCaseCard.GetDisplayName();
+
+    public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
+    {
+        return (CaseFileRole.CriticalSupplier |
+                CaseFileRole.CaseWorker |
+                CaseFileRole.FinancialManagementRole |
+                CaseFileRole.FinancialResponsibleRole |
+                CaseFileRole.Approver).HasFlag(caseFileRole);
+    }
+
+    public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
+    {
+        return caseFileRole == CaseFileRole.Approver;
+    }
+
+    public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole)
+    {
+        return caseFileRole == CaseFileRole.Approver;
+    }
+
+    public override bool AllowAttachments() => false;
+}

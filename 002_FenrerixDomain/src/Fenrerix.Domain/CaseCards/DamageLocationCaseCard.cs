@@ -1,0 +1,43 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using Fenrerix.Domain.Core;
+
+namespace Fenrerix.Domain.CaseCards;
+
+[CaseCardType(CaseCardType.DamageLocationCaseCard)]
+public class DamageLocationCaseCard : CaseCard
+{
+    public Guid? AccessAddressId { get; set; }
+    [Required, StringLength(50)]
+    public string Address { get; set; }
+    [Required, StringLength(25)]
+    public string City { get; set; }
+    [Required, RegularExpression(@"\d{4}")]
+    public string PostalCode { get; set; }
+    [StringLength(40)]
+    public string MunicipalityName { get; set; }
+    [StringLength(4), RegularExpression(@"\d{4}")]
+    public string MunicipalityCode { get; set; }
+    [Required, StringLength(60)]
+    public string Country { get; set; }
+
+    public override string CaseCardHeader => CaseCardType.DamageLocationCaseCard.GetDisplayName();
+
+    public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
+    {
+        return (CaseFileRole.CriticalSupplier |
+                CaseFileRole.CaseWorker |
+                CaseFileRole.FinancialManagementRole |
+                CaseFileRole.FinancialResponsibleRole |
+                CaseFileRole.Approver).HasFlag(caseFileRole);
+    }
+
+    public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
+    {
+        return caseFileRole == CaseFileRole.Approver;
+    }
+
+    public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole) => false;
+
+    public override bool AllowAttachments() => false;
+}

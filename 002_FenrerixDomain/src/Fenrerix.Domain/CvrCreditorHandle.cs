@@ -1,0 +1,7 @@
+namespace Fenrerix.Domain;
+
+public class CvrCreditorHandle : CreditorHandle
+{
+    [StringLength(8)]
+    public string? Cvr { get; set; } = null!;
+}

@@ -1,0 +1,11 @@
+namespace Fenrerix.Domain;
+
+public class Instruction<T> : InstructionBase where T : Enum
+{
+    public T Enum { get; set; } = default!;
+}
+
+public class InstructionBase
+{
+    public string Text { get; set; } = null!;
+}

@@ -1,0 +1,8 @@
+namespace Fenrerix.Domain;
+
+public enum CompanyType
+{
+    None, 
+    Tenant,
+    InsuranceCompany
+}

@@ -1,0 +1,13 @@
+namespace Fenrerix.Domain;
+
+public enum UserType
+{
+    /// Ukendt
+    None, 
+    /// Privat person
+    Person,
+    /// Sagsbehandler
+    Professional,
+    /// Badessystem
+    System
+}

@@ -1,0 +1,11 @@
+using System.Linq;
+using Fenrerix.Domain.Accounting;
+
+namespace Fenrerix.Domain;
+
+public interface IAccountingBatchRepository
+{
+    IQueryable<AccountingBatch> AccountingBatches { get; }
+
+    AccountingBatch AddNew(AccountingSystem accountingSystem, string environmentIdentifier);
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Fenrerix.Domain;
+
+public interface IBasicUserContext
+{
+    Guid UserId { get; }
+}

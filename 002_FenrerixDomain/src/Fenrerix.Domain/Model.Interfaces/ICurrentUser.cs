@@ -1,0 +1,8 @@
+using System.Threading.Tasks;
+
+namespace Fenrerix.Domain;
+
+public interface ICurrentUser
+{
+    Task<AbstractUser> GetCurrentUserAsync();
+}

@@ -1,0 +1,6 @@
+namespace Fenrerix.Domain;
+
+public interface ICurrentUserContext
+{
+    AbstractUser User { get; }
+}

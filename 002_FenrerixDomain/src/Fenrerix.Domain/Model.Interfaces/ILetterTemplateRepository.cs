@@ -1,0 +1,8 @@
+using System.Linq;
+
+namespace Fenrerix.Domain;
+
+public interface ILetterTemplateRepository
+{
+    IQueryable<LetterTemplate> GetAll();
+}

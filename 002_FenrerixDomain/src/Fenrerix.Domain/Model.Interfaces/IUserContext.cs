@@ -1,0 +1,6 @@
+namespace Fenrerix.Domain;
+
+public interface IUserContext
+{
+    User User { get; }
+}

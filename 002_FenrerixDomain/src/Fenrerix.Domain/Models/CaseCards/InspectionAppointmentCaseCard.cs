@@ -1,0 +1,41 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using Fenrerix.Domain.Core;
+
+namespace Fenrerix.Domain
+{
+    [CaseCardType(CaseCardType.InspectionAppointmentCaseCard)]
+    public class InspectionAppointmentCaseCard: CaseCard
+    {
+        [Required]
+        public DateTimeOffset? InspectionDateTime { get; set; }
+
+        public override string CaseCardHeader
+        {
+            get
+            {
+                return GetCaseCardType().GetDisplayName();
+            }
+        }
+
+        public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
+        {
+            return (CaseFileRole.SeniorAssessor | CaseFileRole.JuniorAssessor | CaseFileRole.Customer | CaseFileRole.SuperVisor | CaseFileRole.Guest).HasFlag(caseFileRole);
+        }
+
+        public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
+        {
+            return caseFileRole == CaseFileRole.Customer;
+        }
+
+        public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole)
+        {
+            return caseFileRole == CaseFileRole.Customer;
+        }
+
+        public override bool AllowAttachments()
+        {
+            return false;
+        }
+    }
+}

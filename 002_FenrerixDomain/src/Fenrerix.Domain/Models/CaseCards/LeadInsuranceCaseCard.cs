@@ -1,0 +1,51 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using Fenrerix.Domain.Core;
+
+namespace Fenrerix.Domain
+{
+    [CaseCardType(CaseCardType.LeadInsuranceCaseCard)]
+    public class LeadInsuranceCaseCard: CaseCard
+    {
+        public Guid InsuranceCompanyId { get; set; }
+
+        public InsuranceCompany InsuranceCompany { get; set; }
+
+        [Required]
+        [StringLength(30)]
+        public string InsurancePolicyNumber { get; set; }
+
+        public string Notes { get; set; }
+
+        [Required]
+        public DateTimeOffset? ClaimsFiledDate { get; set; }
+
+        public override string CaseCardHeader
+        {
+            get
+            {
+                return GetCaseCardType().GetDisplayName();
+            }
+        }
+
+        public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
+        {
+            return (CaseFileRole.SeniorAssessor | CaseFileRole.JuniorAssessor | CaseFileRole.Customer | CaseFileRole.SuperVisor | CaseFileRole.Guest).HasFlag(caseFileRole);
+        }
+
+        public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
+        {
+            return caseFileRole == CaseFileRole.SeniorAssessor;
+        }
+
+        public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole)
+        {
+            return false;
+        }
+
+        public override bool AllowAttachments()
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using Fenrerix.Domain.Core;
+
+namespace Fenrerix.Domain
+{
+    [CaseCardType(CaseCardType.LocalAssessorCaseCard)]
+    public class LocalAssessorCaseCard: CaseCard
+    {
+        public Guid UserId { get; set; }
+
+        public User User { get; set; }
+
+        [Required]
+        public DateTimeOffset? AssociationDate { get; set; }
+
+        public override string CaseCardHeader
+        {
+            get
+            {
+                return GetCaseCardType().GetDisplayName();
+            }
+        }
+
+        public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
+        {
+            return (CaseFileRole.SeniorAssessor | CaseFileRole.JuniorAssessor | CaseFileRole.Customer | CaseFileRole.SuperVisor | CaseFileRole.Guest).HasFlag(caseFileRole);
+        }
+
+        public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
+        {
+            return caseFileRole == CaseFileRole.SeniorAssessor;
+        }
+
+        public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole)
+        {
+            return caseFileRole == CaseFileRole.SeniorAssessor;
+        }
+
+        public override bool AllowAttachments()
+        {
+            return false;
+        }
+    }
+}

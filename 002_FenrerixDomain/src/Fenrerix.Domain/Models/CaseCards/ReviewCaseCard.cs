@@ -1,0 +1,46 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using Fenrerix.Domain.Core;
+
+namespace Fenrerix.Domain
+{
+    [CaseCardType(CaseCardType.ReviewCaseCard)]
+    public class ReviewCaseCard : CaseCard
+    {
+        public DateTimeOffset? ReviewStart { get; set; }
+
+        public DateTimeOffset? ReviewEnd { get; set; }
+
+        [StringLength(250)]
+        public string Comment { get; set; }
+
+        public override string CaseCardHeader
+        {
+            get
+            {
+                return GetCaseCardType().GetDisplayName();
+            }
+        }
+
+        public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
+        {
+            return (CaseFileRole.SeniorAssessor | CaseFileRole.SuperVisor | CaseFileRole.Guest).HasFlag(caseFileRole);
+        }
+
+        public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
+        {
+            return caseFileRole == CaseFileRole.SuperVisor;
+        }
+
+        public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole)
+        {
+            return caseFileRole == CaseFileRole.SuperVisor;
+        }
+
+
+        public override bool AllowAttachments()
+        {
+            return true;
+        }
+    }
+}

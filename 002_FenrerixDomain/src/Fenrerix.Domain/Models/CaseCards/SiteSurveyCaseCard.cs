@@ -1,0 +1,44 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using Fenrerix.Domain.Core;
+
+namespace Fenrerix.Domain
+{
+    [CaseCardType(CaseCardType.SiteSurveyCaseCard)]
+    public class SiteSurveyCaseCard: CaseCard
+    {
+        [Required]
+        public DateTimeOffset? InspectionDateTime { get; set; }
+
+        [StringLength(250)]
+        public string Comment { get; set; }
+
+        public override string CaseCardHeader
+        {
+            get
+            {
+                return GetCaseCardType().GetDisplayName();
+            }
+        }
+
+        public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
+        {
+            return (CaseFileRole.SeniorAssessor | CaseFileRole.JuniorAssessor | CaseFileRole.Customer | CaseFileRole.SuperVisor | CaseFileRole.Guest).HasFlag(caseFileRole);
+        }
+
+        public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
+        {
+            return caseFileRole == CaseFileRole.SeniorAssessor;
+        }
+
+        public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole)
+        {
+            return caseFileRole == CaseFileRole.SeniorAssessor;
+        }
+
+        public override bool AllowAttachments()
+        {
+            return true;
+        }
+    }
+}

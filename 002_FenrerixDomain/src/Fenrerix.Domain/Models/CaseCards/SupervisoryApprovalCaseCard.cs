@@ -1,0 +1,43 @@
+using System.ComponentModel.DataAnnotations;
+using Fenrerix.Domain.Core;
+
+namespace Fenrerix.Domain
+{
+    [CaseCardType(CaseCardType.SupervisoryApprovalCaseCard)]
+    public class SupervisoryApprovalCaseCard : CaseCard
+    {
+        [Required]
+        public bool IsApproved { get; set; }
+
+        [StringLength(250)]
+        public string Comment { get; set; }
+
+        public override string CaseCardHeader
+        {
+            get
+            {
+                return GetCaseCardType().GetDisplayName();
+            }
+        }
+
+        public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
+        {
+            return (CaseFileRole.SeniorAssessor | CaseFileRole.JuniorAssessor | CaseFileRole.Customer | CaseFileRole.SuperVisor | CaseFileRole.Guest).HasFlag(caseFileRole);
+        }
+
+        public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
+        {
+            return caseFileRole == CaseFileRole.SuperVisor;
+        }
+
+        public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole)
+        {
+            return false;
+        }
+
+        public override bool AllowAttachments()
+        {
+            return false;
+        }
+    }
+}

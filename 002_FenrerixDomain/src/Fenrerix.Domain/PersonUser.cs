@@ -1,0 +1,7 @@
+using Fenrerix.Domain.Core;
+
+namespace Fenrerix.Domain;
+
+public class PersonUser : User
+{
+}

@@ -1,0 +1,5 @@
+namespace Fenrerix.Models.CaseCards.Reports;
+
+public class StormSurgeEventReportCaseCardModel : WaterEventReportCaseCardModel
+{
+}

@@ -1,0 +1,12 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Fenrerix.Models.CaseCards;
+
+public class SupervisoryApprovalCaseCardModel : CaseCardModel
+{
+    [Required(ErrorMessage = "Status skal angives.")]
+    public bool? IsApproved { get; set; }
+
+    [StringLength(250, ErrorMessage = "Kommentaren må højst være 250 tegn.")]
+    public string? Comment { get; set; }
+}

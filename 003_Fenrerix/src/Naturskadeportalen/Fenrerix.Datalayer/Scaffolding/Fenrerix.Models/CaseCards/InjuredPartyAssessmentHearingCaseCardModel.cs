@@ -1,0 +1,14 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Fenrerix.Models.CaseCards;
+
+public class InjuredPartyAssessmentHearingCaseCardModel : CaseCardModel
+{
+    [StringLength(250, ErrorMessage = "Kommentaren må højst være 250 tegn.")]
+    public string? Comment { get; set; }
+
+    [Required(ErrorMessage = "Skadesopgørelse skal vælges.")]
+    public Guid? DamageAssessmentCaseCardId { get; set; }
+
+    public string? Title { get; set; }
+}
