@@ -12,7 +12,7 @@ public class FeeCaseFileApprovalAccountingTransactionEntry : AbstractActivityAcc
     public FeeCaseFileApprovalAccountingTransactionEntry(FeeCaseFileApprovalCaseCard feeCaseFileApprovalCaseCard,
         string description)
     {
-        ActivityType = ActivityType.CaseFileFee;
+        ActivityType = Core.ActivityType.CaseFileFee;
         CaseCardId = feeCaseFileApprovalCaseCard.CaseCardId;
         Amount = feeCaseFileApprovalCaseCard.Amount;
         Description = description;

@@ -12,7 +12,7 @@ public class FeeLocalAssessorApprovalAccountingTransactionEntry : AbstractActivi
     public FeeLocalAssessorApprovalAccountingTransactionEntry(FeeLocalAssessorApprovalCaseCard feeLocalAssessorApprovalCaseCard,
         string description)
     {
-        ActivityType = ActivityType.LocalAssessorFee;
+        ActivityType = Core.ActivityType.LocalAssessorFee;
         CaseCardId = feeLocalAssessorApprovalCaseCard.CaseCardId;
         Amount = feeLocalAssessorApprovalCaseCard.Amount;
         Description = description;

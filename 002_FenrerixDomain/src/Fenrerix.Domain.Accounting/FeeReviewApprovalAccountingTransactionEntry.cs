@@ -12,7 +12,7 @@ public class FeeReviewApprovalAccountingTransactionEntry : AbstractActivityAccou
     public FeeReviewApprovalAccountingTransactionEntry(FeeReviewApprovalCaseCard feeReviewApprovalCaseCard,
         string description)
     {
-        ActivityType = ActivityType.ReviewFee;
+        ActivityType = Core.ActivityType.ReviewFee;
         CaseCardId = feeReviewApprovalCaseCard.CaseCardId;
         Amount = feeReviewApprovalCaseCard.Amount;
         Description = description;

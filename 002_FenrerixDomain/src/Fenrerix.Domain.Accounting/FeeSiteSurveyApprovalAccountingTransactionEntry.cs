@@ -11,7 +11,7 @@ public class FeeSiteSurveyApprovalAccountingTransactionEntry : AbstractActivityA
 
     public FeeSiteSurveyApprovalAccountingTransactionEntry(FeeSiteSurveyApprovalCaseCard feeSiteSurveyApprovalCaseCard, string description)
     {
-        ActivityType = ActivityType.SiteSurveyFee;
+        ActivityType = Core.ActivityType.SiteSurveyFee;
         CaseCardId = feeSiteSurveyApprovalCaseCard.CaseCardId;
         Amount = feeSiteSurveyApprovalCaseCard.Amount;
         Description = description;

@@ -4,14 +4,14 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain;
 
-[CaseCardType(CaseCardType.BbrCaseCard)]
+[CaseCardType(CaseCardType.Bbr)]
 public class BbrCaseCard : CaseCard
 {
     [Required] public BbrStatusEnum Status { get; set; }
 
     [Required] public DateTimeOffset StartedTime { get; set; }
 
-    public override string CaseCardHeader => CaseCardType.BbrCaseCard.GetDisplayName();
+    public override string CaseCardHeader => CaseCardType.Bbr.GetDisplayName();
 
     public override bool AllowAttachments() => false;
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole) => false;

@@ -134,8 +134,8 @@ public class CaseFile
     
     // The 'one-of-a-kind' case cards.
     public LossEventCaseCard LossEventCaseCard { get; set; }
-    public Domain.CaseCards.LeadInsuranceCaseCard LeadInsuranceCaseCard { get; set; }
-    public Domain.CaseCards.InjuredPartyCaseCard InjuredPartyCaseCard { get; set; }
+    public LeadInsuranceCaseCard LeadInsuranceCaseCard { get; set; }
+    public InjuredPartyCaseCard InjuredPartyCaseCard { get; set; }
     public Domain.CaseCards.DamageLocationCaseCard DamageLocationCaseCard { get; set; }
     public Domain.CaseCards.CaseworkerCaseCard CaseworkerCaseCard { get; set; }
     public Domain.CaseCards.Reports.StormSurgeEventReportCaseCard StormSurgeEventReportCaseCard { get; set; }

@@ -5,7 +5,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain.CaseCards;
 
-[CaseCardType(CaseCardType.CaseWorkerAssessmentApprovalCaseCard)]
+[CaseCardType(CaseCardType.CaseWorkerAssessmentApproval)]
 public class CaseWorkerAssessmentApprovalCaseCard : CaseCard
 {
     [Required]
@@ -25,7 +25,7 @@ public class CaseWorkerAssessmentApprovalCaseCard : CaseCard
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
     {
         return (CaseFileRole.CriticalSupplier |
-                CaseFileRole.CaseWorker |
+                CaseFileRole.Caseworker |
                 CaseFileRole.FinancialManagementRole |
                 CaseFileRole.FinancialResponsibleRole |
                 CaseFileRole.Approver).HasFlag(caseFileRole);

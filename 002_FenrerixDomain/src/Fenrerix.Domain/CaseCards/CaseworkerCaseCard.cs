@@ -4,7 +4,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain.CaseCards;
 
-[CaseCardType(CaseCardType.CaseworkerCaseCard)]
+[CaseCardType(CaseCardType.Caseworker)]
 public class CaseworkerCaseCard : CaseCard
 {
     public Guid UserId { get; set; }
@@ -13,12 +13,12 @@ public class CaseworkerCaseCard : CaseCard
     [Required]
     public DateTimeOffset? AssociationDate { get; set; }
 
-    public override string CaseCardHeader => CaseCardType.CaseworkerCaseCard.GetDisplayName();
+    public override string CaseCardHeader => CaseCardType.Caseworker.GetDisplayName();
 
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
     {
         return (CaseFileRole.CriticalSupplier |
-                CaseFileRole.CaseWorker |
+                CaseFileRole.Caseworker |
                 CaseFileRole.FinancialManagementRole |
                 CaseFileRole.FinancialResponsibleRole |
                 CaseFileRole.Approver).HasFlag(caseFileRole);

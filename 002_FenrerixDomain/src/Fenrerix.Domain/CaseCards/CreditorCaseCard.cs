@@ -4,7 +4,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain.CaseCards;
 
-[CaseCardType(CaseCardType.CreditorCaseCard)]
+[CaseCardType(CaseCardType.Creditor)]
 public class CreditorCaseCard : CaseCard
 {
     [Required, StringLength(256)]
@@ -40,7 +40,7 @@ public class CreditorCaseCard : CaseCard
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
     {
         return (CaseFileRole.CriticalSupplier |
-                CaseFileRole.CaseWorker |
+                CaseFileRole.Caseworker |
                 CaseFileRole.FinancialManagementRole |
                 CaseFileRole.FinancialResponsibleRole |
                 CaseFileRole.Approver).HasFlag(caseFileRole);

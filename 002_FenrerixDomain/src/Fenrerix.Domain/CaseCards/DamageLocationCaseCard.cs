@@ -4,7 +4,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain.CaseCards;
 
-[CaseCardType(CaseCardType.DamageLocationCaseCard)]
+[CaseCardType(CaseCardType.DamageLocation)]
 public class DamageLocationCaseCard : CaseCard
 {
     public Guid? AccessAddressId { get; set; }
@@ -21,12 +21,12 @@ public class DamageLocationCaseCard : CaseCard
     [Required, StringLength(60)]
     public string Country { get; set; }
 
-    public override string CaseCardHeader => CaseCardType.DamageLocationCaseCard.GetDisplayName();
+    public override string CaseCardHeader => CaseCardType.DamageLocation.GetDisplayName();
 
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
     {
         return (CaseFileRole.CriticalSupplier |
-                CaseFileRole.CaseWorker |
+                CaseFileRole.Caseworker |
                 CaseFileRole.FinancialManagementRole |
                 CaseFileRole.FinancialResponsibleRole |
                 CaseFileRole.Approver).HasFlag(caseFileRole);

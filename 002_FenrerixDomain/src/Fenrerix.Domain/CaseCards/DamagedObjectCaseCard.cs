@@ -3,7 +3,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain.CaseCards;
 
-[CaseCardType(CaseCardType.DamagedObjectCaseCard)]
+[CaseCardType(CaseCardType.DamagedObject)]
 public class DamagedObjectCaseCard : CaseCard
 {
     [Required(AllowEmptyStrings = false)]
@@ -22,7 +22,7 @@ public class DamagedObjectCaseCard : CaseCard
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
     {
         return (CaseFileRole.CriticalSupplier |
-                CaseFileRole.CaseWorker |
+                CaseFileRole.Caseworker |
                 CaseFileRole.FinancialManagementRole |
                 CaseFileRole.FinancialResponsibleRole |
                 CaseFileRole.Approver).HasFlag(caseFileRole);

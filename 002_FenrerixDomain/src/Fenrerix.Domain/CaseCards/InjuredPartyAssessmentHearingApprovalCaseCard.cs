@@ -3,7 +3,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain.CaseCards;
 
-[CaseCardType(CaseCardType.InjuredPartyAssessmentHearingApprovalCaseCard)]
+[CaseCardType(CaseCardType.InjuredPartyAssessmentHearingApproval)]
 public class InjuredPartyAssessmentHearingApprovalCaseCard : CaseCard
 {
     /// <summary>

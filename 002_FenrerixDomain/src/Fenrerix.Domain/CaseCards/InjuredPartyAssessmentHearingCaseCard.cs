@@ -3,7 +3,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain.CaseCards;
 
-[CaseCardType(CaseCardType.InjuredPartyAssessmentHearingCaseCard)]
+[CaseCardType(CaseCardType.InjuredPartyAssessmentHearing)]
 public class InjuredPartyAssessmentHearingCaseCard : CaseCard
 {
     /// <summary>

@@ -8,7 +8,7 @@ namespace Fenrerix.Domain.CaseCards;
 /// May be declared via a reference to a declared loss event,
 /// or undeclared by specifying the type and date manually.
 /// </summary>
-[CaseCardType(CaseCardType.LossEventCaseCard)]
+[CaseCardType(CaseCardType.LossEvent)]
 public class LossEventCaseCard : CaseCard
 {
     /// <summary>

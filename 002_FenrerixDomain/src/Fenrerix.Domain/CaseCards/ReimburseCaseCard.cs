@@ -7,7 +7,7 @@ namespace Fenrerix.Domain.CaseCards;
 /// <summary>
 /// Reimbursement case card.
 /// </summary>
-[CaseCardType(CaseCardType.ReimburseCaseCard)]
+[CaseCardType(CaseCardType.Reimburse)]
 public class ReimburseCaseCard : CaseCard
 {
     /// <summary>

@@ -6,7 +6,7 @@ namespace Fenrerix.Domain.CaseCards.Reports;
 /// <summary>
 /// Drought event report.
 /// </summary>
-[CaseCardType(CaseCardType.DroughtEventReportCaseCard)]
+[CaseCardType(CaseCardType.DroughtEventReport)]
 public class DroughtEventReportCaseCard : CaseCard
 {
     /// <summary>

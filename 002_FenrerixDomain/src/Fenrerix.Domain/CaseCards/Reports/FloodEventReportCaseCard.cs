@@ -6,7 +6,7 @@ namespace Fenrerix.Domain.CaseCards.Reports;
 /// <summary>
 /// Flood event report.
 /// </summary>
-[CaseCardType(CaseCardType.FloodEventReportCaseCard)]
+[CaseCardType(CaseCardType.FloodEventReport)]
 public class FloodEventReportCaseCard : CaseCard
 {
     /// <summary>

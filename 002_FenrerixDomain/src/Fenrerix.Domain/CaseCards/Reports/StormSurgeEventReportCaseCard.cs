@@ -6,7 +6,7 @@ namespace Fenrerix.Domain.CaseCards.Reports;
 /// <summary>
 /// Storm surge event report.
 /// </summary>
-[CaseCardType(CaseCardType.StormSurgeEventReportCaseCard)]
+[CaseCardType(CaseCardType.StormSurgeEventReport)]
 public class StormSurgeEventReportCaseCard : CaseCard
 {
     /// <summary>

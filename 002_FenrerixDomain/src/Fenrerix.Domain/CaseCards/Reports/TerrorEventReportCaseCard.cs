@@ -6,7 +6,7 @@ namespace Fenrerix.Domain.CaseCards.Reports;
 /// <summary>
 /// Terror event report.
 /// </summary>
-[CaseCardType(CaseCardType.TerrorEventReportCaseCard)]
+[CaseCardType(CaseCardType.TerrorEventReport)]
 public class TerrorEventReportCaseCard : CaseCard
 {
     /// <summary>

@@ -4,7 +4,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain
 {
-    [CaseCardType(CaseCardType.InjuredPartyCaseCard)]
+    [CaseCardType(CaseCardType.InjuredParty)]
     public class InjuredPartyCaseCard: CaseCard
     {
         [Required]

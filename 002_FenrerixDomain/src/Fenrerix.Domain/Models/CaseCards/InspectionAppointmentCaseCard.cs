@@ -4,7 +4,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain
 {
-    [CaseCardType(CaseCardType.InspectionAppointmentCaseCard)]
+    [CaseCardType(CaseCardType.InspectionAppointment)]
     public class InspectionAppointmentCaseCard: CaseCard
     {
         [Required]

@@ -3,7 +3,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain
 {
-    [CaseCardType(CaseCardType.InternalNotesCaseCard)]
+    [CaseCardType(CaseCardType.InternalNotes)]
     public class InternalNotesCaseCard : CaseCard
     {
         [StringLength(4000)]

@@ -4,7 +4,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain
 {
-    [CaseCardType(CaseCardType.LeadInsuranceCaseCard)]
+    [CaseCardType(CaseCardType.LeadInsurance)]
     public class LeadInsuranceCaseCard: CaseCard
     {
         public Guid InsuranceCompanyId { get; set; }

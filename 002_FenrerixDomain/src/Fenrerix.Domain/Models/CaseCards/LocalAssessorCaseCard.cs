@@ -4,7 +4,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain
 {
-    [CaseCardType(CaseCardType.LocalAssessorCaseCard)]
+    [CaseCardType(CaseCardType.LocalAssessor)]
     public class LocalAssessorCaseCard: CaseCard
     {
         public Guid UserId { get; set; }

@@ -4,7 +4,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain
 {
-    [CaseCardType(CaseCardType.RepresentativeCaseCard)]
+    [CaseCardType(CaseCardType.Representative)]
     public class RepresentativeCaseCard : CaseCard
     {
         [StringLength(254)]

@@ -4,7 +4,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain
 {
-    [CaseCardType(CaseCardType.ReviewCaseCard)]
+    [CaseCardType(CaseCardType.Review)]
     public class ReviewCaseCard : CaseCard
     {
         public DateTimeOffset? ReviewStart { get; set; }

@@ -4,7 +4,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain
 {
-    [CaseCardType(CaseCardType.SiteSurveyCaseCard)]
+    [CaseCardType(CaseCardType.SiteSurvey)]
     public class SiteSurveyCaseCard: CaseCard
     {
         [Required]

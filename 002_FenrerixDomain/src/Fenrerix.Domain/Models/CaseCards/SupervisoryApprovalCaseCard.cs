@@ -3,7 +3,7 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Domain
 {
-    [CaseCardType(CaseCardType.SupervisoryApprovalCaseCard)]
+    [CaseCardType(CaseCardType.SupervisoryApproval)]
     public class SupervisoryApprovalCaseCard : CaseCard
     {
         [Required]
