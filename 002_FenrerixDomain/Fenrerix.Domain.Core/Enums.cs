@@ -200,3 +200,46 @@ public enum PaymentStatus
 public enum BbrStatusEnum
 {
 }
+
+public enum ThumbnailType
+{
+    Image, Video, Pdf, Word, Excel, Other,
+}
+
+public enum DisplayType
+{
+    Image, Video, Icon,
+}
+
+public enum MyCasesFilter
+{
+    [FenrerixDisplayName("Sagsbehandler")] Sagsbehandler,
+    [FenrerixDisplayName("Taksator")] Taksator,
+}
+
+public enum SelectFlow
+{
+    [FenrerixDisplayName("Klager")] Complaint,
+    [FenrerixDisplayName("Tilsyn")] SupervisoryApproval,
+}
+
+public enum CaseStatusFilter
+{
+    [FenrerixDisplayName("Aktive")] Active,
+    [FenrerixDisplayName("Lukkede")] Closed,
+}
+
+public enum CaseFileOrderByEnum
+{
+    CreatedDate, ClaimsReceivedDate, LossEventDate, Claimant, Remedy,
+}
+
+public enum UserOrderByEnum
+{
+    Name, LastLogin,
+}
+
+public enum InsuranceCompanyOrderByEnum
+{
+    Name, CvrNumber,
+}

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
-using Fenrerix.Client.DataProviders;
 using Fenrerix.Client.Shared;
 using Fenrerix.Models;
 using Fenrerix.Models.CaseCards;

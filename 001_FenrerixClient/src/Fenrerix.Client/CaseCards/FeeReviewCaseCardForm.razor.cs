@@ -1,4 +1,3 @@
-using Fenrerix.Client.Extensions;
 using Fenrerix.Client.Services;
 using Fenrerix.Client.Shared;
 using Fenrerix.Domain;

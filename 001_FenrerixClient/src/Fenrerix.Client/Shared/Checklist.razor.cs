@@ -2,8 +2,6 @@ using Blazored.SessionStorage;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Fenrerix.Client.Pages.Seb.CaseCardPage;
-using Fenrerix.Client.Pages.Seb.CasePage;
 using Fenrerix.Client.Services;
 using Fenrerix.Domain.Core;
 using Fenrerix.Models;

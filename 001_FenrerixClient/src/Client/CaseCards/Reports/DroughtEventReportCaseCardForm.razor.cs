@@ -5,12 +5,8 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Fenrerix.Client.Extensions;
 using Fenrerix.Client.Services;
-using Fenrerix.Client.Services.ApiClients;
 using Fenrerix.Client.Shared;
-using Fenrerix.Models.Api.Response;
-using Fenrerix.Models.CaseFile.InsuranceReport;
 
 namespace Fenrerix.Client.CaseCards.Reports;
 

@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
-using Fenrerix.Client.Models;
 using Fenrerix.Client.Services;
 using Fenrerix.Client.Shared;
 using Fenrerix.Client.Shared.Badges;
@@ -18,7 +17,7 @@ using Fenrerix.Shared;
 
 namespace Fenrerix.Client.Pages.AdminPages;
 [Layout(typeof(AdminLayout))]
-[Authorize(Roles = nameof(UserRoleEnum.SystemAdministrator), Policy = "ProfileComplete")]
+[Authorize(Roles = nameof(BaseRole.SystemAdministrator), Policy = "ProfileComplete")]
 [Route("/admin/forsikringsselskaber")]
 public class InsuranceCompanyListPage : ComponentBase
 {

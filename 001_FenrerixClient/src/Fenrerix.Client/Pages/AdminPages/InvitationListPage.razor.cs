@@ -10,7 +10,6 @@ using Fenrerix.Client.Shared;
 using Fenrerix.Client.Shared.Badges;
 using Fenrerix.Domain.Core;
 using Fenrerix.Models;
-using Fenrerix.Models.CheckModels;
 using Fenrerix.Shared;
 using System.Web;
 

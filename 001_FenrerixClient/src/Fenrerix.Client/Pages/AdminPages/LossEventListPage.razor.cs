@@ -11,7 +11,7 @@ using Fenrerix.Shared;
 
 namespace Fenrerix.Client.Pages.AdminPages;
 
-[Authorize(Roles = $"{nameof(UserRole.SystemAdministrator)},{nameof(UserRole.Supervisor)}", Policy = nameof(ProfileComplete))]
+[Authorize(Roles = $"{nameof(BaseRole.SystemAdministrator)},{nameof(BaseRole.Supervisor)}", Policy = "ProfileComplete")]
 [Layout(typeof(AdminLayout))]
 [Route("/admin/haendelser")]
 public partial class LossEventListPage

@@ -18,7 +18,6 @@ using Fenrerix.Models;
 using Fenrerix.Models.CaseCards;
 using Fenrerix.Shared;
 using BlazorHistory.Settings;
-using Fenrerix.Shared.SignalR;
 using Fenrerix.Client.Services;
 
 namespace  Fenrerix.Client.Pages.CaseFilePages

@@ -21,4 +21,13 @@ public class RemedyService : IRemedyService
             throw new NotImplementedException("Not implemented: stack the remedy command, navigate to the correct page and let the page execute the stacked command");
         
     }
+
+    public async Task ExecuteCardRemedy<TPage, TCard>(IComponent page, Guid caseCardId, Func<TCard, Task> cardCommand)
+        where TPage : CaseFilePageBase
+    {
+        if (page is TPage casePage && casePage.CaseCardLocator.TryGetCaseCardComponent(caseCardId, out var card) && card is TCard caseCard)
+            await cardCommand.Invoke(caseCard);
+        else
+            throw new NotImplementedException("Not implemented: stack the remedy command, navigate to the correct page and let the page execute the stacked command");
+    }
 }

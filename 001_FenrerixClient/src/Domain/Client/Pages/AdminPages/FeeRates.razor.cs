@@ -12,7 +12,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Fast.Components.FluentUI;
 using Newtonsoft.Json;
-using Fenrerix.Client.Pages.Admin;
 
 namespace Fenrerix.Client.Pages.AdminPages;
 

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Fenrerix.Client.Components;
 using Fenrerix.Client.Shared;
 using Fenrerix.Client.Shared.CaseFile;
 using Fenrerix.Domain.Core;

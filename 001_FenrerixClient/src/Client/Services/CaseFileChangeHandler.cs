@@ -1,0 +1,3 @@
+namespace Fenrerix.Client.Services;
+
+public delegate Task CaseFileChangeHandler(CaseFileChangeNotification notification);

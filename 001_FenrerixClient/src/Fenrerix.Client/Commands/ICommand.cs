@@ -1,0 +1,8 @@
+namespace Fenrerix.Client.Commands;
+
+public interface ICommand
+{
+    bool CanExecute();
+
+    Task Execute();
+}

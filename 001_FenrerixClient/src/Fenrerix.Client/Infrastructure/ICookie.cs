@@ -1,0 +1,6 @@
+namespace Fenrerix.Client.Infrastructure;
+
+public interface ICookie
+{
+    Task<string> GetValue(string key, string def = "");
+}

@@ -1,0 +1,7 @@
+namespace Fenrerix.Client.Pages.AdminPages;
+
+public enum ModalAction
+{
+    Create,
+    Modify,
+}

@@ -1,0 +1,15 @@
+using System.Net;
+using Microsoft.AspNetCore.Components;
+using Fenrerix.Client.Infrastructure;
+using Fenrerix.Domain.Core;
+using Fenrerix.Shared;
+using System.Net.Http.Json;
+
+namespace Fenrerix.Client.Services;
+
+public interface IAuthenticationService
+{
+    void StartCheckingForTokenCookie();
+    void StopCheckingForToken();
+    Task<LoginState> CheckForTokenCookieAndNotifyAsync();
+}
