@@ -108,7 +108,7 @@ namespace Fenrerix.Client.CaseCards
                     if (!DisableDelete)
                     {
                         card.OpenComponent<CaseFileAuthorizeView>(42);
-                        card.AddComponentParameter(43, "CaseFileRoles", (CaseFileRole?)CaseFileRole.FeeApprover);
+                        card.AddComponentParameter(43, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Administrator);
                         card.AddAttribute(44, "ChildContent", (RenderFragment)(authorized =>
                         {
                             authorized.OpenElement(45, "div");

@@ -40,7 +40,7 @@ namespace Fenrerix.Client.CaseCards
                 if (!IsHistoricCard && !_feeApprovalExistsAndIsApproved)
                 {
                     card.OpenComponent<CaseFileAuthorizeView>(11);
-                    card.AddComponentParameter(12, "CaseFileRoles", (CaseFileRole?)CaseFileRole.FeeRequester);
+                    card.AddComponentParameter(12, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
                     card.AddAttribute(13, "ChildContent", (RenderFragment)(authorized =>
                     {
                         authorized.OpenElement(14, "div");

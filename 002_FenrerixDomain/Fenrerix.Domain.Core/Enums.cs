@@ -76,6 +76,7 @@ public enum CaseCardType
     [FenrerixDisplayName("Lokal taksator")] LocalAssessor,
     [FenrerixDisplayName("Hændelse")] LossEvent,
     [FenrerixDisplayName("Udbetaling")] Reimburse,
+    [FenrerixDisplayName("Rapporter")] Reports,
     [FenrerixDisplayName("Repræsentant")] Representative,
     [FenrerixDisplayName("Gennemgang")] Review,
     [FenrerixDisplayName("Besigtigelse")] SiteSurvey,

@@ -68,7 +68,7 @@ public class ReviewDisplayCard : CaseCardComponent<ReviewCaseCardModel>
             if (!IsHistoricCard)
             {
                 content.OpenComponent<CaseFileAuthorizeView>(26);
-                content.AddComponentParameter(27, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Reviewer);
+                content.AddComponentParameter(27, "CaseFileRoles", (CaseFileRole?)CaseFileRole.SuperVisor);
                 content.AddAttribute(28, "ChildContent", (RenderFragment)(authorized =>
                 {
                     authorized.OpenElement(29, "div");

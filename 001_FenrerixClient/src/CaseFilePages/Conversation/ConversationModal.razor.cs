@@ -50,7 +50,7 @@ public partial class ConversationModal : ComponentBase
         if (Conversation != null)
             Context = new EditContext(Conversation);
 
-        var conversationRoles = (CaseFileRole.Calling | CaseFileRole.Owner | CaseFileRole.BackOffice) & ~UserRole;
+        var conversationRoles = (CaseFileRole.InjuredParty | CaseFileRole.Caseworker | CaseFileRole.LocalAssessor) & ~UserRole;
         foreach (var role in Enum.GetValues<CaseFileRole>().Where(x => conversationRoles.HasFlag(x)))
         {
             _participantOptions.Add(role);

@@ -70,7 +70,7 @@ namespace Fenrerix.Client.CaseCards
                 if (!IsHistoricCard)
                 {
                     body.OpenComponent<CaseFileAuthorizeView>(25);
-                    body.AddComponentParameter(26, "CaseFileRoles", (CaseFileRole?)CaseFileRole.DispensationApprover);
+                    body.AddComponentParameter(26, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Administrator);
                     body.AddAttribute(27, "ChildContent", (RenderFragment)(actions =>
                     {
                         actions.OpenElement(28, "div");

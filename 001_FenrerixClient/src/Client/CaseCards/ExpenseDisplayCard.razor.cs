@@ -170,7 +170,7 @@ public class ExpenseDisplayCard : CaseCardComponent<ExpenseCaseCardModel>
                 content.OpenElement(80, "div");
                 content.AddAttribute(81, "class", "d-flex justify-content-end gap-3");
                 content.OpenComponent<CaseFileAuthorizeView>(82);
-                content.AddComponentParameter(83, "CaseFileRoles", (CaseFileRole?)CaseFileRole.CaseHandler);
+                content.AddComponentParameter(83, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
                 content.AddAttribute(84, "ChildContent", (RenderFragment)(buttons =>
                 {
                     if (_isReimburseAvailable)
@@ -247,7 +247,7 @@ public class ExpenseDisplayCard : CaseCardComponent<ExpenseCaseCardModel>
                 _isReimburseAvailable = false;
             }
             
-            if (CaseFile.LossEventType is LossEventType.Storm or LossEventType.TotalLoss && !damageTypeStatus.IsSupervisorApproved)
+            if (CaseFile.LossEventType is LossEventType.StormSurge or LossEventType.Flood && !damageTypeStatus.IsSupervisorApproved)
             {
                 _statusMessages.Add("Sagen er ikke godkendt af sekretariatet. Der kan ikke udbetales.");
                 _isReimburseAvailable = false;

@@ -70,9 +70,9 @@ namespace Fenrerix.Client.Services
             {
                 Expenses = model.Expenses ?? 0,
                 KilometersDriven = model.KilometersDriven ?? 0,
-                FeePerKilometer = await this.GetFeeRate(lossEventType, FeeRateType.TakstOpkoerselPrKm, model.AssessmentDate.Value.Date),
+                FeePerKilometer = await this.GetFeeRate(lossEventType, FeeRateType.Mileage, model.AssessmentDate.Value.Date),
                 HoursSpent = model.HoursSpent ?? 0,
-                FeePerHour = await this.GetFeeRate(lossEventType, FeeRateType.TakstPrTime, model.AssessmentDate.Value.Date),
+                FeePerHour = await this.GetFeeRate(lossEventType, FeeRateType.Assessment, model.AssessmentDate.Value.Date),
             };
             return details;
         }

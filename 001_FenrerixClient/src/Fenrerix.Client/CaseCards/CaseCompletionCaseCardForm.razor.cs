@@ -32,7 +32,7 @@ namespace Fenrerix.Client.CaseCards
             }
             else
             {
-                _options = new List<CaseStatusEnum> { CaseStatusEnum.Under_Handling, CaseStatusEnum.Lukket };
+                _options = new List<CaseStatusEnum> { CaseStatusEnum.Under_Handling, CaseStatusEnum.Closed };
             }
         }
 

@@ -59,7 +59,7 @@ namespace Fenrerix.Client.CaseCards
                 if (!IsHistoricCard && !_feeApprovalExistsAndIsApproved)
                 {
                     content.OpenComponent<CaseFileAuthorizeView>(19);
-                    content.AddComponentParameter(20, "CaseFileRoles", (CaseFileRole?)CaseFileRole.FeeRequester);
+                    content.AddComponentParameter(20, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
                     content.AddAttribute(21, "ChildContent", (RenderFragment)(authorized =>
                     {
                         authorized.OpenElement(22, "div");

@@ -104,7 +104,7 @@ namespace Fenrerix.Client.CaseCards
                     if (!DisableDelete)
                     {
                         content.OpenComponent<CaseFileAuthorizeView>(42);
-                        content.AddComponentParameter(43, "CaseFileRoles", (CaseFileRole?)CaseFileRole.FeeApprover);
+                        content.AddComponentParameter(43, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Administrator);
                         content.AddAttribute(44, "ChildContent", (RenderFragment)(authorized =>
                         {
                             authorized.OpenElement(45, "div");

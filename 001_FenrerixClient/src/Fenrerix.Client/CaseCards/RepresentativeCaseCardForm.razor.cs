@@ -31,6 +31,6 @@ public partial class RepresentativeCaseCardForm : CaseCardForm<RepresentativeCas
     private async Task ResendInvitation()
     {
         await RepresentativeService.ResendInvitation(CaseFile.CaseFileId, Model.CaseCardId);
-        Model.EmailInvitationStatus = EmailInvitationStatusType.InvitationSent;
+        Model.EmailInvitationStatus = EmailInvitationStatusType.Sent;
     }
 }

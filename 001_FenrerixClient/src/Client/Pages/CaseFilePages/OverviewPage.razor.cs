@@ -31,10 +31,10 @@ public partial class OverviewPage : CaseFilePageBase
     private AccountingOverviewInfo _injuredPartyAccountingOverview;
 
     private bool UserIsNotInjuredParty => CaseFileUserRole.HasValue &&
-                                          (CaseFileRole.CaseHandler |
+                                          (CaseFileRole.Caseworker |
                                            CaseFileRole.Administrator |
-                                           CaseFileRole.Veterinarian |
-                                           CaseFileRole.MappingPerson).HasFlag(CaseFileUserRole.Value);
+                                           CaseFileRole.LocalAssessor |
+                                           CaseFileRole.SuperVisor).HasFlag(CaseFileUserRole.Value);
 
     protected override async Task OnInitializedAsync()
     {

@@ -29,7 +29,7 @@ public class ReviewPage : CaseFilePageBase
             builder.AddAttribute(1, "class", "d-flex flex-row justify-content-between");
             builder.AddMarkupContent(2, "<h4>Tilsyn</h4>\r\n\r\n        ");
             builder.OpenComponent<CaseFileAuthorizeView>(3);
-            builder.AddComponentParameter(4, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Supervisor);
+            builder.AddComponentParameter(4, "CaseFileRoles", (CaseFileRole?)CaseFileRole.SuperVisor);
             builder.AddAttribute(5, "ChildContent", (RenderFragment)(authorized =>
             {
                 authorized.OpenComponent<SytenexDropdownButton>(6);

@@ -15,6 +15,8 @@ global using System.Runtime.InteropServices;
 global using Fenrerix.Client.Commands;
 global using Microsoft.AspNetCore.Components.Rendering;
 global using Fenrerix.Client.Shared;
+global using Blazored.Modal;
+global using Blazored.Modal.Services;
 
 namespace Fenrerix.Client.Pages.CaseFilePages;
 

@@ -65,7 +65,7 @@ public class ComplaintDisplayCard : CaseCardComponent<ComplaintCaseCardModel>
             if (!IsHistoricCard)
             {
                 __builder2.OpenComponent<CaseFileAuthorizeView>(32);
-                __builder2.AddComponentParameter(33, "CaseFileRoles", (CaseFileRole?)CaseFileRole.EditCaseCard);
+                __builder2.AddComponentParameter(33, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Administrator);
                 __builder2.AddAttribute(34, "ChildContent", (RenderFragment)(__builder3 =>
                 {
                     __builder3.OpenElement(35, "div");

@@ -42,7 +42,7 @@ namespace Fenrerix.Client.CaseCards
             }
             else
             {
-                _allowedEventTypes = Enum.GetValues<LossEventType>().Where(x => x != LossEventType.Skovbrandulykke).ToList();
+                _allowedEventTypes = Enum.GetValues<LossEventType>().Where(x => x != LossEventType.Unknown).ToList();
             }
 
             if (Model != null)

@@ -35,7 +35,7 @@ public class AssessmentPage : CaseFilePageBase
             builder.AddMarkupContent(2, "<h4>Taksation</h4>\r\n\r\n        ");
 
             builder.OpenComponent<CaseFileAuthorizeView>(3);
-            builder.AddComponentParameter(4, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Assessor);
+            builder.AddComponentParameter(4, "CaseFileRoles", (CaseFileRole?)CaseFileRole.LocalAssessor);
             builder.AddAttribute(5, "ChildContent", (RenderFragment)(authorizedContent =>
             {
                 authorizedContent.OpenComponent<SytenexDropdownButton>(6);
@@ -68,7 +68,7 @@ public class AssessmentPage : CaseFilePageBase
             builder.AddMarkupContent(26, "\r\n        ");
 
             builder.OpenComponent<CaseFileAuthorizeView>(27);
-            builder.AddComponentParameter(28, "CaseFileRoles", (CaseFileRole?)CaseFileRole.CaseWorker);
+            builder.AddComponentParameter(28, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
             builder.AddComponentParameter(29, "LossEventTypes", (IList<LossEventType>)new List<LossEventType> { LossEventType.Drought });
             builder.AddAttribute(30, "ChildContent", (RenderFragment)(authorizedContent =>
             {

@@ -103,7 +103,7 @@ public class CaseFileMenu : ComponentBase
                 __builder2.CloseComponent();
                 __builder2.AddMarkupContent(71, "\r\n        ");
                 __builder2.OpenComponent<Shared.CaseFile.CaseFileAuthorizeView>(72);
-                __builder2.AddComponentParameter(73, "CaseFileRoles", CaseFileRole.Admin | CaseFileRole.Culprit | CaseFileRole.Owner);
+                __builder2.AddComponentParameter(73, "CaseFileRoles", CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.SuperVisor);
                 __builder2.AddAttribute(74, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder3 =>
                 {
                     __builder3.OpenComponent<Shared.SideMenuItem>(75);
@@ -118,7 +118,7 @@ public class CaseFileMenu : ComponentBase
                 __builder2.CloseComponent();
                 __builder2.AddMarkupContent(81, "\r\n        ");
                 __builder2.OpenComponent<Shared.CaseFile.CaseFileAuthorizeView>(82);
-                __builder2.AddComponentParameter(83, "CaseFileRoles", CaseFileRole.Admin | CaseFileRole.Culprit | CaseFileRole.Owner);
+                __builder2.AddComponentParameter(83, "CaseFileRoles", CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.SuperVisor);
                 __builder2.AddAttribute(84, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder3 =>
                 {
                     __builder3.OpenComponent<Shared.SideMenuItem>(85);
@@ -133,7 +133,7 @@ public class CaseFileMenu : ComponentBase
                 __builder2.CloseComponent();
                 __builder2.AddMarkupContent(91, "\r\n        ");
                 __builder2.OpenComponent<Shared.CaseFile.CaseFileAuthorizeView>(92);
-                __builder2.AddComponentParameter(93, "CaseFileRoles", CaseFileRole.Admin | CaseFileRole.Culprit | CaseFileRole.Owner);
+                __builder2.AddComponentParameter(93, "CaseFileRoles", CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.SuperVisor);
                 __builder2.AddAttribute(94, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder3 =>
                 {
                     __builder3.OpenComponent<Shared.SideMenuItem>(95);
@@ -156,7 +156,7 @@ public class CaseFileMenu : ComponentBase
                 __builder2.CloseComponent();
                 __builder2.AddMarkupContent(108, "\r\n        ");
                 __builder2.OpenComponent<Shared.CaseFile.CaseFileAuthorizeView>(109);
-                __builder2.AddComponentParameter(110, "CaseFileRoles", CaseFileRole.Admin | CaseFileRole.Culprit | CaseFileRole.Owner);
+                __builder2.AddComponentParameter(110, "CaseFileRoles", CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.SuperVisor);
                 __builder2.AddAttribute(111, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder3 =>
                 {
                     __builder3.OpenComponent<Shared.SideMenuItem>(112);

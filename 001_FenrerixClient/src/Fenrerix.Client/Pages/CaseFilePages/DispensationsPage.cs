@@ -38,11 +38,11 @@ public class DispensationsPage : CaseFilePageBase
         builder.AddAttribute(1, "class", "d-flex flex-row justify-content-between");
         builder.AddMarkupContent(2, "<h4>Dispensation</h4>");
         builder.OpenComponent<CaseFileAuthorizeView>(3);
-        builder.AddComponentParameter(4, "CaseFileRoles", (CaseFileRole?)CaseFileRole.CaseWorker);
+        builder.AddComponentParameter(4, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
         builder.AddAttribute(5, "ChildContent", RenderAddDropdown(AddDispensationRequest, "Anmodning om dispensation"));
         builder.CloseComponent();
         builder.OpenComponent<CaseFileAuthorizeView>(6);
-        builder.AddComponentParameter(7, "CaseFileRoles", (CaseFileRole?)CaseFileRole.DispensationAuthority);
+        builder.AddComponentParameter(7, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Administrator);
         builder.AddAttribute(8, "ChildContent", RenderAddDropdown(AddDispensationApproval, "Godkendelse af dispensation"));
         builder.CloseComponent();
         builder.CloseElement();

@@ -34,7 +34,7 @@ public class ExpensesPage : CaseFilePageBase
             builder.AddAttribute(1, "class", "d-flex flex-row justify-content-between");
             builder.AddMarkupContent(2, "<h4>Omkostninger</h4>");
             builder.OpenComponent<CaseFileAuthorizeView>(3);
-            builder.AddComponentParameter(4, "CaseFileRoles", (CaseFileRole?)CaseFileRole.CaseWorker);
+            builder.AddComponentParameter(4, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
             builder.AddAttribute(5, "ChildContent", (RenderFragment)(authorizedBuilder =>
             {
                 authorizedBuilder.OpenComponent<SytenexDropdownButton>(0);

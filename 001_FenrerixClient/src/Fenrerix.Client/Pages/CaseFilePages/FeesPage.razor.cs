@@ -59,7 +59,7 @@ public class FeesPage : CaseFilePageBase
             builder.AddMarkupContent(2, "<h4>Godtgørelser</h4>");
 
             builder.OpenComponent<CaseFileAuthorizeView>(3);
-            builder.AddComponentParameter(4, "CaseFileRoles", (CaseFileRole?)CaseFileRole.CaseWorker);
+            builder.AddComponentParameter(4, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
             builder.AddComponentParameter(5, "ChildContent", (RenderFragment)(authorized =>
             {
                 authorized.OpenComponent<SytenexDropdownButton>(6);
@@ -76,7 +76,7 @@ public class FeesPage : CaseFilePageBase
             builder.CloseComponent();
 
             builder.OpenComponent<CaseFileAuthorizeView>(50);
-            builder.AddComponentParameter(51, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Supervisor);
+            builder.AddComponentParameter(51, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Administrator);
             builder.AddComponentParameter(52, "ChildContent", (RenderFragment)(authorized =>
             {
                 authorized.OpenComponent<SytenexDropdownButton>(53);
@@ -314,7 +314,7 @@ public class FeesPage : CaseFilePageBase
     protected bool FeeCaseFileCanExecute()
     {
         return CaseFile.CaseClosed
-            && SingleCaseCardCanExecute(CaseCardType.FeeCaseFileCaseCard, true);
+            && SingleCaseCardCanExecute(CaseCardType.FeeCaseFile, true);
     }
 
     protected bool FeeReviewCanExecute()
@@ -325,12 +325,12 @@ public class FeesPage : CaseFilePageBase
 
     protected bool FeeSiteSurveyCanExecute()
     {
-        return CaseFile.SiteSurveyCaseCard != null && SingleCaseCardCanExecute(CaseCardType.FeeSiteSurveyCaseCard, true);
+        return CaseFile.SiteSurveyCaseCard != null && SingleCaseCardCanExecute(CaseCardType.FeeSiteSurvey, true);
     }
 
     protected bool FeeCaseFileApprovalCanExecute()
     {
-        return CaseFile.FeeCaseFileCaseCard != null && SingleCaseCardCanExecute(CaseCardType.FeeCaseFileApprovalCaseCard, true);
+        return CaseFile.FeeCaseFileCaseCard != null && SingleCaseCardCanExecute(CaseCardType.FeeCaseFileApproval, true);
     }
 
     protected bool FeeLocalAssessorApprovalCanExecute()
@@ -347,6 +347,6 @@ public class FeesPage : CaseFilePageBase
 
     protected bool FeeSiteSurveyApprovalCanExecute()
     {
-        return CaseFile.FeeSiteSurveyCaseCard != null && SingleCaseCardCanExecute(CaseCardType.FeeSiteSurveyApprovalCaseCard, true);
+        return CaseFile.FeeSiteSurveyCaseCard != null && SingleCaseCardCanExecute(CaseCardType.FeeSiteSurveyApproval, true);
     }
 }

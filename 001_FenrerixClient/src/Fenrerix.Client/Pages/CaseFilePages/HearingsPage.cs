@@ -64,7 +64,7 @@ namespace  Fenrerix.Client.Pages.CaseFilePages
                 builder.CloseComponent();
 
                 builder.OpenComponent<CaseFileAuthorizeView>(21);
-                builder.AddComponentParameter(22, "CaseFileRoles", CaseFileRole.Representative);
+                builder.AddComponentParameter(22, "CaseFileRoles", CaseFileRole.InjuredParty);
                 builder.AddAttribute(23, "ChildContent", new RenderFragment(authorized =>
                 {
                     authorized.OpenComponent<SytenexDropdownButton>(24);

@@ -85,7 +85,7 @@ namespace Fenrerix.Client.Pages.CaseFilePages
                     __builder2.AddMarkupContent(6, "<h4>Beskeder</h4>\r\n\r\n            ");
                     __builder2.OpenComponent<CaseFileAuthorizeView>(7);
                     __builder2.AddComponentParameter(8, "CaseFileRoles",
-                        (CaseFileRole?)(CaseFileRole.SinisterParty | CaseFileRole.CaseWorker | CaseFileRole.DamageAssessor));
+                        (CaseFileRole?)(CaseFileRole.InjuredParty | CaseFileRole.Caseworker | CaseFileRole.LocalAssessor));
                     __builder2.AddAttribute(9, "ChildContent", (RenderFragment)(__builder3 =>
                     {
                         __builder3.OpenElement(10, "button");

@@ -79,9 +79,9 @@ public class DecisionsPage : CaseFilePageBase
             __builder.AddAttribute(1, "class", "d-flex flex-row justify-content-between");
             __builder.AddMarkupContent(2, "<h4>Afgørelser</h4>\r\n\r\n        ");
             __builder.OpenComponent<CaseFileAuthorizeView>(3);
-            __builder.AddComponentParameter(4, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Secretariat);
+            __builder.AddComponentParameter(4, "CaseFileRoles", (CaseFileRole?)CaseFileRole.SuperVisor);
             __builder.AddComponentParameter(5, "LossEventTypes",
-                (IList<LossEventType>)new List<LossEventType> { LossEventType.StormSurge, LossEventType.Flooding });
+                (IList<LossEventType>)new List<LossEventType> { LossEventType.StormSurge, LossEventType.Flood });
             __builder.AddAttribute(6, "ChildContent", (RenderFragment)(__builder2 =>
             {
                 __builder2.OpenComponent<SytenexDropdownButton>(7);
@@ -103,7 +103,7 @@ public class DecisionsPage : CaseFilePageBase
             __builder.CloseComponent();
             __builder.AddMarkupContent(15, "\r\n        ");
             __builder.OpenComponent<CaseFileAuthorizeView>(16);
-            __builder.AddComponentParameter(17, "CaseFileRoles", (CaseFileRole?)CaseFileRole.CaseWorker);
+            __builder.AddComponentParameter(17, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
             __builder.AddAttribute(18, "ChildContent", (RenderFragment)(__builder2 =>
             {
                 __builder2.OpenComponent<SytenexDropdownButton>(19);

@@ -63,7 +63,7 @@ namespace Fenrerix.Client.CaseCards
                 if (!IsHistoricCard)
                 {
                     content.OpenComponent<CaseFileAuthorizeView>(18);
-                    content.AddAttribute(19, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Secretariat);
+                    content.AddAttribute(19, "CaseFileRoles", (CaseFileRole?)CaseFileRole.SuperVisor);
                     content.AddAttribute(20, "ChildContent", (RenderFragment)(authorized =>
                     {
                         authorized.OpenElement(21, "div");

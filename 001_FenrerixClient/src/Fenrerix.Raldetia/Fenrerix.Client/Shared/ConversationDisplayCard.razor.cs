@@ -24,7 +24,7 @@ public class ConversationDisplayCard : ComponentBase
     private string Id => Conversation.ConversationId.ToString();
 
     private IEnumerable<CaseFileRole> ConvoRoles => Enum.GetValues<CaseFileRole>()
-            .Where(x => Conversation.ParticipantCaseFileRoles.HasFlag(x) && x != CaseFileRole.Anonymous);
+            .Where(x => Conversation.ParticipantCaseFileRoles.HasFlag(x) && x != CaseFileRole.None);
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {

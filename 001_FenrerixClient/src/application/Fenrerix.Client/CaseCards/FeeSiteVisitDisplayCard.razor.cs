@@ -65,7 +65,7 @@ public class FeeSiteSurveyDisplayCard : CaseCardComponent<FeeSiteSurveyCaseCardM
             if (!IsHistoricCard && !_feeApprovalExistsAndIsApproved)
             {
                 content.OpenComponent<CaseFileAuthorizeView>(21);
-                content.AddComponentParameter(22, "CaseFileRoles", (CaseFileRole?)CaseFileRole.InvestigationOfficer);
+                content.AddComponentParameter(22, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
                 RenderFragment commandsContent = commands =>
                 {
                     commands.OpenElement(24, "div");

@@ -122,7 +122,7 @@ namespace Fenrerix.Client.CaseCards
             if (!IsHistoricCard)
             {
                 builder.OpenComponent<CaseFileAuthorizeView>(80);
-                builder.AddComponentParameter(81, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Assessor);
+                builder.AddComponentParameter(81, "CaseFileRoles", (CaseFileRole?)CaseFileRole.LocalAssessor);
                 builder.AddAttribute(82, "ChildContent", (RenderFragment)RenderEditActions);
                 builder.CloseComponent();
             }
@@ -292,9 +292,9 @@ namespace Fenrerix.Client.CaseCards
             get
             {
                 var damageType = CaseCard.DamageType;
-                if (damageType == DamageType.BygningerEgnetHjemInklRespektivt ||
-                    damageType == DamageType.BygningerEgnetHjemExklRespektivt ||
-                    damageType == DamageType.Bygningsskade)
+                if (damageType == DamageType.Building ||
+                    damageType == DamageType.BuildingOwnerBuilding ||
+                    damageType == DamageType.FacilityBuilding)
                 {
                     return true;
                 }

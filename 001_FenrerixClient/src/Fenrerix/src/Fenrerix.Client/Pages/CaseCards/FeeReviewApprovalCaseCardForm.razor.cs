@@ -51,7 +51,7 @@ public partial class FeeReviewApprovalCaseCardForm : CaseCardForm<FeeReviewAppro
         foreach (var feeReviewOption in _feeReviewOptions)
         {
             _feeAmountPerFeeReviews[feeReviewOption.CaseCardId] = await FeeRateService.GetFeeRate(CaseFile.LossEventType,
-                FeeRateType.TilsynAntalTimer, feeReviewOption.ReviewStart.Value.Date);
+                FeeRateType.Inspection, feeReviewOption.ReviewStart.Value.Date);
             _feeRateStartDatePerFeeReviews[feeReviewOption.CaseCardId] = feeReviewOption.ReviewStart;
         }
 
