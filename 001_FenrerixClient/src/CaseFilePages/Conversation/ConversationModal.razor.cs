@@ -9,7 +9,6 @@ using Microsoft.JSInterop;
 using Fenrerix.Client.Services;
 using Fenrerix.Client.Shared;
 using Fenrerix.Client.Shared.Badges;
-using Fenrerix.Client.Shared.Table;
 using Fenrerix.Domain.Core;
 using Fenrerix.Shared;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Fenrerix.Client.Commands;
 using Fenrerix.Client.Services;
 using Fenrerix.Client.Shared;
-using Fenrerix.Domain;
 using Fenrerix.Domain.Core;
 using Fenrerix.Models;
 using Fenrerix.Models.CaseCards;
