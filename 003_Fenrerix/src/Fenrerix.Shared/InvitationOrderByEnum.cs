@@ -1,0 +1,7 @@
+namespace Fenrerix.Shared;
+
+public enum InvitationOrderByEnum
+{
+    UserName,
+    CompanyName
+}
