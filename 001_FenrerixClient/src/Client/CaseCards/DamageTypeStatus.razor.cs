@@ -4,7 +4,7 @@ using Fenrerix.Client.Shared;
 using Fenrerix.Domain.Core;
 using Fenrerix.Models;
 using Fenrerix.Models.CaseCards;
-using Fenrerix.Shared.AccountingOverviewInfo;
+using static Fenrerix.Shared.AccountingOverviewInfo;
 
 namespace Fenrerix.Client.CaseCards
 {

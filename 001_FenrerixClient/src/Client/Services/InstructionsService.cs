@@ -52,7 +52,7 @@ namespace Fenrerix.Client.Services
                     _caseCardInstructionsLoaded = true;
                 }
 
-                return _caseCardInstructions.FirstOrDefault(x => x.Enum == caseCardType)?.Instruction ?? string.Empty;
+                return _caseCardInstructions.FirstOrDefault(x => x.Enum == caseCardType)?.Text ?? string.Empty;
             }
 
             if (!_creationStepInstructionsLoaded)
@@ -65,7 +65,7 @@ namespace Fenrerix.Client.Services
             }
 
             var createStep = (CreateStepEnum)Convert.ChangeType(@enum, typeof(CreateStepEnum));
-            return _creationStepInstructions.FirstOrDefault(x => x.Enum == createStep)?.Instruction ?? string.Empty;
+            return _creationStepInstructions.FirstOrDefault(x => x.Enum == createStep)?.Text ?? string.Empty;
         }
 
         public async Task ModifyAsync<T>(IInstructionModel<T> model)

@@ -7,7 +7,6 @@ using Fenrerix.Shared;
 using Fenrerix.Domain.Core;
 using Fenrerix.Domain;
 using Fenrerix.Models.CaseCards;
-using Fenrerix.Shared.CaseCards;
 
 namespace Fenrerix.Client.Pages.CaseFilePages;
 

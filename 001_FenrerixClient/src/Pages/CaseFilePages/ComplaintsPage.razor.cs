@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Components;
 using Fenrerix.Client.CaseCards;
-using Fenrerix.Shared.CaseCards;
 using Fenrerix.Client.Shared.CaseFile;
 using Fenrerix.Client.Commands;
 using Serilog;

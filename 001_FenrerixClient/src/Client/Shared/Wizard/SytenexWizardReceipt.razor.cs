@@ -1,3 +1,4 @@
+using Fenrerix.Shared;
 namespace Fenrerix.Client.Shared.Wizard;
 
 public partial class SytenexWizardReceipt

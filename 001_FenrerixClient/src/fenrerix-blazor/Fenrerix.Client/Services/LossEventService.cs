@@ -13,7 +13,7 @@ public class LossEventService(HttpClient httpClient) : ILossEventService
 
     public async Task<PagingResponse<LossEventModel>> GetLossEventsAsync(string searchTerm, string zipCode, IList<string> lossEventTypes, string orderBy, bool orderDesc, int pageSize, int page)
     {
-        string requestUri = QueryHelper.BuildRequestUri(url: "api/LossEvents", additionalQueryParameters: new Dictionary<string, object>
+        string requestUri = QueryHelper.BuildRequestUri(baseUri: "api/LossEvents", queryParams: new Dictionary<string, object>
             {
                 { "pageNumber", page },
                 { "pageSize", pageSize },

@@ -7,7 +7,7 @@ namespace Fenrerix.Client.Pages.AdminPages
     using Microsoft.AspNetCore.Components.Forms;
     using Microsoft.AspNetCore.Components.Rendering;
     using Microsoft.AspNetCore.Components.Web;
-    using Models;
+    using Fenrerix.Models;
     using System.Text.RegularExpressions;
     using System.Threading.Tasks;
 

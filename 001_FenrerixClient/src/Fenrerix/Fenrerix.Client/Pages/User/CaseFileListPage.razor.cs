@@ -263,16 +263,16 @@ public class CaseFileListPage : ComponentBase
         builder.OpenComponent<MyCasesFilter<EnumDescriptor<MyCasesFilter>>>(77);
         builder.AddComponentParameter(78, "IconClass", "fa-regular fa-user-tag");
         builder.AddComponentParameter(79, "Label", "Mine sager");
-        builder.AddComponentParameter(80, "LowerCaseLabel", "mine sager");
+        builder.AddComponentParameter(80, "LabelText", "mine sager");
         builder.AddComponentParameter(81, "SelectedOptions", MyCases);
         builder.AddComponentParameter(82, "QueryParameter", "mineSager");
         builder.AddComponentParameter(83, "AllOptions", _allMyCaseFilters);
-        builder.AddComponentParameter(84, "ValueGetter", (Func<EnumDescriptor<MyCasesFilter>, string>)(x => x.Name));
-        builder.AddComponentParameter(85, "DisplayNameGetter", (Func<EnumDescriptor<MyCasesFilter>, string>)(x => x.DisplayName));
+        builder.AddComponentParameter(84, "KeySelector", (Func<EnumDescriptor<MyCasesFilter>, string>)(x => x.Name));
+        builder.AddComponentParameter(85, "TextSelector", (Func<EnumDescriptor<MyCasesFilter>, string>)(x => x.DisplayName));
         builder.AddComponentParameter(86, "UpdateSearch", UpdateSearchCallback);
-        builder.AddComponentParameter(87, "DeadlineValue", MyCasesDeadline.GetValueOrDefault());
+        builder.AddComponentParameter(87, "DeadlineOptionValue", MyCasesDeadline.GetValueOrDefault());
         builder.AddComponentParameter(88, "DeadlineOptionSelected", _deadlineOptionSelected);
-        builder.AddComponentParameter(89, "DeadlineValueChanged", EventCallback.Factory.Create<int?>(this, UpdateDeadlineValue));
+        builder.AddComponentParameter(89, "UpdateDeadlineValue", EventCallback.Factory.Create<int?>(this, UpdateDeadlineValue));
         builder.AddAttribute(90, "value", (object)MyCasesDeadline);
         builder.CloseComponent();
         builder.AddMarkupContent(91, "\r\n                            ");
@@ -339,12 +339,12 @@ public class CaseFileListPage : ComponentBase
         builder.AddComponentParameter(sequence + 1, "DefaultCollapsed", true);
         builder.AddComponentParameter(sequence + 2, "IconClass", iconClass);
         builder.AddComponentParameter(sequence + 3, "Label", label);
-        builder.AddComponentParameter(sequence + 4, "LowerCaseLabel", lowerCaseLabel);
+        builder.AddComponentParameter(sequence + 4, "LabelText", lowerCaseLabel);
         builder.AddComponentParameter(sequence + 5, "SelectedOptions", selectedOptions);
         builder.AddComponentParameter(sequence + 6, "QueryParameter", queryParameter);
         builder.AddComponentParameter(sequence + 7, "AllOptions", allOptions);
-        builder.AddComponentParameter(sequence + 8, "ValueGetter", valueGetter);
-        builder.AddComponentParameter(sequence + 9, "DisplayNameGetter", displayNameGetter);
+        builder.AddComponentParameter(sequence + 8, "KeySelector", valueGetter);
+        builder.AddComponentParameter(sequence + 9, "TextSelector", displayNameGetter);
         builder.AddComponentParameter(sequence + 10, "UpdateSearch", UpdateSearchCallback);
         builder.CloseComponent();
     }
