@@ -43,7 +43,7 @@ public enum BaseRole
 
 public enum CaseCardType
 {
-    [FenrerixDisplayName("Supplerende oplysninger")] AdditionalInformation,
+    [FenrerixDisplayName("Supplerende oplysninger")] AdditionalInformation = 1,
     [FenrerixDisplayName("Bilag")] Attachments,
     [FenrerixDisplayName("BBR")] Bbr,
     [FenrerixDisplayName("Afslutning af sag")] CaseCompletion,
@@ -96,14 +96,14 @@ public enum LossEventType
 
 public enum DamageType
 {
-    [FenrerixDisplayName("Bygning")] Building,
+    [FenrerixDisplayName("Bygning")] Building = 1,
     [FenrerixDisplayName("Bygningsejers bygning")] BuildingOwnerBuilding,
     [FenrerixDisplayName("Anlægsbygning")] FacilityBuilding,
 }
 
 public enum FeeRateType
 {
-    [FenrerixDisplayName("Taksation")] Assessment,
+    [FenrerixDisplayName("Taksation")] Assessment = 1,
     [FenrerixDisplayName("Tilsyn")] Inspection,
     [FenrerixDisplayName("Kørsel")] Mileage,
     [FenrerixDisplayName("Godtgørelse ved mindre skader")] CompensationForMinorDamage,
@@ -243,4 +243,9 @@ public enum UserOrderByEnum
 public enum InsuranceCompanyOrderByEnum
 {
     Name, CvrNumber,
+}
+
+public enum LossEventOrderByEnum
+{
+    EventDate, Title, ClaimsFilingDeadline,
 }

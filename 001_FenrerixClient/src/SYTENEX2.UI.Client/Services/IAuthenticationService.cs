@@ -9,6 +9,7 @@ namespace Fenrerix.Client.Services;
 
 public interface IAuthenticationService
 {
+    event EventHandler<LoginState> AuthenticationChanged;
     void StartCheckingForTokenCookie();
     void StopCheckingForToken();
     Task<LoginState> CheckForTokenCookieAndNotifyAsync();

@@ -9,7 +9,7 @@ public class Node<T>
     public bool HasChildren => Children is not null && Children.Count > 0;
     public bool IsExpanded { get; set; } = false;
 
-    public Node(T value, string? queryParameter, List<Node<T>>? children)
+    public Node(T value, string? queryParameter, List<Node<T>>? children = null)
     {
         Value = value;
         QueryParameter = queryParameter;

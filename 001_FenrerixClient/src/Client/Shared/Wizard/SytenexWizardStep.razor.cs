@@ -2,12 +2,6 @@ using Fenrerix.Domain.Core;
 
 namespace Fenrerix.Client.Shared.Wizard;
 
-public interface ISytenexWizardStepBase
-{
-    bool ValidateStep();
-    Task<bool> ConfirmNext();
-}
-
 public partial class SytenexWizardStep : ComponentBase, ISytenexWizardStepBase
 {
     [CascadingParameter]

@@ -79,7 +79,7 @@ public class SytenexDragDropFileUpload : ComponentBase
         builder.CloseComponent();
         builder.CloseElement();
 
-        if (!CollectionUtilities.IsNullOrEmpty(_rejectedFiles))
+        if (!IListExtensions.IsNullOrEmpty(_rejectedFiles))
         {
             ShowUploadErrorModal();
         }

@@ -43,7 +43,9 @@ public class EditGrid<TRow> : ComponentBase where TRow : new()
         __builder.AddMarkupContent(18, "\r\n        ");
         __builder.OpenElement(19, "tbody");
         __builder.AddAttribute(20, "b-tbwyb42v6t");
-        __Blazor.Fenrerix.Client.Shared.GridTable.EditGrid.TypeInference.CreateCascadingValue_0<EditGrid<TRow>>(__builder, 21, 22, this, 23, (RenderFragment)((__builder2) =>
+        __builder.OpenComponent<CascadingValue<EditGrid<TRow>>>(21);
+        __builder.AddComponentParameter(22, "Value", this);
+        __builder.AddComponentParameter(23, "ChildContent", (RenderFragment)((__builder2) =>
         {
             for (int i = 0; i < Rows.Count + (!IsReadOnly ? 1 : 0); i++) {
                 __builder2.OpenElement(24, "tr");
@@ -61,6 +63,7 @@ public class EditGrid<TRow> : ComponentBase where TRow : new()
                 __builder2.CloseElement();
             }
         }));
+        __builder.CloseComponent();
         __builder.CloseElement();
         __builder.CloseElement();
         __builder.CloseElement();

@@ -11,6 +11,7 @@ namespace Fenrerix.Client.Services;
 
 public interface INotificationService
 {
+    event EventHandler? NotificationsChanged;
     Task<NotificationsOverviewInfo> GetNewestNotificationsAsync();
     Task<PagingResponse<NotificationInfo>> GetPagedNotificationsAsync(int? page);
     Task<IList<NotificationInfo>?> GetCaseFileNotifications(Guid caseFileId);
