@@ -1,0 +1,56 @@
+using Fenrerix.Domain;
+using Fenrerix.Server;
+using Fenrerix.Server.Authentication;
+using Fenrerix.Server.Data;
+using Fenrerix.Shared;
+using Fenrerix.SignIn;
+using Microsoft.AspNetCore.Authentication.Cookies;
+
+var builder = WebApplication.CreateBuilder(args);
+var services = builder.Services;
+
+services.AddControllers();
+services.AddFenrerixData(builder.Configuration.GetConnectionString("Fenrerix")!);
+services.AddFenrerixDomain();
+services.AddScoped<IDomainEventHandler, DomainEventHandler>();
+services.AddSingleton(builder.Configuration.GetSection("Attachments").Get<AttachmentConfigurationInfo>() ?? new());
+
+services.AddHttpContextAccessor();
+services.AddScoped<CurrentUser>();
+services.AddScoped<ICurrentUser>(provider => provider.GetRequiredService<CurrentUser>());
+services.AddAuthentication(CookieAuthenticationDefaults.AuthenticationScheme)
+    .AddCookie(options =>
+    {
+        options.Cookie.Name = "fenrerix";
+        options.ExpireTimeSpan = Session.SessionLength;
+        options.Events.OnRedirectToLogin = context => WriteStatus(context.Response, StatusCodes.Status401Unauthorized);
+        options.Events.OnRedirectToAccessDenied = context => WriteStatus(context.Response, StatusCodes.Status403Forbidden);
+    });
+services.AddAuthorization();
+
+var app = builder.Build();
+
+using (var scope = app.Services.CreateScope())
+{
+    var administrator = app.Configuration.GetSection("Administrator");
+    SeedData.Apply(scope.ServiceProvider.GetRequiredService<FenrerixDbContext>(),
+        Session.ProfessionalUserKey(administrator["Cvr"]!, administrator["Name"]!), administrator["Name"]!);
+}
+
+app.UseBlazorFrameworkFiles();
+app.UseStaticFiles();
+app.UseAuthentication();
+app.UseAuthorization();
+app.MapControllers();
+app.MapSignInStandIn(app.Configuration["SignIn:Url"]!, "/Authentication/SignedIn");
+app.MapFallbackToFile("index.html");
+
+app.Run();
+
+static Task WriteStatus(HttpResponse response, int statusCode)
+{
+    response.StatusCode = statusCode;
+    return Task.CompletedTask;
+}
+
+public partial class Program;
