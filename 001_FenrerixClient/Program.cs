@@ -32,7 +32,7 @@ var services = builder.Services;
 services.AddScoped(_ => new HttpClient { BaseAddress = baseAddress });
 services.AddHttpClient("InstructionsClient", client => client.BaseAddress = baseAddress);
 services.AddHttpClient("DataforsyningenClient",
-    client => client.BaseAddress = new Uri(builder.Configuration["DataforsyningenBaseAddress"] ?? baseAddress.ToString()));
+    client => client.BaseAddress = new Uri(baseAddress, builder.Configuration["DataforsyningenBaseAddress"] ?? "dawa/"));
 
 using (var http = new HttpClient { BaseAddress = baseAddress })
     services.AddSingleton(await http.GetFromJsonAsync<AttachmentConfigurationInfo>("api/attachments/configuration")

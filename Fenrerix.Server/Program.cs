@@ -1,3 +1,4 @@
+using Fenrerix.Dawa;
 using Fenrerix.Domain;
 using Fenrerix.Server;
 using Fenrerix.Server.Authentication;
@@ -7,6 +8,7 @@ using Fenrerix.SignIn;
 using Microsoft.AspNetCore.Authentication.Cookies;
 
 var builder = WebApplication.CreateBuilder(args);
+builder.WebHost.UseStaticWebAssets();
 var services = builder.Services;
 
 services.AddControllers();
@@ -42,6 +44,8 @@ app.UseStaticFiles();
 app.UseAuthentication();
 app.UseAuthorization();
 app.MapControllers();
+app.MapDawaStandIn();
+app.Map("api/{**rest}", () => Results.NotFound());
 app.MapSignInStandIn(app.Configuration["SignIn:Url"]!, "/Authentication/SignedIn");
 app.MapFallbackToFile("index.html");
 

@@ -54,7 +54,8 @@ public class AuthenticationController(
         var sessionKey = Guid.NewGuid().ToString("N");
         var expiry = DateTimeOffset.UtcNow.Add(Session.SessionLength);
         var identity = new ClaimsIdentity(
-            [new Claim(ClaimTypes.NameIdentifier, user.UserId.ToString()), new Claim(SessionKeyClaim, sessionKey)],
+            [new Claim(ClaimTypes.NameIdentifier, user.UserId.ToString()), new Claim(SessionKeyClaim, sessionKey),
+                ..user.RoleNames.Select(role => new Claim(ClaimTypes.Role, role))],
             CookieAuthenticationDefaults.AuthenticationScheme);
         await HttpContext.SignInAsync(new ClaimsPrincipal(identity));
         Response.Cookies.Append(Session.UidCookie, $"{sessionKey}_{expiry:o}",

@@ -20,7 +20,7 @@ public class DataforsyningenClient : IDataforsyningenClient
 
         try
         {
-            var municipalities = await client.GetFromJsonAsync<IEnumerable<DAWAKommuneModel>>("/kommuner");
+            var municipalities = await client.GetFromJsonAsync<IEnumerable<DAWAKommuneModel>>("kommuner");
             
             return municipalities?.ToDictionary(x => x.Kode, x => x.Navn);
         }
