@@ -8,7 +8,7 @@ namespace Fenrerix.Server.Controllers;
 /// <summary>
 /// The shared models the client reads, made from the domain's entities.
 /// </summary>
-public static class Mapping
+public static partial class Mapping
 {
     public static UserModel ToModel(this User user) => new()
     {
