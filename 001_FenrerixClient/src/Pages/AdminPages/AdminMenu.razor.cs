@@ -24,6 +24,7 @@ public class AdminMenu : ComponentBase
         ("Tjeklister", "/admin/tjeklister", "fa-list-check", "SystemAdministrator", NavLinkMatch.Prefix),
         ("Vejledningstekster", "/admin/vejledningstekster", "fa-circle-info", "SystemAdministrator", NavLinkMatch.Prefix),
         ("Overførsler", "/admin/regnskab/overfoersler", "fa-money-bill-transfer", "SystemAdministrator", NavLinkMatch.Prefix),
+        ("Driftsmeddelelser", "/admin/driftsmeddelelser", "fa-bullhorn", "SystemAdministrator", NavLinkMatch.Prefix),
     };
 
     [Inject]
