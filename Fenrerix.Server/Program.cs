@@ -25,8 +25,8 @@ services.AddAuthentication(CookieAuthenticationDefaults.AuthenticationScheme)
     {
         options.Cookie.Name = "fenrerix";
         options.ExpireTimeSpan = Session.SessionLength;
-        options.Events.OnRedirectToLogin = context => WriteStatus(context.Response, StatusCodes.Status401Unauthorized);
-        options.Events.OnRedirectToAccessDenied = context => WriteStatus(context.Response, StatusCodes.Status403Forbidden);
+        options.Events.OnRedirectToLogin = context => WriteStatus(context.Response, StatusCodes.Status401Unauthorized, "Du skal være logget ind.");
+        options.Events.OnRedirectToAccessDenied = context => WriteStatus(context.Response, StatusCodes.Status403Forbidden, "Du har ikke adgang.");
     });
 services.AddAuthorization();
 
@@ -51,10 +51,10 @@ app.MapFallbackToFile("index.html");
 
 app.Run();
 
-static Task WriteStatus(HttpResponse response, int statusCode)
+static Task WriteStatus(HttpResponse response, int statusCode, string message)
 {
     response.StatusCode = statusCode;
-    return Task.CompletedTask;
+    return response.WriteAsync(message);
 }
 
 public partial class Program;
