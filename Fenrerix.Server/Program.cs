@@ -1,5 +1,6 @@
 using Fenrerix.Dawa;
 using Fenrerix.Domain;
+using Fenrerix.Mail;
 using Fenrerix.Server;
 using Fenrerix.Server.Authentication;
 using Fenrerix.Server.Data;
@@ -15,6 +16,7 @@ services.AddControllers();
 services.AddFenrerixData(builder.Configuration.GetConnectionString("Fenrerix")!);
 services.AddFenrerixDomain();
 services.AddScoped<IDomainEventHandler, DomainEventHandler>();
+services.AddOutboxEmail(builder.Configuration);
 services.AddSingleton(builder.Configuration.GetSection("Attachments").Get<AttachmentConfigurationInfo>() ?? new());
 
 services.AddHttpContextAccessor();

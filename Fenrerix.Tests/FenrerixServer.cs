@@ -14,7 +14,8 @@ public class FenrerixServer : WebApplicationFactory<Program>
     private readonly string _database = Path.Combine(Path.GetTempPath(), $"fenrerix-test-{Guid.NewGuid():N}.db");
 
     protected override void ConfigureWebHost(IWebHostBuilder builder)
-        => builder.UseSetting("ConnectionStrings:Fenrerix", $"Data Source={_database};Pooling=false");
+        => builder.UseSetting("ConnectionStrings:Fenrerix", $"Data Source={_database};Pooling=false")
+            .UseSetting("Mail:OutboxFolder", Path.Combine(Path.GetTempPath(), $"fenrerix-test-outbox-{Guid.NewGuid():N}"));
 
     public HttpClient Anonymous() => CreateClient();
 
