@@ -1,29 +1,18 @@
 namespace Fenrerix.Domain.Core;
 
 /// <summary>
-/// The role a user has on one case file. A set of roles is given as flags.
+/// The role a user has on one case file: one of the single roles; a set of roles is given as flags.
 /// </summary>
 [Flags]
 public enum CaseFileRole
 {
     None = 0,
-    [FenrerixDisplayName("Administrator")] Administrator = 1 << 0,
+    [FenrerixDisplayName("Skadelidte")] InjuredParty = 1 << 0,
     [FenrerixDisplayName("Sagsbehandler")] Caseworker = 1 << 1,
-    [FenrerixDisplayName("Lokal taksator")] LocalAssessor = 1 << 2,
-    [FenrerixDisplayName("Skadelidte")] InjuredParty = 1 << 3,
-    [FenrerixDisplayName("Dommer")] Judge = 1 << 4,
-    [FenrerixDisplayName("Seniortaksator")] SeniorAssessor = 1 << 5,
-    [FenrerixDisplayName("Juniortaksator")] JuniorAssessor = 1 << 6,
-    [FenrerixDisplayName("Kunde")] Customer = 1 << 7,
-    [FenrerixDisplayName("Tilsyn")] SuperVisor = 1 << 8,
-    [FenrerixDisplayName("Gæst")] Guest = 1 << 9,
-    [FenrerixDisplayName("Leder")] Manager = 1 << 10,
-    [FenrerixDisplayName("Kritisk leverandør")] CriticalSupplier = 1 << 11,
-    [FenrerixDisplayName("Økonomistyring")] FinancialManagementRole = 1 << 12,
-    [FenrerixDisplayName("Økonomiansvarlig")] FinancialResponsibleRole = 1 << 13,
-    [FenrerixDisplayName("Godkender")] Approver = 1 << 14,
-    [FenrerixDisplayName("Registrerende myndighed")] RegisteringAuthority = 1 << 15,
-    [FenrerixDisplayName("Deltager")] Participant = 1 << 16,
+    [FenrerixDisplayName("Taksator")] LocalAssessor = 1 << 2,
+    [FenrerixDisplayName("Tilsyn")] SuperVisor = 1 << 3,
+    [FenrerixDisplayName("Sekretariatet")] Administrator = 1 << 4,
+    [FenrerixDisplayName("Alle")] All = InjuredParty | Caseworker | LocalAssessor | SuperVisor | Administrator,
 }
 
 /// <summary>

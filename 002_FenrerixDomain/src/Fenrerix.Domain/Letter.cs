@@ -16,6 +16,6 @@ public class Letter
 
     public static Expression<Func<Letter, bool>> UserIsAuthorizedToRead(CaseFileRole caseFileRole)
     {
-        return c => caseFileRole.HasFlag(CaseFileRole.Caseworker | CaseFileRole.SuperVisor | CaseFileRole.Participant);
+        return c => caseFileRole.HasFlag(CaseFileRole.Caseworker | CaseFileRole.SuperVisor | CaseFileRole.InjuredParty);
     }
 }

@@ -59,7 +59,7 @@ public class DroughtEventReportDisplayCard() : CaseCardComponent<DroughtEventRep
         if (!IsHistoricCard)
         {
             builder.OpenComponent<CaseFileAuthorizeView>(5);
-            builder.AddComponentParameter(6, "CaseFileRoles", (CaseFileRole?)CaseFileRole.RegisteringAuthority);
+            builder.AddComponentParameter(6, "CaseFileRoles", (CaseFileRole?)CaseFileRole.LocalAssessor);
             builder.AddAttribute(7, "ChildContent", (RenderFragment)BuildCommands);
             builder.CloseComponent();
         }

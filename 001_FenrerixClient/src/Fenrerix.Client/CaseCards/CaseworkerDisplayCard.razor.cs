@@ -67,7 +67,7 @@ namespace Fenrerix.Client.CaseCards
                 if (!IsHistoricCard)
                 {
                     cardBuilder.OpenComponent<CaseFileAuthorizeView>(24);
-                    cardBuilder.AddComponentParameter(25, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Approver);
+                    cardBuilder.AddComponentParameter(25, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
                     cardBuilder.AddAttribute(26, "ChildContent", (RenderFragment)(authBuilder =>
                     {
                         authBuilder.OpenElement(27, "div");

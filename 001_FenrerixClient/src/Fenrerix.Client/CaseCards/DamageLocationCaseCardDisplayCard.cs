@@ -68,7 +68,7 @@ namespace Fenrerix.Client.CaseCards
                 if (!IsHistoricCard)
                 {
                     cardBuilder.OpenComponent<CaseFileAuthorizeView>(36);
-                    cardBuilder.AddComponentParameter(37, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Approver);
+                    cardBuilder.AddComponentParameter(37, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
                     cardBuilder.AddAttribute(38, "ChildContent", (RenderFragment)(authorizedBuilder =>
                     {
                         authorizedBuilder.OpenElement(39, "div");

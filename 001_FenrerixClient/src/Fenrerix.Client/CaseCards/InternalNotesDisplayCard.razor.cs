@@ -157,7 +157,7 @@ public class InternalNotesDisplayCard : ComponentBase
         builder.AddAttribute(51, "class", "d-flex justify-content-end px-3 pb-3");
         builder.AddAttribute(52, CssScope);
         builder.OpenComponent<CaseFileAuthorizeView>(53);
-        builder.AddComponentParameter(54, "CaseFileRoles", (CaseFileRole?)CaseFileRole.SeniorAssessor);
+        builder.AddComponentParameter(54, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
         builder.AddAttribute(55, "ChildContent", (RenderFragment)BuildCommands);
         builder.CloseComponent();
         builder.CloseElement();

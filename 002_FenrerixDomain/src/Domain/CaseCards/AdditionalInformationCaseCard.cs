@@ -18,7 +18,7 @@ public class AdditionalInformationCaseCard : CaseCard
 
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
     {
-        return (CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.LocalAssessor | CaseFileRole.InjuredParty | CaseFileRole.Judge)
+        return (CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.LocalAssessor | CaseFileRole.InjuredParty | CaseFileRole.SuperVisor)
             .HasFlag(caseFileRole);
     }
 

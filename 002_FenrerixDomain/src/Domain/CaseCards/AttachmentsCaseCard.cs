@@ -17,7 +17,7 @@ public class AttachmentsCaseCard : CaseCard
         return caseFileRole switch
         {
             CaseFileRole.Administrator or
-                CaseFileRole.Judge or
+                CaseFileRole.SuperVisor or
                 CaseFileRole.LocalAssessor or
                 CaseFileRole.Caseworker => true,
             _ => false,

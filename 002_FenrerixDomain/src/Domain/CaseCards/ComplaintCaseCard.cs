@@ -20,7 +20,7 @@ public class ComplaintCaseCard : CaseCard
 
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
     {
-        return (CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.LocalAssessor | CaseFileRole.InjuredParty | CaseFileRole.Judge)
+        return (CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.LocalAssessor | CaseFileRole.InjuredParty | CaseFileRole.SuperVisor)
             .HasFlag(caseFileRole);
     }
 

@@ -49,7 +49,7 @@ public class DamageAssessmentCaseCard : CaseCard
                     || cc.CaseFile.CaseWorkerAssessmentApprovalCaseCards.Any(x => x.DamageAssessmentCaseCardId == cc.CaseCardId);
             case  CaseFileRole.Administrator:
             case CaseFileRole.Caseworker:
-            case CaseFileRole.Judge:
+            case CaseFileRole.SuperVisor:
             case CaseFileRole.LocalAssessor:
                 return _ => true;
         }

@@ -17,7 +17,7 @@ public class DispensationRequestCaseCard : CaseCard
 
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
     {
-        return (CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.Judge)
+        return (CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.SuperVisor)
             .HasFlag(caseFileRole);
     }
 

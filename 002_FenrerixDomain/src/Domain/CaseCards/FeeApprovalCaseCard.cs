@@ -21,7 +21,7 @@ public abstract class FeeApprovalCaseCard : CaseCard
 
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
     {
-        return (CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.Judge)
+        return (CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.SuperVisor)
             .HasFlag(caseFileRole);
     }
 

@@ -22,7 +22,7 @@ public class FeeLocalAssessorCaseCard : CaseCard
 
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
     {
-        return (CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.Judge)
+        return (CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.SuperVisor)
             .HasFlag(caseFileRole);
     }
 

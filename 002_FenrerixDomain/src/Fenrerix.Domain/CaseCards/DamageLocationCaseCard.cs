@@ -25,16 +25,16 @@ public class DamageLocationCaseCard : CaseCard
 
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
     {
-        return (CaseFileRole.CriticalSupplier |
+        return (CaseFileRole.Administrator |
                 CaseFileRole.Caseworker |
-                CaseFileRole.FinancialManagementRole |
-                CaseFileRole.FinancialResponsibleRole |
-                CaseFileRole.Approver).HasFlag(caseFileRole);
+                CaseFileRole.LocalAssessor |
+                CaseFileRole.InjuredParty |
+                CaseFileRole.Caseworker).HasFlag(caseFileRole);
     }
 
     public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
     {
-        return caseFileRole == CaseFileRole.Approver;
+        return caseFileRole == CaseFileRole.Caseworker;
     }
 
     public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole) => false;

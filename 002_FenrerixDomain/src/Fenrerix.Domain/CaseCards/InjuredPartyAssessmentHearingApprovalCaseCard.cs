@@ -34,11 +34,11 @@ public class InjuredPartyAssessmentHearingApprovalCaseCard : CaseCard
 
     public override string CaseCardHeader => $"Svar på partshøring: {Title}";
 
-    public override bool IsAuthorizedToRead(CaseFileRole caseFileRole) => CaseFileRole.Administrator.HasFlag(caseFileRole);
+    public override bool IsAuthorizedToRead(CaseFileRole caseFileRole) => CaseFileRole.All.HasFlag(caseFileRole);
 
-    public override bool IsAuthorizedToModify(CaseFileRole caseFileRole) => caseFileRole is CaseFileRole.Manager or CaseFileRole.InjuredParty;
+    public override bool IsAuthorizedToModify(CaseFileRole caseFileRole) => caseFileRole is CaseFileRole.Caseworker or CaseFileRole.InjuredParty;
 
-    public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole) => caseFileRole is CaseFileRole.Manager or CaseFileRole.InjuredParty;
+    public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole) => caseFileRole is CaseFileRole.Caseworker or CaseFileRole.InjuredParty;
 
     public override bool AllowAttachments() => false;
 }

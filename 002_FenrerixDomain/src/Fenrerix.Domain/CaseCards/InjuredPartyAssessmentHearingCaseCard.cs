@@ -29,11 +29,11 @@ public class InjuredPartyAssessmentHearingCaseCard : CaseCard
 
     public override string CaseCardHeader => $"Partshøring af skadesopgørelse: {Title}";
 
-    public override bool IsAuthorizedToRead(CaseFileRole caseFileRole) => CaseFileRole.Administrator.HasFlag(caseFileRole);
+    public override bool IsAuthorizedToRead(CaseFileRole caseFileRole) => CaseFileRole.All.HasFlag(caseFileRole);
 
-    public override bool IsAuthorizedToModify(CaseFileRole caseFileRole) => caseFileRole == CaseFileRole.Manager;
+    public override bool IsAuthorizedToModify(CaseFileRole caseFileRole) => caseFileRole == CaseFileRole.Caseworker;
 
-    public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole) => caseFileRole == CaseFileRole.Manager;
+    public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole) => caseFileRole == CaseFileRole.Caseworker;
 
     public override bool AllowAttachments() => false;
 }

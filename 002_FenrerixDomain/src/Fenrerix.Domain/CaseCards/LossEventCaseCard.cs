@@ -89,12 +89,12 @@ public class LossEventCaseCard : CaseCard
     /// <summary>
     /// Authorization check for reading loss event case cards.
     /// </summary>
-    public override bool IsAuthorizedToRead(CaseFileRole caseFileRole) => CaseFileRole.Administrator.HasFlag(caseFileRole);
+    public override bool IsAuthorizedToRead(CaseFileRole caseFileRole) => CaseFileRole.All.HasFlag(caseFileRole);
 
     /// <summary>
     /// Only managers may modify loss event case cards.
     /// </summary>
-    public override bool IsAuthorizedToModify(CaseFileRole caseFileRole) => caseFileRole == CaseFileRole.Manager;
+    public override bool IsAuthorizedToModify(CaseFileRole caseFileRole) => caseFileRole == CaseFileRole.Caseworker;
 
     /// <summary>
     /// Deletion of loss event case cards is not allowed.

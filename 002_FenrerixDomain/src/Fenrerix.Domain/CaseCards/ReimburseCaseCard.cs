@@ -66,7 +66,7 @@ public class ReimburseCaseCard : CaseCard
     /// Authorization check for deleting reimburse case cards.
     /// </summary>
     public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole)
-        => caseFileRole == CaseFileRole.Manager;
+        => caseFileRole == CaseFileRole.Caseworker;
 
     public override bool AllowAttachments() => false;
 
@@ -93,7 +93,7 @@ public class ReimburseCaseCard : CaseCard
     /// </summary>
     public static Task<bool> IsAuthorizedToCreateAsync(Guid caseFileId, CaseFileRole userCaseFileRole)
     {
-        return Task.FromResult(userCaseFileRole == CaseFileRole.Manager);
+        return Task.FromResult(userCaseFileRole == CaseFileRole.Caseworker);
     }
 
     /// <summary>

@@ -154,7 +154,7 @@ public class CreditorDisplayCard : CaseCardComponent<CreditorCaseCardModel>
                 __builder2.AddAttribute(70, "class", "d-flex justify-content-end gap-3");
 
                 __builder2.OpenComponent<CaseFileAuthorizeView>(71);
-                __builder2.AddComponentParameter(72, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Approver);
+                __builder2.AddComponentParameter(72, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
                 __builder2.AddAttribute(73, "ChildContent", (RenderFragment)(__builder3 =>
                 {
                     if (_isApprovalMissingAndActive && !_userIsCreatingCaseworker)

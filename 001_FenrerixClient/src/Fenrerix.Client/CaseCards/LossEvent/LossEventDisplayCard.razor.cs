@@ -135,7 +135,7 @@ namespace Fenrerix.Client.CaseCards
                 if (!IsHistoricCard)
                 {
                     cardBuilder.OpenComponent<CaseFileAuthorizeView>(55);
-                    cardBuilder.AddComponentParameter(56, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Manager);
+                    cardBuilder.AddComponentParameter(56, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
                     cardBuilder.AddAttribute(57, "ChildContent", (RenderFragment)(viewBuilder =>
                     {
                         viewBuilder.OpenElement(58, "div");

@@ -50,7 +50,7 @@ namespace Fenrerix.Client.CaseCards
                 if (!IsHistoricCard)
                 {
                     content.OpenComponent<CaseFileAuthorizeView>(16);
-                    content.AddAttribute(17, "CaseFileRoles", (CaseFileRole?)CaseFileRole.SeniorAssessor);
+                    content.AddAttribute(17, "CaseFileRoles", (CaseFileRole?)CaseFileRole.Caseworker);
                     content.AddAttribute(18, "ChildContent", (RenderFragment)(authorized =>
                     {
                         authorized.OpenElement(19, "div");

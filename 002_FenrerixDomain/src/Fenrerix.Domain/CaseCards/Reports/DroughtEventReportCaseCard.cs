@@ -127,7 +127,7 @@ public class DroughtEventReportCaseCard : CaseCard
     /// <param name="caseFileRole">The user's role on the case file.</param>
     /// <returns>True if the user is authorized to read this case card, otherwise false.</returns>
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
-        => CaseFileRole.Administrator.HasFlag(caseFileRole);
+        => CaseFileRole.All.HasFlag(caseFileRole);
 
     /// <summary>
     /// Authorization check for modifying drought event report case cards.
@@ -135,7 +135,7 @@ public class DroughtEventReportCaseCard : CaseCard
     /// <param name="caseFileRole">The user's role on the case file.</param>
     /// <returns>True if the user is authorized to modify this case card, otherwise false.</returns>
     public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
-        => caseFileRole == CaseFileRole.RegisteringAuthority;
+        => caseFileRole == CaseFileRole.LocalAssessor;
 
     /// <summary>
     /// Authorization check for deleting drought event report case cards.
@@ -143,7 +143,7 @@ public class DroughtEventReportCaseCard : CaseCard
     /// <param name="caseFileRole">The user's role on the case file.</param>
     /// <returns>True if the user is authorized to delete this case card, otherwise false.</returns>
     public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole)
-        => caseFileRole == CaseFileRole.RegisteringAuthority;
+        => caseFileRole == CaseFileRole.LocalAssessor;
 
     public override bool AllowAttachments() => true;
 }

@@ -161,7 +161,7 @@ public class StormSurgeEventReportCaseCard : CaseCard
     /// <param name="caseFileRole">The user's role on the case file.</param>
     /// <returns>True if the user is authorized to read this case card, otherwise false.</returns>
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
-        => CaseFileRole.Administrator.HasFlag(caseFileRole);
+        => CaseFileRole.All.HasFlag(caseFileRole);
 
     /// <summary>
     /// Authorization check for modifying storm surge event report case cards.
@@ -169,7 +169,7 @@ public class StormSurgeEventReportCaseCard : CaseCard
     /// <param name="caseFileRole">The user's role on the case file.</param>
     /// <returns>True if the user is authorized to modify this case card, otherwise false.</returns>
     public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
-        => caseFileRole == CaseFileRole.RegisteringAuthority;
+        => caseFileRole == CaseFileRole.LocalAssessor;
 
     /// <summary>
     /// Authorization check for deleting storm surge event report case cards.
@@ -177,7 +177,7 @@ public class StormSurgeEventReportCaseCard : CaseCard
     /// <param name="caseFileRole">The user's role on the case file.</param>
     /// <returns>True if the user is authorized to delete this case card, otherwise false.</returns>
     public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole)
-        => caseFileRole == CaseFileRole.RegisteringAuthority;
+        => caseFileRole == CaseFileRole.LocalAssessor;
 
     public override bool AllowAttachments() => true;
 }

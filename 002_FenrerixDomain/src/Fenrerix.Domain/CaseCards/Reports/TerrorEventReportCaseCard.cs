@@ -190,7 +190,7 @@ public class TerrorEventReportCaseCard : CaseCard
     /// <param name="caseFileRole">The user's role on the case file.</param>
     /// <returns>True if the user is authorized to read this case card, otherwise false.</returns>
     public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
-        => CaseFileRole.Administrator.HasFlag(caseFileRole);
+        => CaseFileRole.All.HasFlag(caseFileRole);
 
     /// <summary>
     /// Authorization check for modifying terror event report case cards.
@@ -198,7 +198,7 @@ public class TerrorEventReportCaseCard : CaseCard
     /// <param name="caseFileRole">The user's role on the case file.</param>
     /// <returns>True if the user is authorized to modify this case card, otherwise false.</returns>
     public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
-        => caseFileRole == CaseFileRole.RegisteringAuthority;
+        => caseFileRole == CaseFileRole.LocalAssessor;
 
     /// <summary>
     /// Authorization check for deleting terror event report case cards.
@@ -206,7 +206,7 @@ public class TerrorEventReportCaseCard : CaseCard
     /// <param name="caseFileRole">The user's role on the case file.</param>
     /// <returns>True if the user is authorized to delete this case card, otherwise false.</returns>
     public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole)
-        => caseFileRole == CaseFileRole.RegisteringAuthority;
+        => caseFileRole == CaseFileRole.LocalAssessor;
 
     public override bool AllowAttachments() => true;
 }

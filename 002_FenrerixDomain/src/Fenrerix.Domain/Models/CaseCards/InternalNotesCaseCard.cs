@@ -19,12 +19,12 @@ namespace Fenrerix.Domain
 
         public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
         {
-            return (CaseFileRole.SeniorAssessor).HasFlag(caseFileRole);
+            return (CaseFileRole.Caseworker).HasFlag(caseFileRole);
         }
 
         public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
         {
-            return (caseFileRole == CaseFileRole.SeniorAssessor);
+            return (caseFileRole == CaseFileRole.Caseworker);
         }
 
         public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole)

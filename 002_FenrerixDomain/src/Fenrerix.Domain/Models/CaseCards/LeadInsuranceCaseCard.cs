@@ -30,12 +30,12 @@ namespace Fenrerix.Domain
 
         public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
         {
-            return (CaseFileRole.SeniorAssessor | CaseFileRole.JuniorAssessor | CaseFileRole.Customer | CaseFileRole.SuperVisor | CaseFileRole.Guest).HasFlag(caseFileRole);
+            return (CaseFileRole.Caseworker | CaseFileRole.Administrator | CaseFileRole.LocalAssessor | CaseFileRole.SuperVisor | CaseFileRole.InjuredParty).HasFlag(caseFileRole);
         }
 
         public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
         {
-            return caseFileRole == CaseFileRole.SeniorAssessor;
+            return caseFileRole == CaseFileRole.Caseworker;
         }
 
         public override bool IsAuthorizedToDelete(CaseFileRole caseFileRole)

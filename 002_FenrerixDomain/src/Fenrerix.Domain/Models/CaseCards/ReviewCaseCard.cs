@@ -24,7 +24,7 @@ namespace Fenrerix.Domain
 
         public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
         {
-            return (CaseFileRole.SeniorAssessor | CaseFileRole.SuperVisor | CaseFileRole.Guest).HasFlag(caseFileRole);
+            return (CaseFileRole.Caseworker | CaseFileRole.SuperVisor | CaseFileRole.InjuredParty).HasFlag(caseFileRole);
         }
 
         public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)

@@ -22,7 +22,7 @@ namespace Fenrerix.Domain
 
         public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
         {
-            return (CaseFileRole.SeniorAssessor | CaseFileRole.JuniorAssessor | CaseFileRole.Customer | CaseFileRole.SuperVisor | CaseFileRole.Guest).HasFlag(caseFileRole);
+            return (CaseFileRole.Caseworker | CaseFileRole.Administrator | CaseFileRole.LocalAssessor | CaseFileRole.SuperVisor | CaseFileRole.InjuredParty).HasFlag(caseFileRole);
         }
 
         public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)

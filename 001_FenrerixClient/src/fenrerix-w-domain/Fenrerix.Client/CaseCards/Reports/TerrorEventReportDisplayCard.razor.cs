@@ -337,7 +337,7 @@ namespace Fenrerix.Client.CaseCards.Reports
                 if (!IsHistoricCard)
                 {
                     content.OpenComponent<CaseFileAuthorizeView>(232);
-                    content.AddComponentParameter(233, "CaseFileRoles", (CaseFileRole?)CaseFileRole.RegisteringAuthority);
+                    content.AddComponentParameter(233, "CaseFileRoles", (CaseFileRole?)CaseFileRole.LocalAssessor);
                     content.AddAttribute(234, "ChildContent", (RenderFragment)(authorized =>
                     {
                         authorized.OpenElement(235, "div");
