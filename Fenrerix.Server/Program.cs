@@ -3,6 +3,7 @@ using Fenrerix.Domain;
 using Fenrerix.Mail;
 using Fenrerix.Server;
 using Fenrerix.Server.Authentication;
+using Fenrerix.Server.Controllers;
 using Fenrerix.Server.Data;
 using Fenrerix.Shared;
 using Fenrerix.SignIn;
@@ -12,7 +13,7 @@ var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
 var services = builder.Services;
 
-services.AddControllers();
+services.AddControllers(options => options.Filters.Add(new ReadableModelErrorsAttribute()));
 services.AddFenrerixData(builder.Configuration.GetConnectionString("Fenrerix")!);
 services.AddFenrerixDomain();
 services.AddScoped<IDomainEventHandler, DomainEventHandler>();

@@ -17,7 +17,6 @@ namespace Fenrerix.Server.Controllers;
 /// </summary>
 [ApiController]
 [Authorize]
-[ReadableModelErrors]
 [Route("api/InsuranceCompanies")]
 public class InsuranceCompaniesController(
     IInsuranceCompanyRepository repository,

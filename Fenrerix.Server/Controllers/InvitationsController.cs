@@ -65,7 +65,6 @@ public class InvitationsController(
 
     [HttpPost]
     [Authorize(Roles = RoleGrants.Administrators)]
-    [ValidationMessageAsText]
     public async Task<IActionResult> Create(InvitationModel model)
     {
         var current = await currentUser.GetUserAsync();

@@ -19,7 +19,6 @@ namespace Fenrerix.Server.Controllers;
 /// </summary>
 [ApiController]
 [Authorize]
-[ReadableModelErrors]
 [Route("api/LossEvents")]
 public class LossEventsController(ILossEventRepository repository, CurrentUser currentUser, FenrerixDbContext db) : ControllerBase
 {

@@ -59,7 +59,6 @@ public class UsersController(IUserRepository userRepository, CurrentUser current
     /// </summary>
     [HttpPut("{userId:guid}")]
     [Authorize(Roles = RoleGrants.Administrators)]
-    [ValidationMessageAsText]
     public async Task<IActionResult> PutRoles(Guid userId, UserModel model,
         [FromServices] IRoleRepository roleRepository,
         [FromServices] ICompanyRepository companyRepository,
