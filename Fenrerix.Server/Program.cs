@@ -3,6 +3,7 @@ using Fenrerix.Domain;
 using Fenrerix.Mail;
 using Fenrerix.Server;
 using Fenrerix.Server.Authentication;
+using Fenrerix.Server.CaseFiles;
 using Fenrerix.Server.Controllers;
 using Fenrerix.Server.Data;
 using Fenrerix.Shared;
@@ -17,6 +18,9 @@ services.AddControllers(options => options.Filters.Add(new ReadableModelErrorsAt
 services.AddFenrerixData(builder.Configuration.GetConnectionString("Fenrerix")!);
 services.AddFenrerixDomain();
 services.AddScoped<IDomainEventHandler, DomainEventHandler>();
+services.AddScoped<ICaseFileRepository, CaseFileRepository>();
+services.AddScoped<ICaseFileService, CaseFileService>();
+services.AddScoped<ICurrentUserTransaction, CurrentUserTransaction>();
 services.AddOutboxEmail(builder.Configuration);
 services.AddSingleton(builder.Configuration.GetSection("Attachments").Get<AttachmentConfigurationInfo>() ?? new());
 
