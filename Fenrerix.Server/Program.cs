@@ -14,7 +14,11 @@ var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
 var services = builder.Services;
 
-services.AddControllers(options => options.Filters.Add(new ReadableModelErrorsAttribute()));
+services.AddControllers(options =>
+{
+    options.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true;
+    options.Filters.Add(new ReadableModelErrorsAttribute());
+});
 services.AddFenrerixData(builder.Configuration.GetConnectionString("Fenrerix")!);
 services.AddFenrerixDomain();
 services.AddScoped<IDomainEventHandler, DomainEventHandler>();
