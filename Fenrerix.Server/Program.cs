@@ -2,6 +2,7 @@ using Fenrerix.Dawa;
 using Fenrerix.Domain;
 using Fenrerix.Mail;
 using Fenrerix.Server;
+using Fenrerix.Server.Attachments;
 using Fenrerix.Server.Authentication;
 using Fenrerix.Server.CaseFiles;
 using Fenrerix.Server.Controllers;
@@ -27,6 +28,7 @@ services.AddScoped<ICaseFileService, CaseFileService>();
 services.AddScoped<ICurrentUserTransaction, CurrentUserTransaction>();
 services.AddOutboxEmail(builder.Configuration);
 services.AddSingleton(builder.Configuration.GetSection("Attachments").Get<AttachmentConfigurationInfo>() ?? new());
+builder.AddFenrerixAttachments();
 
 services.AddHttpContextAccessor();
 services.AddScoped<CurrentUser>();

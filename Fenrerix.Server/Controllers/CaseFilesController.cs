@@ -42,7 +42,7 @@ public class CaseFilesController(
     /// A claim filed through the wizard: the case file with its first case cards. Answers the case file number as text.
     /// </summary>
     [HttpPost("CreateCase")]
-    public async Task<IActionResult> CreateCase(CaseFileWizardModel model)
+    public async Task<IActionResult> CreateCase(CaseFileWizardModel model, [FromServices] Attachments.AttachmentStore attachments)
     {
         if (model.LossEventCaseCard == null || model.LeadInsuranceCaseCard == null || model.InjuredPartyCaseCard == null
             || model.DamageLocationCaseCard == null || model.DamagedObjectCaseCards.Count == 0)
@@ -58,6 +58,7 @@ public class CaseFilesController(
         caseFile.DamageLocationCaseCard = await AddCard<DamageLocationCaseCard>(caseFile, model.DamageLocationCaseCard);
         foreach (var damagedObject in model.DamagedObjectCaseCards)
             caseFile.DamagedObjectCaseCards.Add(await AddCard<DamagedObjectCaseCard>(caseFile, damagedObject));
+        await attachments.MoveWizardAttachmentsAsync(user, caseFile);
 
         await caseFileService.CreateCaseFileAsync(caseFile);
         return Content(caseFile.CaseFileNumber, "text/plain");
