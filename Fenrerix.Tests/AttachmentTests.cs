@@ -77,7 +77,7 @@ public class AttachmentTests : IClassFixture<AttachmentServer>
         Assert.Equal(["Kælder"], (await attachments.GetTemporaryAttachmentsAsync(userId, damagedObjectId)).Select(x => x.FileName));
         Assert.Equal(HttpStatusCode.OK, (await citizen.GetAsync($"api/Attachments/thumbnail/temp/{userId}/{damagedObjectId}/{uploaded.AttachmentId}")).StatusCode);
 
-        var caseFile = await FileClaim(citizen, companyId, lossEventId, damagedObjectId);
+        var caseFile = await FileClaim(citizen, "0202801001", companyId, lossEventId, damagedObjectId);
 
         var moved = Assert.Single(await attachments.GetAttachmentsAsync(caseFile.CaseFileId, damagedObjectId));
         Assert.Equal((uploaded.AttachmentId, "Kælder", ".jpg", false, true), (moved.AttachmentId, moved.FileName, moved.Extension, moved.IsTemporary, moved.PhysicalFileExists));
@@ -174,12 +174,12 @@ public class AttachmentTests : IClassFixture<AttachmentServer>
         {
             var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
             var stored = await db.CaseFiles.SingleAsync(x => x.CaseFileId == caseFile.CaseFileId);
-            stored.CaseCompletionCaseCard = new CaseCompletionCaseCard
+            stored.CaseCompletionCaseCard = db.Add(new CaseCompletionCaseCard
             {
                 CaseFileId = stored.CaseFileId,
                 Status = CaseStatusEnum.Closed,
                 LastChangeTransaction = scope.ServiceProvider.GetRequiredService<IUserTransactionRepository>().Add(await db.Users.FirstAsync())
-            };
+            }).Entity;
             await db.SaveChangesAsync();
         }
 
@@ -288,7 +288,7 @@ public class AttachmentTests : IClassFixture<AttachmentServer>
         var (companyId, lossEventId) = await AddCompanyAndLossEvent(cvr);
         var citizen = await _server.SignInCitizen(cpr, $"Borger {cpr}");
         var damagedObjectId = Guid.NewGuid();
-        var caseFile = await FileClaim(citizen, companyId, lossEventId, damagedObjectId);
+        var caseFile = await FileClaim(citizen, cpr, companyId, lossEventId, damagedObjectId);
 
         var name = $"Sagsbehandler {cvr}";
         using (var scope = _server.Services.CreateScope())
@@ -301,7 +301,7 @@ public class AttachmentTests : IClassFixture<AttachmentServer>
         return (caseFile, damagedObjectId, citizen, await _server.SignInProfessional(cvr, name));
     }
 
-    private static async Task<CaseFileModel> FileClaim(HttpClient citizen, Guid companyId, Guid lossEventId, Guid damagedObjectId)
+    private static async Task<CaseFileModel> FileClaim(HttpClient citizen, string cpr, Guid companyId, Guid lossEventId, Guid damagedObjectId)
     {
         var caseFiles = new CaseFileService(citizen);
         var caseFileNumber = await caseFiles.CreateWizardCaseFileAsync(new CaseFileWizardModel
@@ -310,10 +310,14 @@ public class AttachmentTests : IClassFixture<AttachmentServer>
             LeadInsuranceCaseCard = new LeadInsuranceCaseCardModel { InsuranceCompanyId = companyId, InsurancePolicyNumber = "P-1", ClaimsFiledDate = DateTimeOffset.Now },
             InjuredPartyCaseCard = new InjuredPartyCaseCardModel
             {
-                Name = "Skadelidt", Address = "Taastrup Hovedgade 86", City = "Taastrup", PostalCode = "2630", Country = "Danmark",
+                Name = "Skadelidt", Cpr = cpr, Address = "Taastrup Hovedgade 86", City = "Taastrup", PostalCode = "2630", Country = "Danmark",
                 PhoneNumber = "12345678", Email = "borger@example.dk"
             },
-            DamageLocationCaseCard = new DamageLocationCaseCardModel { Address = "Taastrup Hovedgade 86", City = "Taastrup", PostalCode = "2630", Country = "Danmark" },
+            DamageLocationCaseCard = new DamageLocationCaseCardModel
+            {
+                Address = "Taastrup Hovedgade 86", City = "Taastrup", PostalCode = "2630", Country = "Danmark",
+                MunicipalityCode = "0169", MunicipalityName = "Høje-Taastrup"
+            },
             DamagedObjectCaseCards = [new DamagedObjectCaseCardModel { CaseCardId = damagedObjectId, Title = "Kælder", DamageType = DamageType.Building }]
         });
         return (await caseFiles.GetCaseFileByCaseNumber(caseFileNumber!))!;
