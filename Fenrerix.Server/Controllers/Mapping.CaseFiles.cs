@@ -1,4 +1,5 @@
 using Fenrerix.Domain;
+using Fenrerix.Server.CaseFiles;
 using Fenrerix.Shared;
 
 namespace Fenrerix.Server.Controllers;
@@ -13,10 +14,11 @@ public static partial class Mapping
         ClaimsFiledDate = caseFile.LeadInsuranceCaseCard?.ClaimsFiledDate,
         LossEvent = caseFile.LossEventCaseCard == null ? null : new CaseFileListItemInfo.LossEventItemInfo
         {
-            LossEventId = caseFile.LossEventCaseCard.LossEventId,
+            // An undeclared loss event goes by the pseudo-id of its type, as in the loss-event filter, so the list shows it too.
+            LossEventId = CaseFileSearch.LossEventKey(caseFile),
             LossEventType = caseFile.LossEventType,
-            LossEventDate = caseFile.LossEventCaseCard.LossEventDate,
-            LossEventTitle = caseFile.LossEventCaseCard.Title
+            LossEventDate = CaseFileSearch.Safe(() => caseFile.LossEventCaseCard.LossEventDate),
+            LossEventTitle = CaseFileSearch.Safe(() => caseFile.LossEventCaseCard.Title)
         },
         InjuredParty = caseFile.InjuredPartyCaseCard == null ? null : new CaseFileListItemInfo.InjuredPartyItemInfo
         {
