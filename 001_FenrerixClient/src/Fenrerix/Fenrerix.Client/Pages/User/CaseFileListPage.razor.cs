@@ -273,7 +273,6 @@ public class CaseFileListPage : ComponentBase
         builder.AddComponentParameter(87, "DeadlineOptionValue", MyCasesDeadline.GetValueOrDefault());
         builder.AddComponentParameter(88, "DeadlineOptionSelected", _deadlineOptionSelected);
         builder.AddComponentParameter(89, "UpdateDeadlineValue", EventCallback.Factory.Create<int?>(this, UpdateDeadlineValue));
-        builder.AddAttribute(90, "value", (object)MyCasesDeadline);
         builder.CloseComponent();
         builder.AddMarkupContent(91, "\r\n                            ");
 
