@@ -327,7 +327,7 @@ public class CaseFileListTests : IClassFixture<FenrerixServer>
         return await scope.ServiceProvider.GetRequiredService<FenrerixDbContext>().Users.Where(x => x.UserKey == key).Select(x => x.UserId).SingleAsync();
     }
 
-    /// <summary>Rows that other parts of the portal add to a case file (case cards, status messages), added directly.</summary>
+    /// <summary>Rows that other parts of the portal add to a case file (case cards, status messages), added directly in place of the computed status messages.</summary>
     private async Task AddToCaseFile(string caseFileNumber, Func<Guid, UserTransaction, object[]> rows)
     {
         using var scope = _server.Services.CreateScope();
@@ -335,6 +335,7 @@ public class CaseFileListTests : IClassFixture<FenrerixServer>
         var caseFileId = await db.CaseFiles.Where(x => x.CaseFileNumber == caseFileNumber).Select(x => x.CaseFileId).SingleAsync();
         var transaction = new UserTransaction { UserTransactionId = Guid.NewGuid(), UserId = AbstractUser.SystemUserId, Timestamp = DateTimeOffset.Now };
         db.Add(transaction);
+        db.StatusMessages.RemoveRange(db.StatusMessages.Where(x => x.CaseFileId == caseFileId));
         db.AddRange(rows(caseFileId, transaction));
         await db.SaveChangesAsync();
     }
