@@ -17,11 +17,18 @@ public class CaseFileService(
 {
     public const string EnvironmentIdentifier = "N";
 
-    public Task<CaseFile> GetCaseFileByCaseFileNumber(string caseFileNumber)
-        => caseFileRepository.GetCaseFiles().SingleOrDefaultAsync(x => x.CaseFileNumber == caseFileNumber);
+    public async Task<CaseFile> GetCaseFileByCaseFileNumber(string caseFileNumber)
+        => await WithLastChanges(await caseFileRepository.GetCaseFiles().SingleOrDefaultAsync(x => x.CaseFileNumber == caseFileNumber));
 
-    public Task<CaseFile> GetCaseFileByIdAsync(Guid caseFileId)
-        => caseFileRepository.GetCaseFiles().SingleOrDefaultAsync(x => x.CaseFileId == caseFileId);
+    public async Task<CaseFile> GetCaseFileByIdAsync(Guid caseFileId)
+        => await WithLastChanges(await caseFileRepository.GetCaseFiles().SingleOrDefaultAsync(x => x.CaseFileId == caseFileId));
+
+    private async Task<CaseFile> WithLastChanges(CaseFile caseFile)
+    {
+        if (caseFile != null)
+            await caseFileRepository.LoadUserTransactionsAsync(caseFile);
+        return caseFile;
+    }
 
     public bool CaseFileExists(Guid caseFileId) => db.CaseFiles.Any(x => x.CaseFileId == caseFileId);
 

@@ -10,7 +10,8 @@ public class CaseFileRepository(FenrerixDbContext db) : ICaseFileRepository
     public void Remove(CaseFile caseFile) => db.CaseFiles.Remove(caseFile);
 
     /// <summary>
-    /// The case files with all their case cards and the cards' own rows (items, last change).
+    /// The case files with all their case cards and the cards' own rows (items, loss event, users); the cards' last
+    /// changes are loaded for one case file at a time (<see cref="LoadUserTransactionsAsync"/>).
     /// </summary>
     public IQueryable<CaseFile> GetCaseFiles()
     {
@@ -18,7 +19,8 @@ public class CaseFileRepository(FenrerixDbContext db) : ICaseFileRepository
         foreach (var navigation in db.Model.FindEntityType(typeof(CaseFile))!.GetNavigations())
         {
             query = query.Include(navigation.Name);
-            foreach (var child in navigation.TargetEntityType.GetNavigations().Where(x => x.TargetEntityType.ClrType != typeof(CaseFile)))
+            foreach (var child in navigation.TargetEntityType.GetNavigations()
+                         .Where(x => x.TargetEntityType.ClrType != typeof(CaseFile) && x.TargetEntityType.ClrType != typeof(UserTransaction)))
                 query = query.Include($"{navigation.Name}.{child.Name}");
         }
         return query;
@@ -47,7 +49,7 @@ public class CaseFileRepository(FenrerixDbContext db) : ICaseFileRepository
 
     public async Task LoadUserTransactionsAsync(CaseFile caseFile)
     {
-        foreach (var card in caseFile.CaseCards)
-            await db.Entry(card).Reference(x => x.LastChangeTransaction).LoadAsync();
+        var ids = caseFile.CaseCards.Select(x => x.UserTransactionId).Distinct().ToList();
+        await db.UserTransactions.Include(x => x.User).Where(x => ids.Contains(x.UserTransactionId)).LoadAsync();
     }
 }
