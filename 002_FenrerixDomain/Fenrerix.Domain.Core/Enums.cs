@@ -134,6 +134,10 @@ public enum TemplateType
     [FenrerixDisplayName("Kvittering for anmeldelse til medejer")] CaseFilingReceiptToCoOwner,
     [FenrerixDisplayName("Brev fra ejer til medejer")] OwnerToCoOwnerLetter,
     [FenrerixDisplayName("Brev fra medejer til ejer")] CoOwnerToOwnerLetter,
+    [FenrerixDisplayName("Partshøring")] InjuredPartyAssessmentHearing,
+    [FenrerixDisplayName("Sagsbehandlers godkendelse af skadesopgørelse")] CaseworkerAssessmentApproval,
+    [FenrerixDisplayName("Udbetaling")] Reimbursement,
+    [FenrerixDisplayName("Sagsafslutning")] CaseCompletion,
 }
 
 public enum CheckItemEnum

@@ -103,6 +103,7 @@ public class CaseCardsController(
         domainEventService.Enqueue(CaseCardTypes.Event(typeof(CaseCardAddedEvent<>), card, (CaseFileRole?)role));
         if (card is ReimburseCaseCard reimburse)
             domainEventService.Enqueue(new CreditorReimbursedEvent(caseFile, reimburse));
+        await Letters.LetterOnSave.Store(HttpContext.RequestServices, caseFile, card, model, added: true);
         await SaveAndDispatch();
         return new JsonResult(card.CaseCardId);
     }
@@ -134,6 +135,7 @@ public class CaseCardsController(
         if (card is DamageAssessmentCaseCard assessment)
             await caseFileService.DamageAssessmentModified(assessment, caseFile!);
         domainEventService.Enqueue(CaseCardTypes.Event(typeof(CaseCardModifiedEvent<>), card));
+        await Letters.LetterOnSave.Store(HttpContext.RequestServices, caseFile!, card, model, added: false);
         await SaveAndDispatch();
         return NoContent();
     }
