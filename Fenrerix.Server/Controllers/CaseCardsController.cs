@@ -103,6 +103,7 @@ public class CaseCardsController(
         domainEventService.Enqueue(CaseCardTypes.Event(typeof(CaseCardAddedEvent<>), card, (CaseFileRole?)role));
         if (card is ReimburseCaseCard reimburse)
             domainEventService.Enqueue(new CreditorReimbursedEvent(caseFile, reimburse));
+        await Accounting.CaseCardAccounting.CardChangedAsync(HttpContext.RequestServices, caseFile, card);
         await SaveAndDispatch();
         return new JsonResult(card.CaseCardId);
     }
@@ -134,6 +135,7 @@ public class CaseCardsController(
         if (card is DamageAssessmentCaseCard assessment)
             await caseFileService.DamageAssessmentModified(assessment, caseFile!);
         domainEventService.Enqueue(CaseCardTypes.Event(typeof(CaseCardModifiedEvent<>), card));
+        await Accounting.CaseCardAccounting.CardChangedAsync(HttpContext.RequestServices, caseFile!, card);
         await SaveAndDispatch();
         return NoContent();
     }
@@ -159,6 +161,7 @@ public class CaseCardsController(
         db.CaseCardCheckItems.RemoveRange(await db.CaseCardCheckItems
             .Where(x => x.CaseFileId == caseFileId && x.CaseCardId == caseCardId).ToListAsync());
         domainEventService.Enqueue(CaseCardTypes.Event(typeof(CaseCardDeletedEvent<>), card));
+        await Accounting.CaseCardAccounting.CardChangedAsync(HttpContext.RequestServices, caseFile!, card);
         await SaveAndDispatch();
         return NoContent();
     }
