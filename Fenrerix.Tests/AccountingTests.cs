@@ -1,0 +1,190 @@
+using System.Net;
+using System.Net.Http.Json;
+using Fenrerix.Client.Services;
+using Fenrerix.Domain;
+using Fenrerix.Domain.Core;
+using Fenrerix.Models;
+using Fenrerix.Models.CaseCards;
+using Fenrerix.Models.Dtos;
+using Fenrerix.Server.Data;
+using Fenrerix.Shared;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Fenrerix.Tests;
+
+/// <summary>
+/// The accounting through the client's own AccountingService and card services against the real server: the case
+/// overview after an approved assessment, an expense and a payout; the payout sent to Navision Stat in a batch.
+/// </summary>
+public class AccountingTests : IClassFixture<FenrerixServer>
+{
+    private readonly FenrerixServer _server;
+    private static int _next = 500;
+
+    public AccountingTests(FenrerixServer server) => _server = server;
+
+    [Fact]
+    public async Task An_approved_assessment_shows_assessed_loss_deductible_and_reimbursement_per_damage_type()
+    {
+        var c = await NewCase();
+        await ApprovedAssessment(c, ("Gulve", 30000m), ("Vægge", 10000m));
+
+        var overview = await new AccountingService(c.Caseworker).GetAccounting(c.Id);
+        var building = overview.DamageTypeAccountingDict[DamageType.Building];
+        Assert.False(building.IsEmpty);
+        Assert.Equal((40000m, 10000m, 30000m, 30000m), (building.AssessedLoss, building.AssessedDeductible, building.AssessedReimbursement, building.RemainingReimbursement));
+        Assert.Equal(40000, overview.OverallAssessedLoss);
+        Assert.Equal(30000, Assert.Single(building.DamageAssessmentAccountingList).CategoryAccountingList["Gulve"].AssessedLoss);
+        Assert.True(overview.DamageTypeAccountingDict[DamageType.FacilityBuilding].IsEmpty);
+
+        Assert.Equal(30000, (await new AccountingService(c.Citizen).GetInjuredPartyAccounting(c.Id)).OverallAssessedReimbursement);
+        await Refused(HttpStatusCode.Forbidden, () => new AccountingService(c.Citizen).GetAccounting(c.Id));
+        var stranger = await _server.SignInCitizen(NextCpr(), "Fremmed Person");
+        await Refused(HttpStatusCode.Forbidden, () => new AccountingService(stranger).GetInjuredPartyAccounting(c.Id));
+        await Refused(HttpStatusCode.NotFound, () => new AccountingService(c.Caseworker).GetAccounting(Guid.NewGuid()));
+    }
+
+    [Fact]
+    public async Task An_expense_and_a_payout_change_the_overview_and_a_cancelled_payout_changes_it_back()
+    {
+        var c = await NewCase();
+        var payoutId = await PaidOut(c);
+        var building = (await new AccountingService(c.Caseworker).GetAccounting(c.Id)).DamageTypeAccountingDict[DamageType.Building];
+        Assert.Equal((40000m, 12000m, 28000m), (building.AssessedLoss, building.AccumulatedLoss, building.RemainingLoss));
+        Assert.Equal((10800m, 19200m, 1200m), (building.AccumulatedReimbursement, building.RemainingReimbursement, building.AccumulatedDeductible));
+        Assert.Equal(12000, Assert.Single(building.DamageAssessmentAccountingList).CategoryAccountingList["Gulve"].AccumulatedLoss);
+
+        await Api<ReimburseCaseCardModel>(c.Caseworker, "Reimburse").DeleteAsync(c.Id, payoutId);
+        var cancelled = (await new AccountingService(c.Caseworker).GetAccounting(c.Id)).DamageTypeAccountingDict[DamageType.Building];
+        Assert.Equal((0m, 30000m), (cancelled.AccumulatedReimbursement, cancelled.RemainingReimbursement));
+    }
+
+    [Fact]
+    public async Task A_payout_is_sent_to_Navision_Stat_in_a_batch_whose_xml_and_list_download()
+    {
+        var c = await NewCase();
+        await PaidOut(c);
+        var admin = await _server.SignInAdministrator();
+        var accounting = new AccountingService(admin);
+        var info = await accounting.GetAccountingBatchesInfo();
+        Assert.Contains("Selderix", info.AccountingSystemNames);
+
+        var created = await admin.PostAsync("api/Accounting/Batches/Selderix", null);
+        Assert.Equal(HttpStatusCode.OK, created.StatusCode);
+        var batch = Assert.Single(await accounting.GetAccountingBatches("Selderix", DateTime.Today.Year), x => x.BatchId == (created.Content.ReadFromJsonAsync<AccountingBatchInfo>().Result!).BatchId);
+        Assert.Equal(AccountingBatchStatus.CreatedInAccountingSystem, batch.Status);
+        Assert.True(batch.TransactionCount >= 2);
+
+        var xml = await admin.GetStringAsync($"api/Accounting/Batches/{batch.BatchId}/download");
+        Assert.Contains("Gen. Journal Line", xml);
+        Assert.Contains("-10800.00", xml);
+        Assert.Contains(batch.Name!, await admin.GetStringAsync($"api/Accounting/Batches/Selderix/{DateTime.Today.Year}/download"));
+        await Refused(HttpStatusCode.Conflict, () => accounting.ReassignAccountingBatch(batch.BatchId));
+        await Refused(HttpStatusCode.Forbidden, () => new AccountingService(c.Caseworker).GetAccountingBatchesInfo());
+        Assert.NotNull((await Api<ReimburseCaseCardModel>(c.Caseworker, "Reimburse").GetAllAsync(c.Id)).Single().SubmittedForPaymentAt);
+    }
+
+    private record Case(Guid Id, string Number, HttpClient Citizen, HttpClient Caseworker, Guid CompanyId, Guid DamagedObjectId, Guid InjuredPartyId);
+
+    /// <summary>An approved assessment (Gulve 30000, Vægge 10000), an expense of 12000 on floors and its payout of 10800.</summary>
+    private async Task<Guid> PaidOut(Case c)
+    {
+        var assessmentId = await ApprovedAssessment(c, ("Gulve", 30000m), ("Vægge", 10000m));
+        var expenses = Api<ExpenseCaseCardModel>(c.Caseworker, "Expense");
+        var expenseId = await expenses.AddAsync(c.Id, new()
+        {
+            Title = "Nyt gulv", DamageAssessmentCaseCardId = assessmentId, CreditorCaseCardId = c.InjuredPartyId,
+            Items = { new() { Category = "Gulve", Description = "Faktura 1", Expense = 12000, Rank = 1 } }
+        });
+        Assert.Equal(0, (await new AccountingService(c.Caseworker).GetAccounting(c.Id)).OverallAccumulatedLoss);
+        var item = Assert.Single((await expenses.GetAsync(c.Id, expenseId)).Items);
+        var status = Assert.Single((await new CaseFileService(c.Caseworker).GetStatusAsync(c.Id))!.DamageTypeStatus);
+        return await Api<ReimburseCaseCardModel>(c.Caseworker, "Reimburse").AddAsync(c.Id, new()
+        {
+            RegisteredAt = DateTimeOffset.Now, DamageType = DamageType.Building, CreditorId = c.InjuredPartyId,
+            ReimburseAmount = 10800, DeductibleRule = status.DeductibleRule,
+            ExpenseItems = [new() { ExpenseCaseCardId = expenseId, ExpenseItemId = item.ExpenseItemId, Category = "Gulve", Description = "Faktura 1", ExpenseAmount = 12000 }]
+        });
+    }
+
+    private async Task<Guid> ApprovedAssessment(Case c, params (string Category, decimal Loss)[] items)
+    {
+        var assessor = await Professional("Taksator " + Interlocked.Increment(ref _next));
+        await Api<LocalAssessorCaseCardModel>(c.Caseworker, "LocalAssessor").AddAsync(c.Id, new() { UserId = assessor.Id, AssociationDate = DateTimeOffset.Now });
+        var model = new DamageAssessmentCaseCardModel { DamagedObjectCaseCardId = c.DamagedObjectId, InspectionDate = DateTimeOffset.Now, VatIncluded = true, IsCompleted = true };
+        foreach (var (category, loss) in items)
+            model.DamageAssessmentItems.Add(new() { Category = category, Description = category, UnitAquisitionCost = loss });
+        var assessmentId = await Api<DamageAssessmentCaseCardModel>(assessor.Client, "DamageAssessment").AddAsync(c.Id, model);
+        await Api<CaseWorkerAssessmentApprovalCaseCardModel>(c.Caseworker, "CaseWorkerAssessmentApproval")
+            .AddAsync(c.Id, new() { IsApproved = true, Comment = "Godkendt", DamageAssessmentCaseCardId = assessmentId });
+        return assessmentId;
+    }
+
+    /// <summary>A company, a declared drought event, a case filed by a citizen and a caseworker of the company.</summary>
+    private async Task<Case> NewCase()
+    {
+        var n = Interlocked.Increment(ref _next);
+        Guid companyId, lossEventId;
+        using (var scope = _server.Services.CreateScope())
+        {
+            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
+            var company = new InsuranceCompany { Name = $"Regnskab {n}", CvrNumber = $"7{n:D7}", IsActive = true };
+            db.InsuranceCompanies.Add(company);
+            var lossEvent = scope.ServiceProvider.GetRequiredService<ILossEventRepository>()
+                .Add($"Tørke {n}", LossEventType.Drought, DateTime.Today.AddDays(-10), DateTimeOffset.Now.AddDays(60), "2630");
+            await db.SaveChangesAsync();
+            (companyId, lossEventId) = (company.CompanyId, lossEvent.LossEventId);
+        }
+
+        var cpr = NextCpr();
+        var citizen = await _server.SignInCitizen(cpr, "Karen Skadelidt");
+        var response = await citizen.PostAsJsonAsync("api/CaseFiles/CreateCase", new CaseFileWizardModel
+        {
+            LossEventCaseCard = new() { IsDeclared = true, LossEventId = lossEventId },
+            LeadInsuranceCaseCard = new() { InsuranceCompanyId = companyId, InsurancePolicyNumber = "P-123", ClaimsFiledDate = DateTimeOffset.Now },
+            InjuredPartyCaseCard = new()
+            {
+                Name = "Karen Skadelidt", Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark",
+                PhoneNumber = "12345678", Email = "karen@example.dk", Cpr = cpr
+            },
+            DamageLocationCaseCard = new()
+            {
+                Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark", MunicipalityCode = "0169", MunicipalityName = "Høje-Taastrup"
+            },
+            DamagedObjectCaseCards = [new() { Title = "Kælder", DamageType = DamageType.Building, ExpectedDamageAssessment = 100000 }]
+        });
+        Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
+        var number = await response.Content.ReadAsStringAsync();
+
+        var cvr = $"8{Interlocked.Increment(ref _next):D7}";
+        var person = await Professional("Ida Sagsbehandler", cvr);
+        using (var scope = _server.Services.CreateScope())
+        {
+            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
+            db.UserCompanyRoles.Add(new UserCompanyRole { UserId = person.Id, CompanyId = companyId, RoleName = Role.CaseWorker(LossEventType.Drought).RoleName });
+            await db.SaveChangesAsync();
+        }
+        var caseworker = await _server.SignInProfessional(cvr, "Ida Sagsbehandler");
+        var caseFile = (await new CaseFileService(caseworker).GetCaseFileByCaseNumber(number))!;
+        return new Case(caseFile.CaseFileId, number, citizen, caseworker, companyId,
+            Assert.Single(caseFile.DamagedObjectCaseCards).CaseCardId, caseFile.InjuredPartyCaseCard!.CaseCardId);
+    }
+
+    private async Task<(Guid Id, HttpClient Client)> Professional(string name, string? cvr = null)
+    {
+        var client = await _server.SignInProfessional(cvr ?? $"9{Interlocked.Increment(ref _next):D7}", name);
+        var state = await client.GetFromJsonAsync<LoginState>("Authentication/LoginState");
+        return (Guid.Parse(state!.UserIdentifier), client);
+    }
+
+    private static string NextCpr() => $"03{Interlocked.Increment(ref _next):D8}";
+
+    private static CaseCardCrudApiClient<T> Api<T>(HttpClient client, string segment) where T : CaseCardModel, new()
+        => new(client, new CaseFileService(client), segment);
+
+    private static async Task Refused(HttpStatusCode status, Func<Task> call)
+    {
+        var refused = await Assert.ThrowsAnyAsync<HttpRequestException>(call);
+        Assert.Equal(status, refused.StatusCode);
+    }
+}
