@@ -104,6 +104,7 @@ public class CaseCardsController(
         if (card is ReimburseCaseCard reimburse)
             domainEventService.Enqueue(new CreditorReimbursedEvent(caseFile, reimburse));
         await Letters.LetterOnSave.Store(HttpContext.RequestServices, caseFile, card, model, added: true);
+        await Accounting.CaseCardAccounting.CardChangedAsync(HttpContext.RequestServices, caseFile, card);
         await SaveAndDispatch();
         return new JsonResult(card.CaseCardId);
     }
@@ -136,6 +137,7 @@ public class CaseCardsController(
             await caseFileService.DamageAssessmentModified(assessment, caseFile!);
         domainEventService.Enqueue(CaseCardTypes.Event(typeof(CaseCardModifiedEvent<>), card));
         await Letters.LetterOnSave.Store(HttpContext.RequestServices, caseFile!, card, model, added: false);
+        await Accounting.CaseCardAccounting.CardChangedAsync(HttpContext.RequestServices, caseFile!, card);
         await SaveAndDispatch();
         return NoContent();
     }
@@ -161,6 +163,7 @@ public class CaseCardsController(
         db.CaseCardCheckItems.RemoveRange(await db.CaseCardCheckItems
             .Where(x => x.CaseFileId == caseFileId && x.CaseCardId == caseCardId).ToListAsync());
         domainEventService.Enqueue(CaseCardTypes.Event(typeof(CaseCardDeletedEvent<>), card));
+        await Accounting.CaseCardAccounting.CardChangedAsync(HttpContext.RequestServices, caseFile!, card);
         await SaveAndDispatch();
         return NoContent();
     }
