@@ -155,6 +155,7 @@ public class CaseCardsController(
 
         await card.OnDelete();
         CaseCardTypes.Detach(caseFile!, card);
+        card.LastChangeTransaction = await currentUserTransaction.CreateOrGetCurrentUserTransactionAsync();
         db.Remove(card);
         db.CaseCardCheckItems.RemoveRange(await db.CaseCardCheckItems
             .Where(x => x.CaseFileId == caseFileId && x.CaseCardId == caseCardId).ToListAsync());

@@ -31,11 +31,18 @@ public class CaseFileRepository(FenrerixDbContext db) : ICaseFileRepository
         return $"{environmentIdentifier}-{year:D2}-{last + 1:D5}";
     }
 
+    /// <summary>The case files that had cards at the time, with their cards as they were then.</summary>
     public IQueryable<CaseFile> GetHistoricCaseFilesByPointInTime(DateTime utcPointInTime)
-        => throw new NotSupportedException("Sagernes historik føres ikke endnu.");
+    {
+        var history = new CaseCardHistory(db);
+        return db.CaseCardVersions.Select(x => x.CaseFileId).Distinct().ToList()
+            .Select(id => history.CaseFileAsOfAsync(id, utcPointInTime).GetAwaiter().GetResult())
+            .Where(x => x != null && x.CaseCards.Any()).AsQueryable()!;
+    }
 
+    /// <summary>The case file with its cards as they were at the time (see <see cref="CaseCardHistory"/>).</summary>
     public Task<CaseFile> GetSingleHistoricCaseFileByPointInTime(Guid caseFileId, DateTime utcPointInTime)
-        => throw new NotSupportedException("Sagernes historik føres ikke endnu.");
+        => new CaseCardHistory(db).CaseFileAsOfAsync(caseFileId, utcPointInTime)!;
 
     public IQueryable<CaseFile> AsNoTracking => GetCaseFiles().AsNoTracking();
 

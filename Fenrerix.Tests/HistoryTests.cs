@@ -1,0 +1,126 @@
+using System.Net;
+using System.Net.Http.Json;
+using Fenrerix.Client.Services;
+using Fenrerix.Domain;
+using Fenrerix.Domain.Core;
+using Fenrerix.Models;
+using Fenrerix.Models.CaseCards;
+using Fenrerix.Server.Data;
+using Fenrerix.Shared;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Fenrerix.Tests;
+
+/// <summary>
+/// The history of the case cards through the client's own CaseFileService against the real server: the timeline of a
+/// case and of one card, and the case file as it was at a point of the timeline ("Vis version").
+/// </summary>
+public class HistoryTests : IClassFixture<FenrerixServer>
+{
+    private readonly FenrerixServer _server;
+    private static int _next;
+
+    public HistoryTests(FenrerixServer server) => _server = server;
+
+    [Fact]
+    public async Task A_card_changed_twice_lists_its_versions_and_the_case_file_as_it_was_shows_the_old_values()
+    {
+        var c = await NewCase();
+        var damagedObjects = new CaseCardCrudApiClient<DamagedObjectCaseCardModel>(c.Caseworker, new CaseFileService(c.Caseworker), "DamagedObject");
+        foreach (var title in new[] { "Kælder og stue", "Hele huset" })
+        {
+            var card = await damagedObjects.GetAsync(c.Id, c.DamagedObjectId);
+            card.Title = title;
+            await damagedObjects.ModifyAsync(c.Id, card);
+        }
+
+        var history = new CaseFileService(c.Caseworker);
+        var versions = (await history.GetHistoricCaseCardsByCaseCardIdAsync(c.Id, c.DamagedObjectId))!.ToList();
+        Assert.Equal([TimelineEntryType.Changed, TimelineEntryType.Changed, TimelineEntryType.Created], versions.Select(x => x.TimelineEntryType));
+        Assert.Equal("Ida Sagsbehandler", versions[0].ChangedByUser);
+        Assert.All(versions, x => Assert.Equal(CaseCardType.DamagedObject, x.CaseCardType));
+
+        string TitleIn(CaseFileModel caseFile) => caseFile.CaseCardsModels().OfType<DamagedObjectCaseCardModel>().Single(x => x.CaseCardId == c.DamagedObjectId).Title!;
+        Assert.Equal("Kælder", TitleIn(await history.GetHistoricCaseFileAsync(c.Id, versions[2].UtcPointInTime)));
+        Assert.Equal("Kælder og stue", TitleIn(await history.GetHistoricCaseFileAsync(c.Id, versions[1].UtcPointInTime)));
+        Assert.Equal("Hele huset", TitleIn(await history.GetHistoricCaseFileAsync(c.Id, versions[0].UtcPointInTime)));
+    }
+
+    [Fact]
+    public async Task The_case_timeline_shows_created_changed_and_deleted_cards_the_user_may_read()
+    {
+        var c = await NewCase();
+        var notes = new CaseCardCrudApiClient<InternalNotesCaseCardModel>(c.Caseworker, new CaseFileService(c.Caseworker), "InternalNotes");
+        var noteId = await notes.AddAsync(c.Id, new() { Comment = "Kun for sagsbehandlere" });
+        await notes.DeleteAsync(c.Id, noteId);
+
+        var timeline = (await new CaseFileService(c.Caseworker).GetHistoricCaseCardsAsync(c.Id))!.ToList();
+        Assert.Equal(TimelineEntryType.Deleted, timeline[0].TimelineEntryType);
+        Assert.Equal(noteId, timeline[0].CaseCardId);
+        Assert.Equal("Ida Sagsbehandler", timeline[0].ChangedByUser);
+        Assert.Contains(timeline, x => x.CaseCardId == c.DamagedObjectId && x.TimelineEntryType == TimelineEntryType.Created);
+        var beforeDeletion = await new CaseFileService(c.Caseworker).GetHistoricCaseFileAsync(c.Id, timeline[1].UtcPointInTime);
+        Assert.Contains(beforeDeletion.CaseCardsModels(), x => x.CaseCardId == noteId);
+
+        var citizenTimeline = (await new CaseFileService(c.Citizen).GetHistoricCaseCardsAsync(c.Id))!;
+        Assert.DoesNotContain(citizenTimeline, x => x.CaseCardId == noteId);
+        Assert.Contains(citizenTimeline, x => x.CaseCardId == c.DamagedObjectId);
+        var stranger = await _server.SignInCitizen(NextCpr(), "Fremmed Person");
+        var refused = await Assert.ThrowsAsync<HttpRequestException>(() => new CaseFileService(stranger).GetHistoricCaseCardsAsync(c.Id));
+        Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
+    }
+
+    private record Case(Guid Id, HttpClient Citizen, HttpClient Caseworker, Guid DamagedObjectId);
+
+    /// <summary>A case filed by a citizen for a declared drought, and a caseworker of its lead insurance company.</summary>
+    private async Task<Case> NewCase()
+    {
+        var n = Interlocked.Increment(ref _next);
+        Guid companyId, lossEventId;
+        using (var scope = _server.Services.CreateScope())
+        {
+            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
+            var company = new InsuranceCompany { Name = $"Historik Forsikring {n}", CvrNumber = $"7{n:D7}", IsActive = true };
+            db.InsuranceCompanies.Add(company);
+            var lossEvent = scope.ServiceProvider.GetRequiredService<ILossEventRepository>()
+                .Add($"Tørke {n}", LossEventType.Drought, DateTime.Today.AddDays(-10), DateTimeOffset.Now.AddDays(60), "2630");
+            await db.SaveChangesAsync();
+            (companyId, lossEventId) = (company.CompanyId, lossEvent.LossEventId);
+        }
+
+        var cpr = NextCpr();
+        var citizen = await _server.SignInCitizen(cpr, "Karen Skadelidt");
+        var response = await citizen.PostAsJsonAsync("api/CaseFiles/CreateCase", new CaseFileWizardModel
+        {
+            LossEventCaseCard = new() { IsDeclared = true, LossEventId = lossEventId },
+            LeadInsuranceCaseCard = new() { InsuranceCompanyId = companyId, InsurancePolicyNumber = "P-1", ClaimsFiledDate = DateTimeOffset.Now },
+            InjuredPartyCaseCard = new()
+            {
+                Name = "Karen Skadelidt", Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark",
+                PhoneNumber = "12345678", Email = "karen@example.dk", Cpr = cpr
+            },
+            DamageLocationCaseCard = new()
+            {
+                Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark", MunicipalityCode = "0169", MunicipalityName = "Høje-Taastrup"
+            },
+            DamagedObjectCaseCards = [new() { Title = "Kælder", DamageType = DamageType.Building, ExpectedDamageAssessment = 100000 }]
+        });
+        Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
+        var number = await response.Content.ReadAsStringAsync();
+
+        var cvr = $"8{Interlocked.Increment(ref _next):D7}";
+        var professional = await _server.SignInProfessional(cvr, "Ida Sagsbehandler");
+        var userId = Guid.Parse((await professional.GetFromJsonAsync<LoginState>("Authentication/LoginState"))!.UserIdentifier);
+        using (var scope = _server.Services.CreateScope())
+        {
+            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
+            db.UserCompanyRoles.Add(new UserCompanyRole { UserId = userId, CompanyId = companyId, RoleName = Role.CaseWorker(LossEventType.Drought).RoleName });
+            await db.SaveChangesAsync();
+        }
+        var caseworker = await _server.SignInProfessional(cvr, "Ida Sagsbehandler");
+        var caseFile = (await new CaseFileService(caseworker).GetCaseFileByCaseNumber(number))!;
+        return new Case(caseFile.CaseFileId, citizen, caseworker, Assert.Single(caseFile.DamagedObjectCaseCards).CaseCardId);
+    }
+
+    private static string NextCpr() => $"03{Interlocked.Increment(ref _next):D8}";
+}
