@@ -52,18 +52,24 @@ public class HistoryTests : IClassFixture<FenrerixServer>
         var c = await NewCase();
         var notes = new CaseCardCrudApiClient<InternalNotesCaseCardModel>(c.Caseworker, new CaseFileService(c.Caseworker), "InternalNotes");
         var noteId = await notes.AddAsync(c.Id, new() { Comment = "Kun for sagsbehandlere" });
-        await notes.DeleteAsync(c.Id, noteId);
+        var damagedObjects = new CaseCardCrudApiClient<DamagedObjectCaseCardModel>(c.Caseworker, new CaseFileService(c.Caseworker), "DamagedObject");
+        var garageId = await damagedObjects.AddAsync(c.Id, new() { Title = "Garage", DamageType = DamageType.FacilityBuilding, ExpectedDamageAssessment = 50000 });
+        await damagedObjects.DeleteAsync(c.Id, garageId);
 
         var timeline = (await new CaseFileService(c.Caseworker).GetHistoricCaseCardsAsync(c.Id))!.ToList();
         Assert.Equal(TimelineEntryType.Deleted, timeline[0].TimelineEntryType);
-        Assert.Equal(noteId, timeline[0].CaseCardId);
+        Assert.Equal(garageId, timeline[0].CaseCardId);
+        Assert.Equal("Skade vedrørende: Garage", timeline[0].Description);
         Assert.Equal("Ida Sagsbehandler", timeline[0].ChangedByUser);
         Assert.Contains(timeline, x => x.CaseCardId == c.DamagedObjectId && x.TimelineEntryType == TimelineEntryType.Created);
         var beforeDeletion = await new CaseFileService(c.Caseworker).GetHistoricCaseFileAsync(c.Id, timeline[1].UtcPointInTime);
-        Assert.Contains(beforeDeletion.CaseCardsModels(), x => x.CaseCardId == noteId);
+        Assert.Contains(beforeDeletion.CaseCardsModels(), x => x.CaseCardId == garageId);
+        Assert.DoesNotContain((await new CaseFileService(c.Caseworker).GetHistoricCaseFileAsync(c.Id, timeline[0].UtcPointInTime)).CaseCardsModels(),
+            x => x.CaseCardId == garageId);
 
         var citizenTimeline = (await new CaseFileService(c.Citizen).GetHistoricCaseCardsAsync(c.Id))!;
         Assert.DoesNotContain(citizenTimeline, x => x.CaseCardId == noteId);
+        Assert.Contains(timeline, x => x.CaseCardId == noteId);
         Assert.Contains(citizenTimeline, x => x.CaseCardId == c.DamagedObjectId);
         var stranger = await _server.SignInCitizen(NextCpr(), "Fremmed Person");
         var refused = await Assert.ThrowsAsync<HttpRequestException>(() => new CaseFileService(stranger).GetHistoricCaseCardsAsync(c.Id));
