@@ -1,0 +1,155 @@
+using System.Net;
+using System.Net.Http.Json;
+using Fenrerix.Client.Services;
+using Fenrerix.Client.Shared;
+using Fenrerix.Domain;
+using Fenrerix.Domain.Core;
+using Fenrerix.Models;
+using Fenrerix.Models.CaseCards;
+using Fenrerix.Server.Data;
+using Fenrerix.Shared;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Fenrerix.Tests;
+
+/// <summary>
+/// The conversations of a case file through the client's own ConversationService against the real server: the injured
+/// party writes to the caseworker of the lead insurance company, who reads and answers.
+/// </summary>
+public class ConversationTests : IClassFixture<FenrerixServer>
+{
+    private readonly FenrerixServer _server;
+    private static int _next;
+
+    public ConversationTests(FenrerixServer server) => _server = server;
+
+    [Fact]
+    public async Task The_citizen_starts_a_thread_to_the_caseworker_who_lists_it_with_an_unread_notification()
+    {
+        var c = await NewCase();
+        var id = await new ConversationService(c.Citizen).CreateConversation(new()
+        {
+            CaseFileId = c.Id, ParticipantCaseFileRoles = CaseFileRole.Caseworker, Subject = "Kælderen", Message = "Hvornår kommer taksatoren?"
+        });
+
+        var listed = Assert.Single(await new ConversationService(c.Caseworker).GetConversations(c.Id));
+        Assert.Equal(id, listed.ConversationId);
+        Assert.Equal("Kælderen", listed.Subject);
+        Assert.Equal(CaseFileRole.InjuredParty | CaseFileRole.Caseworker, listed.ParticipantCaseFileRoles);
+        Assert.Equal(DateTimeOffset.Now.Date, listed.Created.Date);
+        var notification = Assert.Single((await new NotificationService(c.Caseworker).GetCaseFileNotifications(c.Id))!);
+        Assert.Equal(id, notification.EntityId);
+        Assert.Equal("beskeder", NotificationTypeResolver.GetPage(notification.NotificationType));
+        Assert.Single(await new ConversationService(c.Citizen).GetConversations(c.Id));
+        Assert.Empty((await new NotificationService(c.Citizen).GetCaseFileNotifications(c.Id))!);
+    }
+
+    [Fact]
+    public async Task The_caseworker_reads_and_replies_and_the_citizen_sees_the_reply()
+    {
+        var c = await NewCase();
+        var id = await new ConversationService(c.Citizen).CreateConversation(new()
+        {
+            CaseFileId = c.Id, ParticipantCaseFileRoles = CaseFileRole.Caseworker, Subject = "Kælderen", Message = "Hvornår kommer taksatoren?"
+        });
+
+        var caseworker = new ConversationService(c.Caseworker);
+        var thread = await caseworker.GetConversation(c.Id, id);
+        var first = Assert.Single(thread.Messages);
+        Assert.Equal(("Hvornår kommer taksatoren?", "Karen Skadelidt", CaseFileRole.InjuredParty), (first.Text, first.UserName, first.CreatedByRole));
+        var notifications = new NotificationService(c.Caseworker);
+        await notifications.MarkAsRead(Assert.Single((await notifications.GetCaseFileNotifications(c.Id))!).NotificationId);
+        await caseworker.PostMessage(c.Id, id, new MessageModel { CaseFileId = c.Id, ConversationId = id, Text = "På torsdag." });
+
+        var seen = await new ConversationService(c.Citizen).GetConversation(c.Id, id);
+        Assert.Equal(["Hvornår kommer taksatoren?", "På torsdag."], seen.Messages.Select(x => x.Text));
+        Assert.Equal(("Ida Sagsbehandler", CaseFileRole.Caseworker), (seen.Messages[1].UserName, seen.Messages[1].CreatedByRole));
+        Assert.Equal(id, Assert.Single((await new NotificationService(c.Citizen).GetCaseFileNotifications(c.Id))!).EntityId);
+        Assert.Empty((await notifications.GetCaseFileNotifications(c.Id))!);
+    }
+
+    [Fact]
+    public async Task A_user_of_another_case_and_a_role_outside_the_thread_are_refused()
+    {
+        var c = await NewCase();
+        var other = await NewCase();
+        var id = await new ConversationService(c.Citizen).CreateConversation(new()
+        {
+            CaseFileId = c.Id, ParticipantCaseFileRoles = CaseFileRole.Caseworker, Subject = "Kælderen", Message = "Hej"
+        });
+
+        var stranger = new ConversationService(other.Citizen);
+        await Refused(HttpStatusCode.Forbidden, () => stranger.GetConversations(c.Id));
+        await Refused(HttpStatusCode.Forbidden, () => stranger.GetConversation(c.Id, id));
+        await Refused(HttpStatusCode.Forbidden, () => stranger.PostMessage(c.Id, id, new MessageModel { Text = "Hej" }), "adgang til sagen");
+        await Refused(HttpStatusCode.NotFound, () => new ConversationService(c.Citizen).GetConversation(c.Id, Guid.NewGuid()));
+
+        var internalId = await new ConversationService(c.Caseworker).CreateConversation(new()
+        {
+            CaseFileId = c.Id, ParticipantCaseFileRoles = CaseFileRole.LocalAssessor, Subject = "Taksering", Message = "Kan du tage sagen?"
+        });
+        Assert.DoesNotContain(await new ConversationService(c.Citizen).GetConversations(c.Id), x => x.ConversationId == internalId);
+        await Refused(HttpStatusCode.Forbidden, () => new ConversationService(c.Citizen).GetConversation(c.Id, internalId));
+    }
+
+    private record Case(Guid Id, HttpClient Citizen, HttpClient Caseworker);
+
+    /// <summary>A drought case filed by a citizen, with a caseworker of its lead insurance company signed in.</summary>
+    private async Task<Case> NewCase()
+    {
+        var n = Interlocked.Increment(ref _next);
+        Guid companyId, lossEventId;
+        using (var scope = _server.Services.CreateScope())
+        {
+            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
+            var company = new InsuranceCompany { Name = $"Samtaleforsikring {n}", CvrNumber = $"7{n:D7}", IsActive = true };
+            db.InsuranceCompanies.Add(company);
+            var lossEvent = scope.ServiceProvider.GetRequiredService<ILossEventRepository>()
+                .Add($"Tørke {n}", LossEventType.Drought, DateTime.Today.AddDays(-10), DateTimeOffset.Now.AddDays(60), "2630");
+            await db.SaveChangesAsync();
+            (companyId, lossEventId) = (company.CompanyId, lossEvent.LossEventId);
+        }
+
+        var cpr = $"03{n:D8}";
+        var citizen = await _server.SignInCitizen(cpr, "Karen Skadelidt");
+        var response = await citizen.PostAsJsonAsync("api/CaseFiles/CreateCase", new CaseFileWizardModel
+        {
+            LossEventCaseCard = new() { IsDeclared = true, LossEventId = lossEventId },
+            LeadInsuranceCaseCard = new() { InsuranceCompanyId = companyId, InsurancePolicyNumber = "P-1", ClaimsFiledDate = DateTimeOffset.Now },
+            InjuredPartyCaseCard = new()
+            {
+                Name = "Karen Skadelidt", Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark",
+                PhoneNumber = "12345678", Email = "karen@example.dk", Cpr = cpr
+            },
+            DamageLocationCaseCard = new()
+            {
+                Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark", MunicipalityCode = "0169", MunicipalityName = "Høje-Taastrup"
+            },
+            DamagedObjectCaseCards = [new() { Title = "Kælder", DamageType = DamageType.Building, ExpectedDamageAssessment = 100000 }]
+        });
+        Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
+        var number = await response.Content.ReadAsStringAsync();
+
+        var cvr = $"8{n:D7}";
+        var professional = await _server.SignInProfessional(cvr, "Ida Sagsbehandler");
+        var userId = Guid.Parse((await professional.GetFromJsonAsync<LoginState>("Authentication/LoginState"))!.UserIdentifier);
+        using (var scope = _server.Services.CreateScope())
+        {
+            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
+            db.UserCompanyRoles.Add(new UserCompanyRole { UserId = userId, CompanyId = companyId, RoleName = Role.CaseWorker(LossEventType.Drought).RoleName });
+            await db.SaveChangesAsync();
+        }
+        var caseworker = await _server.SignInProfessional(cvr, "Ida Sagsbehandler");
+        var caseFile = (await new CaseFileService(caseworker).GetCaseFileByCaseNumber(number))!;
+        Assert.Equal(CaseFileRole.Caseworker, caseFile.CaseFileRole);
+        return new Case(caseFile.CaseFileId, citizen, caseworker);
+    }
+
+    private static async Task Refused(HttpStatusCode status, Func<Task> call, string? message = null)
+    {
+        var refused = await Assert.ThrowsAnyAsync<HttpRequestException>(call);
+        Assert.Equal(status, refused.StatusCode);
+        if (message != null)
+            Assert.Contains(message, refused.Message);
+    }
+}
