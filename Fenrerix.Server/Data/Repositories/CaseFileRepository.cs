@@ -10,7 +10,7 @@ public class CaseFileRepository(FenrerixDbContext db) : ICaseFileRepository
     public void Remove(CaseFile caseFile) => db.CaseFiles.Remove(caseFile);
 
     /// <summary>
-    /// The case files with all their case cards and the cards' own rows (items, last change).
+    /// The case files with all their case cards and the cards' own rows (items, last change and its user).
     /// </summary>
     public IQueryable<CaseFile> GetCaseFiles()
     {
@@ -19,7 +19,12 @@ public class CaseFileRepository(FenrerixDbContext db) : ICaseFileRepository
         {
             query = query.Include(navigation.Name);
             foreach (var child in navigation.TargetEntityType.GetNavigations().Where(x => x.TargetEntityType.ClrType != typeof(CaseFile)))
+            {
                 query = query.Include($"{navigation.Name}.{child.Name}");
+                // The user behind a transaction (last change, created, approved): "Sidst redigeret" shows the name.
+                if (child.TargetEntityType.ClrType == typeof(UserTransaction))
+                    query = query.Include($"{navigation.Name}.{child.Name}.{nameof(UserTransaction.User)}");
+            }
         }
         return query;
     }
