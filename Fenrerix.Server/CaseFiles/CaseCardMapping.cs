@@ -189,11 +189,7 @@ public static class CaseCardMapping
                 reimburse.ExpenseItems.Add(expenseItem);
             }
         if (card is RepresentativeCaseCard representative)
-        {
-            representative.EmailInvitationToken = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32));
-            representative.EmailInvitationTokenExpiryTime = DateTimeOffset.Now.AddDays(14);
-            representative.EmailInvitationStatus = EmailInvitationStatusType.Sent;
-        }
+            RepresentativeInvitation.NewToken(representative);
         return card;
     }
 

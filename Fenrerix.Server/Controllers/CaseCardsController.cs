@@ -99,6 +99,8 @@ public class CaseCardsController(
         if (card is LossEventCaseCard lossEvent)
             await LoadLossEvent(lossEvent);
         db.Add(card);
+        if (card is RepresentativeCaseCard representative)
+            await RepresentativeInvitation.SendAsync(HttpContext, caseFile.CaseFileNumber, representative);
         await caseFileService.AddCaseCardCheckItems(card);
         domainEventService.Enqueue(CaseCardTypes.Event(typeof(CaseCardAddedEvent<>), card, (CaseFileRole?)role));
         if (card is ReimburseCaseCard reimburse)

@@ -11,6 +11,15 @@ public static partial class Mapping
 {
     public static RoleModel ToModel(this Role role) => new() { RoleName = role.RoleName, DisplayName = role.DisplayName };
 
+    public static UserProfileInfo ToProfileInfo(this User user) => new()
+    {
+        Name = user.Name,
+        PhoneNumber = user.PhoneNumber,
+        Email = string.IsNullOrWhiteSpace(user.Email) ? null : user.Email,
+        DisableEmailNotifications = user.DisableEmailNotifications,
+        PostalAddress = user.GetPostalAddress()
+    };
+
     public static CompanyInfo ToCompanyInfo(this Company company) => new() { CompanyId = company.CompanyId, Name = company.Name };
 
     public static InvitationModel ToModel(this Invitation invitation) => new()

@@ -2,6 +2,7 @@ using Fenrerix.Domain;
 using Fenrerix.Domain.Core;
 using Fenrerix.Models;
 using Fenrerix.Server.Authentication;
+using Fenrerix.Server.CaseFiles;
 using Fenrerix.Server.Data;
 using Fenrerix.Shared;
 using Microsoft.AspNetCore.Authorization;
@@ -136,6 +137,62 @@ public class UsersController(IUserRepository userRepository, CurrentUser current
         await db.SaveChangesAsync();
         return NoContent();
     }
+
+    /// <summary>
+    /// The profile of a user a card of the case file names (caseworker, local assessor, representative, the employee
+    /// who filed for the injured party), for a caller who may read the case and that card.
+    /// </summary>
+    [HttpGet("ProfileInfoFromId/{caseFileId:guid}/{userId:guid}")]
+    public async Task<ActionResult<UserProfileInfo>> GetProfileInfoFromId(Guid caseFileId, Guid userId, [FromServices] ICaseFileService caseFileService)
+    {
+        var (caseFile, role, refusal) = await ReadableCaseFile(caseFileId, caseFileService);
+        if (refusal != null)
+            return refusal;
+        var named = new CaseCard?[] { caseFile!.CaseworkerCaseCard, caseFile.InjuredPartyCaseCard }
+            .Concat(caseFile.LocalAssessorCaseCards).Concat(caseFile.RepresentativeCaseCards)
+            .Where(x => x != null && x.IsAuthorizedToRead(role) && UserIdOf(x) == userId);
+        if (!named.Any() || await userRepository.GetUserByIdAsync(userId) is not { } user)
+            return NotFound("Brugeren findes ikke på sagen.");
+        return user.ToProfileInfo();
+    }
+
+    /// <summary>
+    /// The profile of the injured party by the CPR number on the case's injured-party card; not found while they have
+    /// never signed in.
+    /// </summary>
+    [HttpGet("ProfileInfoFromCpr/{caseFileId:guid}/{cpr}")]
+    public async Task<ActionResult<UserProfileInfo>> GetProfileInfoFromCpr(Guid caseFileId, string cpr, [FromServices] ICaseFileService caseFileService)
+    {
+        var (caseFile, role, refusal) = await ReadableCaseFile(caseFileId, caseFileService);
+        if (refusal != null)
+            return refusal;
+        var injuredParty = caseFile!.InjuredPartyCaseCard;
+        if (injuredParty == null || !injuredParty.IsAuthorizedToRead(role) || string.IsNullOrEmpty(cpr) || injuredParty.Cpr != cpr)
+            return NotFound("Brugeren findes ikke på sagen.");
+        if (await userRepository.GetUsersIncludingAllRoles().FirstOrDefaultAsync(x => x.Cpr == cpr) is not { } user)
+            return NotFound("Brugeren har endnu ikke været logget ind.");
+        return user.ToProfileInfo();
+    }
+
+    private async Task<(CaseFile? CaseFile, CaseFileRole Role, ObjectResult? Refusal)> ReadableCaseFile(Guid caseFileId, ICaseFileService caseFileService)
+    {
+        var user = await currentUser.GetUserAsync();
+        if (await caseFileService.GetCaseFileByIdAsync(caseFileId) is not { } caseFile)
+            return (null, CaseFileRole.None, NotFound("Sagen findes ikke."));
+        var role = CaseFileService.DetermineUserRole(caseFile, user);
+        return role == CaseFileRole.None
+            ? (null, role, StatusCode(StatusCodes.Status403Forbidden, "Du har ikke adgang til sagen."))
+            : (caseFile, role, null);
+    }
+
+    private static Guid? UserIdOf(CaseCard card) => card switch
+    {
+        Domain.CaseCards.CaseworkerCaseCard x => x.UserId,
+        LocalAssessorCaseCard x => x.UserId,
+        RepresentativeCaseCard x => x.UserId,
+        InjuredPartyCaseCard x => x.EmployeeUserId,
+        _ => null
+    };
 
     [HttpGet("Info/{userId:guid}")]
     public async Task<ActionResult<UserInfo>> GetInfo(Guid userId)
