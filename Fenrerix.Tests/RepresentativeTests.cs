@@ -40,6 +40,7 @@ public class RepresentativeTests : IClassFixture<FenrerixServer>
         var card = Assert.Single(caseFile.RepresentativeCaseCards);
         Assert.Equal(EmailInvitationStatusType.AccessGranted, card.EmailInvitationStatus);
         Assert.Equal("Rasmus Repræsentant", card.LastChangeTransaction?.UserName);
+        Assert.Equal("Karen Skadelidt", caseFile.InjuredPartyCaseCard?.LastChangeTransaction?.UserName);
 
         var profile = await new UserService(c.Caseworker).GetUserProfileInfoFromIdAsync(c.Id, card.UserId!.Value);
         Assert.Equal("Rasmus Repræsentant", profile?.Name);

@@ -17,11 +17,27 @@ public class CaseFileService(
 {
     public const string EnvironmentIdentifier = "N";
 
-    public Task<CaseFile> GetCaseFileByCaseFileNumber(string caseFileNumber)
-        => caseFileRepository.GetCaseFiles().SingleOrDefaultAsync(x => x.CaseFileNumber == caseFileNumber);
+    public async Task<CaseFile> GetCaseFileByCaseFileNumber(string caseFileNumber)
+        => await WithTransactionUsers(await caseFileRepository.GetCaseFiles().SingleOrDefaultAsync(x => x.CaseFileNumber == caseFileNumber));
 
-    public Task<CaseFile> GetCaseFileByIdAsync(Guid caseFileId)
-        => caseFileRepository.GetCaseFiles().SingleOrDefaultAsync(x => x.CaseFileId == caseFileId);
+    public async Task<CaseFile> GetCaseFileByIdAsync(Guid caseFileId)
+        => await WithTransactionUsers(await caseFileRepository.GetCaseFiles().SingleOrDefaultAsync(x => x.CaseFileId == caseFileId));
+
+    /// <summary>
+    /// The users behind the cards' transactions (last change, a creditor's creation and approval), for "Sidst redigeret"
+    /// to name them: loaded into the context, which links them to the transactions.
+    /// </summary>
+    private async Task<CaseFile> WithTransactionUsers(CaseFile caseFile)
+    {
+        if (caseFile == null)
+            return null;
+        var userIds = caseFile.CaseCards.Select(x => x.LastChangeTransaction)
+            .Concat(caseFile.CreditorCaseCards.SelectMany(x => new[] { x.CreatedTransaction, x.ApprovedTransaction }))
+            .Where(x => x != null && x.User == null).Select(x => x.UserId).Distinct().ToList();
+        if (userIds.Count > 0)
+            await db.Set<AbstractUser>().Where(x => userIds.Contains(x.UserId)).LoadAsync();
+        return caseFile;
+    }
 
     public bool CaseFileExists(Guid caseFileId) => db.CaseFiles.Any(x => x.CaseFileId == caseFileId);
 

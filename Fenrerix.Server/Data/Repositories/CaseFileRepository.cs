@@ -21,8 +21,10 @@ public class CaseFileRepository(FenrerixDbContext db) : ICaseFileRepository
             foreach (var child in navigation.TargetEntityType.GetNavigations().Where(x => x.TargetEntityType.ClrType != typeof(CaseFile)))
             {
                 query = query.Include($"{navigation.Name}.{child.Name}");
-                // The user behind a transaction (last change, created, approved): "Sidst redigeret" shows the name.
-                if (child.TargetEntityType.ClrType == typeof(UserTransaction))
+                // The user behind a transaction (last change, created, approved): "Sidst redigeret" shows the name. Only for
+                // the collections of cards, each read by a query of its own: one more join per single card would pass
+                // SQLite's limit of 64 tables in a join (the service loads those users after the read).
+                if (child.TargetEntityType.ClrType == typeof(UserTransaction) && navigation.IsCollection)
                     query = query.Include($"{navigation.Name}.{child.Name}.{nameof(UserTransaction.User)}");
             }
         }
