@@ -56,7 +56,9 @@ public class CaseFileRepository(FenrerixDbContext db) : ICaseFileRepository
 
     public async Task LoadUserTransactionsAsync(CaseFile caseFile)
     {
-        var ids = caseFile.CaseCards.Select(x => x.UserTransactionId).Distinct().ToList();
+        var ids = caseFile.CaseCards.Select(x => (Guid?)x.UserTransactionId)
+            .Concat(caseFile.CreditorCaseCards.SelectMany(x => new[] { x.CreatedTransactionId, x.ApprovedTransactionId }))
+            .OfType<Guid>().Distinct().ToList();
         await db.UserTransactions.Include(x => x.User).Where(x => ids.Contains(x.UserTransactionId)).LoadAsync();
     }
 }
