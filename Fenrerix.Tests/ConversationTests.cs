@@ -19,7 +19,6 @@ namespace Fenrerix.Tests;
 public class ConversationTests : IClassFixture<FenrerixServer>
 {
     private readonly FenrerixServer _server;
-    private static int _next;
 
     public ConversationTests(FenrerixServer server) => _server = server;
 
@@ -92,58 +91,7 @@ public class ConversationTests : IClassFixture<FenrerixServer>
         await Refused(HttpStatusCode.Forbidden, () => new ConversationService(c.Citizen).GetConversation(c.Id, internalId));
     }
 
-    private record Case(Guid Id, HttpClient Citizen, HttpClient Caseworker);
-
-    /// <summary>A drought case filed by a citizen, with a caseworker of its lead insurance company signed in.</summary>
-    private async Task<Case> NewCase()
-    {
-        var n = Interlocked.Increment(ref _next);
-        Guid companyId, lossEventId;
-        using (var scope = _server.Services.CreateScope())
-        {
-            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
-            var company = new InsuranceCompany { Name = $"Samtaleforsikring {n}", CvrNumber = $"7{n:D7}", IsActive = true };
-            db.InsuranceCompanies.Add(company);
-            var lossEvent = scope.ServiceProvider.GetRequiredService<ILossEventRepository>()
-                .Add($"Tørke {n}", LossEventType.Drought, DateTime.Today.AddDays(-10), DateTimeOffset.Now.AddDays(60), "2630");
-            await db.SaveChangesAsync();
-            (companyId, lossEventId) = (company.CompanyId, lossEvent.LossEventId);
-        }
-
-        var cpr = $"03{n:D8}";
-        var citizen = await _server.SignInCitizen(cpr, "Karen Skadelidt");
-        var response = await citizen.PostAsJsonAsync("api/CaseFiles/CreateCase", new CaseFileWizardModel
-        {
-            LossEventCaseCard = new() { IsDeclared = true, LossEventId = lossEventId },
-            LeadInsuranceCaseCard = new() { InsuranceCompanyId = companyId, InsurancePolicyNumber = "P-1", ClaimsFiledDate = DateTimeOffset.Now },
-            InjuredPartyCaseCard = new()
-            {
-                Name = "Karen Skadelidt", Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark",
-                PhoneNumber = "12345678", Email = "karen@example.dk", Cpr = cpr
-            },
-            DamageLocationCaseCard = new()
-            {
-                Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark", MunicipalityCode = "0169", MunicipalityName = "Høje-Taastrup"
-            },
-            DamagedObjectCaseCards = [new() { Title = "Kælder", DamageType = DamageType.Building, ExpectedDamageAssessment = 100000 }]
-        });
-        Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
-        var number = await response.Content.ReadAsStringAsync();
-
-        var cvr = $"8{n:D7}";
-        var professional = await _server.SignInProfessional(cvr, "Ida Sagsbehandler");
-        var userId = Guid.Parse((await professional.GetFromJsonAsync<LoginState>("Authentication/LoginState"))!.UserIdentifier);
-        using (var scope = _server.Services.CreateScope())
-        {
-            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
-            db.UserCompanyRoles.Add(new UserCompanyRole { UserId = userId, CompanyId = companyId, RoleName = Role.CaseWorker(LossEventType.Drought).RoleName });
-            await db.SaveChangesAsync();
-        }
-        var caseworker = await _server.SignInProfessional(cvr, "Ida Sagsbehandler");
-        var caseFile = (await new CaseFileService(caseworker).GetCaseFileByCaseNumber(number))!;
-        Assert.Equal(CaseFileRole.Caseworker, caseFile.CaseFileRole);
-        return new Case(caseFile.CaseFileId, citizen, caseworker);
-    }
+    private Task<FenrerixServer.FiledCase> NewCase() => _server.FileCase();
 
     private static async Task Refused(HttpStatusCode status, Func<Task> call, string? message = null)
     {

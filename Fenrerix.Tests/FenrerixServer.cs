@@ -1,6 +1,15 @@
+using Fenrerix.Client.Services;
+using Fenrerix.Domain.Core;
+using Fenrerix.Domain;
+using Fenrerix.Models.CaseCards;
+using Fenrerix.Models;
+using Fenrerix.Server.Data;
+using Fenrerix.Shared;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
-
+using Microsoft.Extensions.DependencyInjection;
+using System.Net.Http.Json;
+using System.Net;
 namespace Fenrerix.Tests;
 
 /// <summary>
@@ -31,6 +40,63 @@ public class FenrerixServer : WebApplicationFactory<Program>
         (await client.PostAsync("Authentication/SignedIn", new FormUrlEncodedContent(form))).EnsureSuccessStatusCode();
         return client;
     }
+
+    private int _next;
+
+    /// <summary>A case file the claim wizard made, with the citizen who filed it and a caseworker of its company.</summary>
+    public record FiledCase(Guid Id, string Number, HttpClient Citizen, HttpClient Caseworker, Guid DamagedObjectId);
+
+    /// <summary>A case filed by a citizen for a declared drought, and a caseworker of its lead insurance company.</summary>
+    public async Task<FiledCase> FileCase()
+    {
+        var n = Interlocked.Increment(ref _next);
+        Guid companyId, lossEventId;
+        using (var scope = Services.CreateScope())
+        {
+            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
+            var company = new InsuranceCompany { Name = $"Historik Forsikring {n}", CvrNumber = $"5{n:D7}", IsActive = true };
+            db.InsuranceCompanies.Add(company);
+            var lossEvent = scope.ServiceProvider.GetRequiredService<ILossEventRepository>()
+                .Add($"Tørke {n}", LossEventType.Drought, DateTime.Today.AddDays(-10), DateTimeOffset.Now.AddDays(60), "2630");
+            await db.SaveChangesAsync();
+            (companyId, lossEventId) = (company.CompanyId, lossEvent.LossEventId);
+        }
+
+        var cpr = NextCpr();
+        var citizen = await SignInCitizen(cpr, "Karen Skadelidt");
+        var response = await citizen.PostAsJsonAsync("api/CaseFiles/CreateCase", new CaseFileWizardModel
+        {
+            LossEventCaseCard = new() { IsDeclared = true, LossEventId = lossEventId },
+            LeadInsuranceCaseCard = new() { InsuranceCompanyId = companyId, InsurancePolicyNumber = "P-1", ClaimsFiledDate = DateTimeOffset.Now },
+            InjuredPartyCaseCard = new()
+            {
+                Name = "Karen Skadelidt", Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark",
+                PhoneNumber = "12345678", Email = "karen@example.dk", Cpr = cpr
+            },
+            DamageLocationCaseCard = new()
+            {
+                Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark", MunicipalityCode = "0169", MunicipalityName = "Høje-Taastrup"
+            },
+            DamagedObjectCaseCards = [new() { Title = "Kælder", DamageType = DamageType.Building, ExpectedDamageAssessment = 100000 }]
+        });
+        Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
+        var number = await response.Content.ReadAsStringAsync();
+
+        var cvr = $"6{Interlocked.Increment(ref _next):D7}";
+        var professional = await SignInProfessional(cvr, "Ida Sagsbehandler");
+        var userId = Guid.Parse((await professional.GetFromJsonAsync<LoginState>("Authentication/LoginState"))!.UserIdentifier);
+        using (var scope = Services.CreateScope())
+        {
+            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
+            db.UserCompanyRoles.Add(new UserCompanyRole { UserId = userId, CompanyId = companyId, RoleName = Role.CaseWorker(LossEventType.Drought).RoleName });
+            await db.SaveChangesAsync();
+        }
+        var caseworker = await SignInProfessional(cvr, "Ida Sagsbehandler");
+        var caseFile = (await new CaseFileService(caseworker).GetCaseFileByCaseNumber(number))!;
+        return new FiledCase(caseFile.CaseFileId, number, citizen, caseworker, Assert.Single(caseFile.DamagedObjectCaseCards).CaseCardId);
+    }
+
+    public string NextCpr() => $"04{Interlocked.Increment(ref _next):D8}";
 
     protected override void Dispose(bool disposing)
     {

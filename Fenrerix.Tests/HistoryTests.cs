@@ -18,7 +18,6 @@ namespace Fenrerix.Tests;
 public class HistoryTests : IClassFixture<FenrerixServer>
 {
     private readonly FenrerixServer _server;
-    private static int _next;
 
     public HistoryTests(FenrerixServer server) => _server = server;
 
@@ -71,62 +70,11 @@ public class HistoryTests : IClassFixture<FenrerixServer>
         Assert.DoesNotContain(citizenTimeline, x => x.CaseCardId == noteId);
         Assert.Contains(timeline, x => x.CaseCardId == noteId);
         Assert.Contains(citizenTimeline, x => x.CaseCardId == c.DamagedObjectId);
-        var stranger = await _server.SignInCitizen(NextCpr(), "Fremmed Person");
+        var stranger = await _server.SignInCitizen(_server.NextCpr(), "Fremmed Person");
         var refused = await Assert.ThrowsAsync<HttpRequestException>(() => new CaseFileService(stranger).GetHistoricCaseCardsAsync(c.Id));
         Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
     }
 
-    private record Case(Guid Id, HttpClient Citizen, HttpClient Caseworker, Guid DamagedObjectId);
+    private Task<FenrerixServer.FiledCase> NewCase() => _server.FileCase();
 
-    /// <summary>A case filed by a citizen for a declared drought, and a caseworker of its lead insurance company.</summary>
-    private async Task<Case> NewCase()
-    {
-        var n = Interlocked.Increment(ref _next);
-        Guid companyId, lossEventId;
-        using (var scope = _server.Services.CreateScope())
-        {
-            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
-            var company = new InsuranceCompany { Name = $"Historik Forsikring {n}", CvrNumber = $"7{n:D7}", IsActive = true };
-            db.InsuranceCompanies.Add(company);
-            var lossEvent = scope.ServiceProvider.GetRequiredService<ILossEventRepository>()
-                .Add($"Tørke {n}", LossEventType.Drought, DateTime.Today.AddDays(-10), DateTimeOffset.Now.AddDays(60), "2630");
-            await db.SaveChangesAsync();
-            (companyId, lossEventId) = (company.CompanyId, lossEvent.LossEventId);
-        }
-
-        var cpr = NextCpr();
-        var citizen = await _server.SignInCitizen(cpr, "Karen Skadelidt");
-        var response = await citizen.PostAsJsonAsync("api/CaseFiles/CreateCase", new CaseFileWizardModel
-        {
-            LossEventCaseCard = new() { IsDeclared = true, LossEventId = lossEventId },
-            LeadInsuranceCaseCard = new() { InsuranceCompanyId = companyId, InsurancePolicyNumber = "P-1", ClaimsFiledDate = DateTimeOffset.Now },
-            InjuredPartyCaseCard = new()
-            {
-                Name = "Karen Skadelidt", Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark",
-                PhoneNumber = "12345678", Email = "karen@example.dk", Cpr = cpr
-            },
-            DamageLocationCaseCard = new()
-            {
-                Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark", MunicipalityCode = "0169", MunicipalityName = "Høje-Taastrup"
-            },
-            DamagedObjectCaseCards = [new() { Title = "Kælder", DamageType = DamageType.Building, ExpectedDamageAssessment = 100000 }]
-        });
-        Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
-        var number = await response.Content.ReadAsStringAsync();
-
-        var cvr = $"8{Interlocked.Increment(ref _next):D7}";
-        var professional = await _server.SignInProfessional(cvr, "Ida Sagsbehandler");
-        var userId = Guid.Parse((await professional.GetFromJsonAsync<LoginState>("Authentication/LoginState"))!.UserIdentifier);
-        using (var scope = _server.Services.CreateScope())
-        {
-            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
-            db.UserCompanyRoles.Add(new UserCompanyRole { UserId = userId, CompanyId = companyId, RoleName = Role.CaseWorker(LossEventType.Drought).RoleName });
-            await db.SaveChangesAsync();
-        }
-        var caseworker = await _server.SignInProfessional(cvr, "Ida Sagsbehandler");
-        var caseFile = (await new CaseFileService(caseworker).GetCaseFileByCaseNumber(number))!;
-        return new Case(caseFile.CaseFileId, citizen, caseworker, Assert.Single(caseFile.DamagedObjectCaseCards).CaseCardId);
-    }
-
-    private static string NextCpr() => $"03{Interlocked.Increment(ref _next):D8}";
 }

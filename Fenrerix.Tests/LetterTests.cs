@@ -31,7 +31,6 @@ public class LetterServer : FenrerixServer
 /// </summary>
 public class LetterTests(LetterServer server) : IClassFixture<LetterServer>
 {
-    private static int _next;
 
     [Fact]
     public async Task The_caseworker_previews_a_case_completion_letter_with_the_case_number_in_it()
@@ -63,7 +62,7 @@ public class LetterTests(LetterServer server) : IClassFixture<LetterServer>
         Assert.StartsWith("inline", response.Content.Headers.ContentDisposition?.ToString() ?? response.Headers.GetValues("Content-Disposition").Single());
         Assert.Contains(c.Number, (await Pdf(c.Citizen, $"api/letters/{c.Id}/{letter.LetterId}/true")).Info.Subject);
 
-        var stranger = await server.SignInCitizen(NextCpr(), "Fremmed Person");
+        var stranger = await server.SignInCitizen(server.NextCpr(), "Fremmed Person");
         Assert.Equal(HttpStatusCode.Forbidden, (await stranger.GetAsync($"api/letters/{c.Id}")).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await c.Citizen.GetAsync($"api/letters/{c.Id}/{Guid.NewGuid()}/true")).StatusCode);
     }
@@ -78,57 +77,6 @@ public class LetterTests(LetterServer server) : IClassFixture<LetterServer>
         return document;
     }
 
-    private record Case(Guid Id, string Number, HttpClient Citizen, HttpClient Caseworker);
+    private Task<FenrerixServer.FiledCase> NewCase() => server.FileCase();
 
-    /// <summary>A case filed by a citizen for a declared event, and a caseworker of its lead insurance company.</summary>
-    private async Task<Case> NewCase()
-    {
-        var n = Interlocked.Increment(ref _next);
-        Guid companyId, lossEventId;
-        using (var scope = server.Services.CreateScope())
-        {
-            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
-            var company = new InsuranceCompany { Name = $"Havbrand {n}", CvrNumber = $"7{n:D7}", IsActive = true };
-            db.InsuranceCompanies.Add(company);
-            var lossEvent = scope.ServiceProvider.GetRequiredService<ILossEventRepository>()
-                .Add($"Skybrud {n}", LossEventType.Drought, DateTime.Today.AddDays(-10), DateTimeOffset.Now.AddDays(60), "2630");
-            await db.SaveChangesAsync();
-            (companyId, lossEventId) = (company.CompanyId, lossEvent.LossEventId);
-        }
-
-        var cpr = NextCpr();
-        var citizen = await server.SignInCitizen(cpr, "Karen Skadelidt");
-        var response = await citizen.PostAsJsonAsync("api/CaseFiles/CreateCase", new CaseFileWizardModel
-        {
-            LossEventCaseCard = new() { IsDeclared = true, LossEventId = lossEventId },
-            LeadInsuranceCaseCard = new() { InsuranceCompanyId = companyId, InsurancePolicyNumber = "P-123", ClaimsFiledDate = DateTimeOffset.Now },
-            InjuredPartyCaseCard = new()
-            {
-                Name = "Karen Skadelidt", Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark",
-                PhoneNumber = "12345678", Email = "karen@example.dk", Cpr = cpr
-            },
-            DamageLocationCaseCard = new()
-            {
-                Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark", MunicipalityCode = "0169", MunicipalityName = "Høje-Taastrup"
-            },
-            DamagedObjectCaseCards = [new() { Title = "Kælder", DamageType = DamageType.Building, ExpectedDamageAssessment = 100000 }]
-        });
-        Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
-        var number = await response.Content.ReadAsStringAsync();
-
-        var cvr = $"8{Interlocked.Increment(ref _next):D7}";
-        var signedIn = await server.SignInProfessional(cvr, "Ida Sagsbehandler");
-        var userId = Guid.Parse((await signedIn.GetFromJsonAsync<LoginState>("Authentication/LoginState"))!.UserIdentifier);
-        using (var scope = server.Services.CreateScope())
-        {
-            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
-            db.UserCompanyRoles.Add(new UserCompanyRole { UserId = userId, CompanyId = companyId, RoleName = Role.CaseWorker(LossEventType.Drought).RoleName });
-            await db.SaveChangesAsync();
-        }
-        var caseworker = await server.SignInProfessional(cvr, "Ida Sagsbehandler");
-        var caseFile = (await new CaseFileService(caseworker).GetCaseFileByCaseNumber(number))!;
-        return new Case(caseFile.CaseFileId, number, citizen, caseworker);
-    }
-
-    private static string NextCpr() => $"03{Interlocked.Increment(ref _next):D8}";
 }
