@@ -39,7 +39,7 @@ public class AccountingTests : IClassFixture<FenrerixServer>
 
         Assert.Equal(30000, (await new AccountingService(c.Citizen).GetInjuredPartyAccounting(c.Id)).OverallAssessedReimbursement);
         await Refused(HttpStatusCode.Forbidden, () => new AccountingService(c.Citizen).GetAccounting(c.Id));
-        var stranger = await _server.SignInCitizen(NextCpr(), "Fremmed Person");
+        var stranger = await _server.SignInCitizen(_server.NextCpr(), "Fremmed Person");
         await Refused(HttpStatusCode.Forbidden, () => new AccountingService(stranger).GetInjuredPartyAccounting(c.Id));
         await Refused(HttpStatusCode.NotFound, () => new AccountingService(c.Caseworker).GetAccounting(Guid.NewGuid()));
     }
@@ -84,10 +84,9 @@ public class AccountingTests : IClassFixture<FenrerixServer>
         Assert.NotNull((await Api<ReimburseCaseCardModel>(c.Caseworker, "Reimburse").GetAllAsync(c.Id)).Single().SubmittedForPaymentAt);
     }
 
-    private record Case(Guid Id, string Number, HttpClient Citizen, HttpClient Caseworker, Guid CompanyId, Guid DamagedObjectId, Guid InjuredPartyId);
 
     /// <summary>An approved assessment (Gulve 30000, Vægge 10000), an expense of 12000 on floors and its payout of 10800.</summary>
-    private async Task<Guid> PaidOut(Case c)
+    private async Task<Guid> PaidOut(FenrerixServer.FiledCase c)
     {
         var assessmentId = await ApprovedAssessment(c, ("Gulve", 30000m), ("Vægge", 10000m));
         var expenses = Api<ExpenseCaseCardModel>(c.Caseworker, "Expense");
@@ -107,7 +106,7 @@ public class AccountingTests : IClassFixture<FenrerixServer>
         });
     }
 
-    private async Task<Guid> ApprovedAssessment(Case c, params (string Category, decimal Loss)[] items)
+    private async Task<Guid> ApprovedAssessment(FenrerixServer.FiledCase c, params (string Category, decimal Loss)[] items)
     {
         var assessor = await Professional("Taksator " + Interlocked.Increment(ref _next));
         await Api<LocalAssessorCaseCardModel>(c.Caseworker, "LocalAssessor").AddAsync(c.Id, new() { UserId = assessor.Id, AssociationDate = DateTimeOffset.Now });
@@ -120,55 +119,7 @@ public class AccountingTests : IClassFixture<FenrerixServer>
         return assessmentId;
     }
 
-    /// <summary>A company, a declared drought event, a case filed by a citizen and a caseworker of the company.</summary>
-    private async Task<Case> NewCase()
-    {
-        var n = Interlocked.Increment(ref _next);
-        Guid companyId, lossEventId;
-        using (var scope = _server.Services.CreateScope())
-        {
-            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
-            var company = new InsuranceCompany { Name = $"Regnskab {n}", CvrNumber = $"7{n:D7}", IsActive = true };
-            db.InsuranceCompanies.Add(company);
-            var lossEvent = scope.ServiceProvider.GetRequiredService<ILossEventRepository>()
-                .Add($"Tørke {n}", LossEventType.Drought, DateTime.Today.AddDays(-10), DateTimeOffset.Now.AddDays(60), "2630");
-            await db.SaveChangesAsync();
-            (companyId, lossEventId) = (company.CompanyId, lossEvent.LossEventId);
-        }
-
-        var cpr = NextCpr();
-        var citizen = await _server.SignInCitizen(cpr, "Karen Skadelidt");
-        var response = await citizen.PostAsJsonAsync("api/CaseFiles/CreateCase", new CaseFileWizardModel
-        {
-            LossEventCaseCard = new() { IsDeclared = true, LossEventId = lossEventId },
-            LeadInsuranceCaseCard = new() { InsuranceCompanyId = companyId, InsurancePolicyNumber = "P-123", ClaimsFiledDate = DateTimeOffset.Now },
-            InjuredPartyCaseCard = new()
-            {
-                Name = "Karen Skadelidt", Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark",
-                PhoneNumber = "12345678", Email = "karen@example.dk", Cpr = cpr
-            },
-            DamageLocationCaseCard = new()
-            {
-                Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark", MunicipalityCode = "0169", MunicipalityName = "Høje-Taastrup"
-            },
-            DamagedObjectCaseCards = [new() { Title = "Kælder", DamageType = DamageType.Building, ExpectedDamageAssessment = 100000 }]
-        });
-        Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
-        var number = await response.Content.ReadAsStringAsync();
-
-        var cvr = $"8{Interlocked.Increment(ref _next):D7}";
-        var person = await Professional("Ida Sagsbehandler", cvr);
-        using (var scope = _server.Services.CreateScope())
-        {
-            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
-            db.UserCompanyRoles.Add(new UserCompanyRole { UserId = person.Id, CompanyId = companyId, RoleName = Role.CaseWorker(LossEventType.Drought).RoleName });
-            await db.SaveChangesAsync();
-        }
-        var caseworker = await _server.SignInProfessional(cvr, "Ida Sagsbehandler");
-        var caseFile = (await new CaseFileService(caseworker).GetCaseFileByCaseNumber(number))!;
-        return new Case(caseFile.CaseFileId, number, citizen, caseworker, companyId,
-            Assert.Single(caseFile.DamagedObjectCaseCards).CaseCardId, caseFile.InjuredPartyCaseCard!.CaseCardId);
-    }
+    private Task<FenrerixServer.FiledCase> NewCase() => _server.FileCase();
 
     private async Task<(Guid Id, HttpClient Client)> Professional(string name, string? cvr = null)
     {
@@ -177,7 +128,6 @@ public class AccountingTests : IClassFixture<FenrerixServer>
         return (Guid.Parse(state!.UserIdentifier), client);
     }
 
-    private static string NextCpr() => $"03{Interlocked.Increment(ref _next):D8}";
 
     private static CaseCardCrudApiClient<T> Api<T>(HttpClient client, string segment) where T : CaseCardModel, new()
         => new(client, new CaseFileService(client), segment);
