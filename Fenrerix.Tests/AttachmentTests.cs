@@ -190,17 +190,23 @@ public class AttachmentTests : IClassFixture<AttachmentServer>
     }
 
     [Fact]
-    public async Task The_attachments_of_a_card_as_they_were_are_not_answered_while_their_history_is_not_kept()
+    public async Task The_cards_timeline_lists_its_attachment_changes_and_shows_its_attachments_as_they_were()
     {
-        var (caseFile, card, citizen, _) = await CaseFileWithCaseworker("41100007", "0202801007");
+        var (caseFile, card, _, caseworker) = await CaseFileWithCaseworker("41100007", "0202801007");
+        var attachments = new AttachmentService(caseworker);
+        var uploaded = await attachments.UploadAsync(caseFile.CaseFileId, card, new BrowserFile("tilbud.pdf", "application/pdf", "%PDF-1.4\n"u8.ToArray()));
+        uploaded.FileName = "Tilbud fra tømrer";
+        await attachments.ModifyAsync(caseFile.CaseFileId, card, uploaded);
+        await attachments.DeleteAsync(caseFile.CaseFileId, card, uploaded.AttachmentId);
 
-        var response = await citizen.GetAsync($"api/attachments/{caseFile.CaseFileId}/{card}/temporal?asOfTicks={DateTime.UtcNow.Ticks}");
-
-        Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
-        using var scope = _server.Services.CreateScope();
-        var history = await Assert.ThrowsAsync<NotSupportedException>(() => scope.ServiceProvider.GetRequiredService<IAttachmentRepository>()
-            .GetTemporalAttachmentsByCaseCardIdAsOfAsync(caseFile.CaseFileId, card, DateTime.UtcNow.Ticks));
-        Assert.Equal("Bilagenes historik føres ikke endnu.", history.Message);
+        var timeline = (await new CaseFileService(caseworker).GetHistoricCaseCardsByCaseCardIdAsync(caseFile.CaseFileId, card))!.ToList();
+        var changes = timeline.Where(x => x.TimelineEntryType == TimelineEntryType.AttachmentChanged).ToList();
+        Assert.Equal(["Tilbud fra tømrer", "Tilbud fra tømrer", "tilbud"], changes.Select(x => x.Description.Split(" – ").Last()));
+        Assert.All(changes, x => Assert.Equal("Sagsbehandler 41100007", x.ChangedByUser));
+        var asOf = new List<string>();
+        foreach (var change in changes)
+            asOf.Add(string.Join(", ", (await attachments.GetAttachmentsTemporalAsOf(caseFile.CaseFileId, card, change.UtcPointInTime)).Select(x => x.FileName)));
+        Assert.Equal(["", "Tilbud fra tømrer", "tilbud"], asOf);
     }
 
     // The rules themselves.

@@ -83,7 +83,10 @@ public class AttachmentStore(
         if (attachment is TemporaryAttachment temporary)
             repository.DeleteTemporary(temporary);
         else
+        {
+            attachment.LastChangeTransaction = await currentUserTransaction.CreateOrGetCurrentUserTransactionAsync();
             repository.Delete((Attachment)attachment);
+        }
         await db.SaveChangesAsync();
         files.Delete(attachment.AttachmentId);
     }

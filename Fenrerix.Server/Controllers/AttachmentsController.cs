@@ -18,7 +18,7 @@ namespace Fenrerix.Server.Controllers;
 /// The attachments of the case cards (seen and changed as the user's role on the case file lets the card be), and the
 /// temporary attachments a user uploads while filing a claim (only the user's own). The media routes are reached by the
 /// browser itself (img/video src, links) with the sign-in cookie. The attachments of a card as they were at a point in
-/// time (<c>…/temporal?asOfTicks=</c>) are not served: the history of attachments is not kept yet.
+/// time (<c>…/temporal?asOfTicks=</c>, UTC ticks) come from their versions.
 /// </summary>
 [ApiController]
 [Authorize]
@@ -48,6 +48,16 @@ public class AttachmentsController(
             return refusal;
         var found = await attachments.GetByCaseCard(caseFileId, caseCardId).AsNoTracking().ToListAsync();
         return found.OrderBy(x => x.FileName).Select(store.ToModel).ToList();
+    }
+
+    [HttpGet("{caseFileId:guid}/{caseCardId:guid}/temporal")]
+    public async Task<ActionResult<IEnumerable<AttachmentModel>>> GetAttachmentsAsOf(Guid caseFileId, Guid caseCardId, long asOfTicks)
+    {
+        var (_, refusal) = await FindCardAsync(caseFileId, caseCardId, change: false);
+        if (refusal != null)
+            return refusal;
+        var found = await attachments.GetTemporalAttachmentsByCaseCardIdAsOfAsync(caseFileId, caseCardId, asOfTicks);
+        return found.Select(x => store.ToModel(x.Entity)).OrderBy(x => x.FileName).ToList();
     }
 
     [HttpPost("{caseFileId:guid}/{caseCardId:guid}")]

@@ -7,11 +7,13 @@ using Fenrerix.Server.CaseFiles;
 using Fenrerix.Server.Data;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.EntityFrameworkCore;
 
 namespace Fenrerix.Server.Controllers;
 
 /// <summary>
-/// The history of a case file's cards: the timeline of the versions of all its cards or of one, newest first, and the
+/// The history of a case file's cards: the timeline of the versions of all its cards or of one (with the changes of their
+/// attachments), newest first, and the
 /// case file as it was at a point in time ("Vis version"). Only the cards the user's case-file role may read.
 /// </summary>
 [ApiController]
@@ -60,23 +62,32 @@ public class HistoricCaseFilesController(ICaseFileService caseFileService, Curre
         return caseFile.ToModel(role);
     }
 
+    /// <summary>The versions the role may read, and the changes of their cards' attachments.</summary>
     private async Task<List<TimelineEntryModel>> TimelineOf(CaseFile caseFile, CaseFileRole role, List<CaseCardVersion> versions)
     {
-        var names = await History.UserNamesAsync(versions.Select(x => x.UserTransactionId));
-        return versions.Where(x => IsReadable(x, caseFile, role))
-            .OrderByDescending(x => x.PeriodStart)
-            .Select(x => new TimelineEntryModel
-            {
-                CaseFileId = x.CaseFileId,
-                CaseCardId = x.CaseCardId,
-                CaseCardType = x.CaseCardType,
-                TimelineEntryType = x.TimelineEntryType,
-                ChangedDate = new DateTimeOffset(x.UtcPeriodStart),
-                UtcPointInTime = x.UtcPeriodStart.Ticks,
-                ChangedByUser = x.UserTransactionId is { } id ? names.GetValueOrDefault(id) : null,
-                Description = x.Header ?? x.CaseCardType.ToString()
-            })
+        var readable = versions.Where(x => IsReadable(x, caseFile, role)).ToList();
+        var latest = readable.GroupBy(x => x.CaseCardId).ToDictionary(x => x.Key, x => x.MaxBy(v => v.PeriodStart)!);
+        var cardIds = latest.Keys.ToList();
+        var attachmentVersions = await db.AttachmentVersions.AsNoTracking().Where(x => cardIds.Contains(x.CaseCardId)).ToListAsync();
+        var names = await History.UserNamesAsync(readable.Select(x => x.UserTransactionId).Concat(attachmentVersions.Select(x => x.UserTransactionId)));
+        return readable.Select(x => Entry(x, x.TimelineEntryType, x.UtcPeriodStart, x.UserTransactionId, HeaderOf(x)))
+            .Concat(attachmentVersions.Select(x => Entry(latest[x.CaseCardId], TimelineEntryType.AttachmentChanged,
+                DateTime.SpecifyKind(x.PeriodStart, DateTimeKind.Utc), x.UserTransactionId, $"{HeaderOf(latest[x.CaseCardId])} – {x.FileName}")))
+            .OrderByDescending(x => x.UtcPointInTime)
             .ToList();
+
+        TimelineEntryModel Entry(CaseCardVersion card, TimelineEntryType type, DateTime utc, Guid? userTransactionId, string description) => new()
+        {
+            CaseFileId = card.CaseFileId,
+            CaseCardId = card.CaseCardId,
+            CaseCardType = card.CaseCardType,
+            TimelineEntryType = type,
+            ChangedDate = new DateTimeOffset(utc),
+            UtcPointInTime = utc.Ticks,
+            ChangedByUser = userTransactionId is { } id ? names.GetValueOrDefault(id) : null,
+            Description = description
+        };
+        static string HeaderOf(CaseCardVersion version) => version.Header ?? version.CaseCardType.GetDisplayName();
     }
 
     /// <summary>Whether the role may read the card as that version holds it.</summary>

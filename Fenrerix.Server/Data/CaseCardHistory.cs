@@ -37,12 +37,33 @@ public class CaseCardVersion
 }
 
 /// <summary>
-/// Keeps a version row for every added, changed or deleted case card when the changes are saved, closing the period of
+/// One version of an attachment of a case card (its name and description), kept like <see cref="CaseCardVersion"/>: from
+/// <see cref="PeriodStart"/> until <see cref="PeriodEnd"/>; a deletion is a version of its own.
+/// </summary>
+[Index(nameof(CaseFileId), nameof(CaseCardId))]
+public class AttachmentVersion
+{
+    public long AttachmentVersionId { get; set; }
+    public Guid AttachmentId { get; set; }
+    public Guid CaseFileId { get; set; }
+    public Guid CaseCardId { get; set; }
+    public string? FileName { get; set; }
+    public string? Description { get; set; }
+    public string? Extension { get; set; }
+    public DateTime PeriodStart { get; set; }
+    public DateTime PeriodEnd { get; set; } = DateTime.MaxValue;
+    public Guid? UserTransactionId { get; set; }
+    public bool IsDeleted { get; set; }
+}
+
+/// <summary>
+/// Keeps a version row for every added, changed or deleted case card (and attachment) when the changes are saved, closing the period of
 /// the card's previous version. Several saves of one request (the domain events' own) make one version.
 /// </summary>
 public partial class FenrerixDbContext
 {
     public DbSet<CaseCardVersion> CaseCardVersions => Set<CaseCardVersion>();
+    public DbSet<AttachmentVersion> AttachmentVersions => Set<AttachmentVersion>();
 
     private readonly Dictionary<Guid, CaseCardVersion> _versionsOfThisRequest = [];
     private Guid? _requestTransactionId;
@@ -50,12 +71,14 @@ public partial class FenrerixDbContext
     public override int SaveChanges(bool acceptAllChangesOnSuccess)
     {
         RecordCaseCardVersions();
+        RecordAttachmentVersions();
         return base.SaveChanges(acceptAllChangesOnSuccess);
     }
 
     public override Task<int> SaveChangesAsync(bool acceptAllChangesOnSuccess, CancellationToken cancellationToken = default)
     {
         RecordCaseCardVersions();
+        RecordAttachmentVersions();
         return base.SaveChangesAsync(acceptAllChangesOnSuccess, cancellationToken);
     }
 
@@ -105,6 +128,23 @@ public partial class FenrerixDbContext
                 version.TimelineEntryType = TimelineEntryType.Deleted;
             version.Header = HeaderOf(card) ?? version.Header;
             version.Json = CaseCardSnapshot.Write(this, entry);
+        }
+    }
+
+    private void RecordAttachmentVersions()
+    {
+        var now = DateTime.UtcNow;
+        foreach (var entry in ChangeTracker.Entries<Attachment>().Where(x => x.State is EntityState.Added or EntityState.Modified or EntityState.Deleted).ToList())
+        {
+            var attachment = entry.Entity;
+            foreach (var previous in AttachmentVersions.Where(x => x.AttachmentId == attachment.AttachmentId && x.PeriodEnd == DateTime.MaxValue))
+                previous.PeriodEnd = now;
+            AttachmentVersions.Add(new AttachmentVersion
+            {
+                AttachmentId = attachment.AttachmentId, CaseFileId = attachment.CaseFileId, CaseCardId = attachment.CaseCardId,
+                FileName = attachment.FileName, Description = attachment.Description, Extension = attachment.Extension, PeriodStart = now,
+                UserTransactionId = _requestTransactionId ?? attachment.UserTransactionId, IsDeleted = entry.State == EntityState.Deleted
+            });
         }
     }
 
