@@ -36,14 +36,14 @@ public class CaseCardTests : IClassFixture<FenrerixServer>
             DamagedObjectCaseCardId = c.DamagedObjectId, InspectionDate = DateTimeOffset.Now, VatIncluded = true, IsCompleted = false,
             DamageAssessmentItems =
             {
-                new() { Category = "Gulve", Description = "Parket", Quantity = 20, Unit = "m2", UnitAquisitionCost = 500, RelativeDepreciation = 10, Rank = 1 },
-                new() { Category = "Vægge", Description = "Maling", UnitAquisitionCost = 4000, Rank = 2 }
+                new() { Category = "Gulve", Description = "Parket", Quantity = 20, Unit = "m2", UnitAquisitionCost = 500, RelativeDepreciation = 10 },
+                new() { Category = "Vægge", Description = "Maling", UnitAquisitionCost = 4000 }
             }
         });
         var draft = await assessments.GetAsync(c.Id, assessmentId);
         draft.IsCompleted = true;
         draft.DamageAssessmentItems[1].UnitAquisitionCost = 5000;
-        draft.DamageAssessmentItems.Add(new() { Category = "Gulve", Description = "Fodpaneler", UnitAquisitionCost = 1000, Rank = 3 });
+        draft.DamageAssessmentItems.Add(new() { Category = "Gulve", Description = "Fodpaneler", UnitAquisitionCost = 1000 });
         await assessments.ModifyAsync(c.Id, draft);
 
         var completed = await assessments.GetAsync(c.Id, assessmentId);

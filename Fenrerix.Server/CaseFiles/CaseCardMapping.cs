@@ -221,12 +221,16 @@ public static class CaseCardMapping
                 }
                 break;
             case (DamageAssessmentCaseCard assessment, DamageAssessmentCaseCardModel assessmentModel):
+                foreach (var (item, rank) in assessmentModel.DamageAssessmentItems.Select((x, i) => (x, i + 1)))
+                    item.Rank = rank;
                 Merge(assessment, assessment.Items, assessmentModel.DamageAssessmentItems,
                     x => x.DamageAssessmentItemId, x => x.DamageAssessmentItemId, (x, id) => x.DamageAssessmentItemId = id,
                     (x, cardId) => { x.CaseFileId = card.CaseFileId; x.CaseCardId = cardId; }, added);
                 assessment.SetCompletedAsync(assessmentModel.IsCompleted ?? false);
                 break;
             case (ExpenseCaseCard expense, ExpenseCaseCardModel expenseModel):
+                foreach (var (item, rank) in expenseModel.Items.Select((x, i) => (x, i + 1)))
+                    item.Rank = rank;
                 Merge(expense, expense.Items, expenseModel.Items,
                     x => x.ExpenseItemId, x => x.ExpenseItemId, (x, id) => x.ExpenseItemId = id,
                     (x, cardId) => { x.CaseFileId = card.CaseFileId; x.CaseCardId = cardId; }, added,
