@@ -114,7 +114,7 @@ public class NotificationAndStatusMessageTests : IClassFixture<FenrerixServer>
         var messages = await new ClientStatusMessageService(new ClientStatusMessages(), caseworkerClient).GetStatusMessages(caseFileId);
 
         Assert.Equal(
-            ["Sagen refererer til en uerklæret hændelse.", "Sagen afventer tilknytning af sagsbehandler.", "Taksator er ikke tilknyttet.",
+            ["Sagen refererer til en uerklæret hændelse.", "Sagen afventer tilknytning af sagsbehandler.",
              "Hændelsen afventer godkendelse af sekretariat."],
             messages.Select(x => x.Message));
         var undeclared = messages[0];
@@ -122,7 +122,7 @@ public class NotificationAndStatusMessageTests : IClassFixture<FenrerixServer>
         Assert.Equal(CaseCardType.LossEvent, undeclared.CaseCardType);
         Assert.Equal(CaseFileRole.Caseworker, undeclared.ResponsibleCaseFileRole);
         Assert.Equal("Tilføj sagsbehandler", Assert.Single(messages[1].Remedies).ActionMessage);
-        Assert.Equal(CaseFileRole.SuperVisor, messages[3].ResponsibleCaseFileRole);
+        Assert.Equal(CaseFileRole.SuperVisor, messages[2].ResponsibleCaseFileRole);
     }
 
     [Fact]
@@ -250,7 +250,7 @@ public class NotificationAndStatusMessageTests : IClassFixture<FenrerixServer>
         var caseFile = new CaseFile { CaseFileId = Guid.NewGuid() };
         var insurance = new LeadInsuranceCaseCard { InsurancePolicyNumber = " " };
         caseFile.LeadInsuranceCaseCard = insurance;
-        Assert.Equal(["NoInjuredParty", "NoDamageLocation", "NoDamagedObject", "InsurancePolicyMissing", "NoCaseworker", "NoLocalAssessor"],
+        Assert.Equal(["NoInjuredParty", "NoDamageLocation", "NoDamagedObject", "InsurancePolicyMissing", "NoCaseworker"],
             StatusMessageService.Compute(caseFile).Select(x => x.MethodName));
         Assert.Equal($"[\"{insurance.CaseCardId}\"]", StatusMessageService.Compute(caseFile)[3].ParametersJson);
 

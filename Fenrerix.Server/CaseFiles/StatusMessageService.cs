@@ -95,7 +95,7 @@ public class StatusMessageService(IStatusMessageRepository repository)
         if (caseFile.CaseworkerCaseCard == null)
             Add(nameof(ClientStatusMessages.NoCaseworker), CaseCardType.Caseworker, Staff, caseworker);
         var assessorAppointed = caseFile.LocalAssessorCaseCards.Count > 0;
-        if (!assessorAppointed)
+        if (!assessorAppointed && caseFile.CaseworkerCaseCard != null)
             Add(nameof(ClientStatusMessages.NoLocalAssessor), CaseCardType.LocalAssessor, Staff, caseworker);
         foreach (var creditor in caseFile.CreditorCaseCards.Where(x => x.ApprovedTransactionId == null && !x.IsDeactivated))
             Add(nameof(ClientStatusMessages.MissingCreditorApproval), CaseCardType.Creditor, Staff, caseworker, creditor.CaseCardId, creditor.Name ?? "");
