@@ -69,7 +69,7 @@ public class SytenexInputEnum<TValue> : ComponentBase where TValue : struct, Enu
         builder.AddComponentParameter(14, "aria-required", _isRequired ? "true" : "false");
         builder.AddAttribute(15, "ChildContent", (RenderFragment)(childBuilder =>
         {
-            if (!Enum.IsDefined(Value))
+            if (!Enum.IsDefined(Value) || !DisplayIf(Value))
             {
                 childBuilder.OpenElement(16, "option");
                 childBuilder.AddAttribute(17, "selected");
