@@ -84,7 +84,8 @@ public class CaseCardAccounting(FenrerixDbContext db, ICurrentUserTransaction cu
 
     private async Task SyncFeesAsync(CaseFile caseFile)
     {
-        var fees = caseFile.CaseCards.OfType<FeeApprovalCaseCard>().Where(x => x.IsApproved && x.Amount != 0).ToDictionary(x => x.CaseCardId);
+        var fees = caseFile.CaseCards.OfType<FeeApprovalCaseCard>()
+            .Where(x => x.IsApproved && (x is FeeLocalAssessorApprovalCaseCard l ? l.Amount : x.Amount) != 0).ToDictionary(x => x.CaseCardId);
         var booked = caseFile.AccountingTransactions
             .SelectMany(x => x.Entries.OfType<AbstractActivityAccountingTransactionEntry>().Select(e => (Transaction: x, Entry: e))).ToList();
         foreach (var (transaction, entry) in booked.Where(x => x.Transaction.BatchId == null && !fees.ContainsKey(x.Entry.CaseCardId)))
