@@ -85,6 +85,39 @@ public class AccountingTests : IClassFixture<FenrerixServer>
     }
 
 
+    [Fact]
+    public async Task A_local_assessor_fee_priced_from_the_fee_rates_and_approved_is_booked_and_sent_in_a_batch()
+    {
+        var c = await NewCase();
+        var assessmentId = await ApprovedAssessment(c, ("Gulve", 1000m));
+        using (var scope = _server.Services.CreateScope())
+        {
+            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
+            db.FeeRates.AddRange(
+                new FeeRate { FeeRateId = Guid.NewGuid(), LossEventType = LossEventType.Drought, FeeRateType = FeeRateType.Assessment, FeeRateAmount = 800, StartDate = DateTimeOffset.Now.AddYears(-1) },
+                new FeeRate { FeeRateId = Guid.NewGuid(), LossEventType = LossEventType.Drought, FeeRateType = FeeRateType.Mileage, FeeRateAmount = 3.5m, StartDate = DateTimeOffset.Now.AddYears(-1) });
+            await db.SaveChangesAsync();
+        }
+        var request = new FeeLocalAssessorCaseCardModel
+        {
+            LocalAssessorUserId = (await new CaseFileService(c.Caseworker).GetCaseFileByCaseNumber(c.Number))!.LocalAssessorCaseCards.Single().UserId,
+            DamageAssessmentCaseCardId = assessmentId, AssessmentDate = DateTimeOffset.Now, HoursSpent = 2, KilometersDriven = 100, Expenses = 50
+        };
+        request.CaseCardId = await Api<FeeLocalAssessorCaseCardModel>(c.Caseworker, "FeeLocalAssessor").AddAsync(c.Id, request);
+
+        var admin = await _server.SignInAdministrator();
+        var price = await new FeeRateService(admin).GetLocalAssessorFeeCalculationDetails(request, LossEventType.Drought);
+        Assert.Equal(2000m, price.Total);
+        await Api<FeeLocalAssessorApprovalCaseCardModel>(admin, "FeeLocalAssessorApproval").AddAsync(c.Id, new()
+        {
+            FeeLocalAssessorCaseCardId = request.CaseCardId, IsApproved = true, HoursSpent = 2, FeePerHour = price.FeePerHour,
+            KilometersDriven = 100, FeePerKilometer = price.FeePerKilometer, Expenses = 50
+        });
+
+        var batch = (await admin.PostAsync("api/Accounting/Batches/Selderix", null)).Content.ReadFromJsonAsync<AccountingBatchInfo>().Result!;
+        Assert.Contains("-2000.00", await admin.GetStringAsync($"api/Accounting/Batches/{batch.BatchId}/download"));
+    }
+
     /// <summary>An approved assessment (Gulve 30000, Vægge 10000), an expense of 12000 on floors and its payout of 10800.</summary>
     private async Task<Guid> PaidOut(FenrerixServer.FiledCase c)
     {
