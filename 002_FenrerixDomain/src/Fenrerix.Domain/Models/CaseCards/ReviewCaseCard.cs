@@ -24,7 +24,7 @@ namespace Fenrerix.Domain
 
         public override bool IsAuthorizedToRead(CaseFileRole caseFileRole)
         {
-            return (CaseFileRole.Caseworker | CaseFileRole.SuperVisor | CaseFileRole.InjuredParty).HasFlag(caseFileRole);
+            return (CaseFileRole.Administrator | CaseFileRole.Caseworker | CaseFileRole.SuperVisor | CaseFileRole.InjuredParty).HasFlag(caseFileRole);
         }
 
         public override bool IsAuthorizedToModify(CaseFileRole caseFileRole)
