@@ -95,6 +95,7 @@ namespace Fenrerix.Client.CaseCards
             if (Model == null || CaseFile == null) return;
 
             FeeAmount = await FeeRateService.GetFeeRate(CaseFile.LossEventType, Domain.Core.FeeRateType.CompensationForMinorDamage, CaseFile.LossEventCaseCard.LossEventDate.Value);
+            Model.Amount = FeeAmount.GetValueOrDefault();
             EditModal.DisableSubmit = !FeeAmount.HasValue;
             EditModal.RefreshState();
         }

@@ -29,6 +29,7 @@ public partial class FeeReviewApprovalCaseCardForm : CaseCardForm<FeeReviewAppro
             return;
 
         FeeAmount = _feeAmountPerFeeReviews.GetValueOrDefault(Model.FeeReviewCaseCardId.Value);
+        Model.Amount = FeeAmount.GetValueOrDefault();
         _feeRateDate = _feeRateStartDatePerFeeReviews.GetValueOrDefault(Model.FeeReviewCaseCardId.Value);
         EditModal.DisableSubmit = FeeAmount == null;
         EditModal.RefreshState();
