@@ -51,5 +51,11 @@ namespace Fenrerix.Client.CaseCards
 
             builder.CloseElement();
         }
+
+        protected override void OnParametersSet()
+        {
+            if (Model != null)
+                Model.Amount = CaseFile.FeeSiteSurveyCaseCard.Amount.Value;
+        }
     }
 }
