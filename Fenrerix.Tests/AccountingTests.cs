@@ -79,7 +79,7 @@ public class AccountingTests : IClassFixture<FenrerixServer>
         Assert.Contains("Gen. Journal Line", xml);
         Assert.Contains("-10800.00", xml);
         Assert.Contains(batch.Name!, await admin.GetStringAsync($"api/Accounting/Batches/Selderix/{DateTime.Today.Year}/download"));
-        await Refused(HttpStatusCode.Conflict, () => accounting.ReassignAccountingBatch(batch.BatchId));
+        await accounting.ReassignAccountingBatch(batch.BatchId);
         await Refused(HttpStatusCode.Forbidden, () => new AccountingService(c.Caseworker).GetAccountingBatchesInfo());
         Assert.NotNull((await Api<ReimburseCaseCardModel>(c.Caseworker, "Reimburse").GetAllAsync(c.Id)).Single().SubmittedForPaymentAt);
     }

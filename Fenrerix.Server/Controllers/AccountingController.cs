@@ -92,7 +92,7 @@ public class AccountingController(ICaseFileService caseFileService, CurrentUser 
         return File(Encoding.UTF8.GetBytes(batch.Payload), "application/xml", $"{batch.Name ?? batch.BatchId.ToString()}.xml");
     }
 
-    /// <summary>Sends a batch that failed to Navision Stat again.</summary>
+    /// <summary>Sends a batch to Navision Stat again ("Genkør": one that failed, or one already created there).</summary>
     [HttpPost("Batches/{batchId:guid}/reassign")]
     [Authorize(Roles = nameof(BaseRole.SystemAdministrator))]
     public async Task<IActionResult> Reassign(Guid batchId)
@@ -100,8 +100,6 @@ public class AccountingController(ICaseFileService caseFileService, CurrentUser 
         var batch = await db.AccountingBatches.SingleOrDefaultAsync(x => x.BatchId == batchId);
         if (batch == null)
             return NotFound("Overførslen findes ikke.");
-        if (batch.Status == AccountingBatchStatus.CreatedInAccountingSystem)
-            return Conflict("Overførslen er allerede oprettet i regnskabssystemet.");
         Batches.Transfer(batch);
         await db.SaveChangesAsync();
         return NoContent();
