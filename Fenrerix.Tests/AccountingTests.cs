@@ -60,6 +60,19 @@ public class AccountingTests : IClassFixture<FenrerixServer>
     }
 
     [Fact]
+    public async Task A_closed_case_has_no_remaining_reimbursement()
+    {
+        var c = await NewCase();
+        await PaidOut(c);
+
+        await Api<CaseCompletionCaseCardModel>(c.Caseworker, "CaseCompletion")
+            .AddAsync(c.Id, new() { Status = CaseStatusEnum.Closed, CompletionDate = DateTimeOffset.Now, Comment = "Færdigbehandlet." });
+
+        var building = (await new AccountingService(c.Caseworker).GetAccounting(c.Id)).DamageTypeAccountingDict[DamageType.Building];
+        Assert.Equal((30000m, 10800m, 0m), (building.AssessedReimbursement, building.AccumulatedReimbursement, building.RemainingReimbursement));
+    }
+
+    [Fact]
     public async Task A_payout_is_sent_to_Navision_Stat_in_a_batch_whose_xml_and_list_download()
     {
         var c = await NewCase();

@@ -13,7 +13,8 @@ public static class AccountingOverviewMapping
 {
     /// <summary>
     /// Every damage type is in the dictionary (the client indexes it by damage type); those with nothing are marked empty.
-    /// The injured party's view leaves out the assessment categories and the damaged objects not yet assessed.
+    /// The injured party's view leaves out the assessment categories and the damaged objects not yet assessed. A closed case
+    /// has no remaining reimbursement (the overview says so).
     /// </summary>
     public static AccountingOverviewInfo ToInfo(CaseFile caseFile, bool injuredPartyView)
     {
@@ -33,7 +34,7 @@ public static class AccountingOverviewMapping
                 RemainingDeductible = accounting.RemainingDeductible,
                 AssessedReimbursement = accounting.AssessedReimbursement,
                 AccumulatedReimbursement = accounting.AccumulatedReimbursement,
-                RemainingReimbursement = accounting.RemainingReimbursement
+                RemainingReimbursement = caseFile.CaseClosed ? 0 : accounting.RemainingReimbursement
             };
             if (!injuredPartyView)
             {
