@@ -284,8 +284,6 @@ public class CaseCardsController(
             return CardNotFound();
         if (!creditor.IsAuthorizedToRead(role) || !creditor.IsAuthorizedToModify(role))
             return Forbidden("Du må ikke ændre denne kreditor.");
-        if (caseFile.CaseClosed)
-            return Conflict(CaseCardRules.CaseClosed);
         var transaction = await currentUserTransaction.CreateOrGetCurrentUserTransactionAsync();
         if (await change(creditor, transaction) is { } rule)
         {
