@@ -53,7 +53,7 @@ public class Accounting : ComponentBase
         __builder.CloseElement();
         __builder.AddMarkupContent(17, "\r\n            \r\n            ");
         __builder.OpenComponent<CaseFileAuthorizeView>(18);
-        __builder.AddComponentParameter(19, "CaseFileRoles", (object?)((System.Nullable<global::Fenrerix.Domain.Core.CaseFileRole>)816));
+        __builder.AddComponentParameter(19, "CaseFileRoles", (object?)((System.Nullable<global::Fenrerix.Domain.Core.CaseFileRole>)(global::Fenrerix.Domain.Core.CaseFileRole.Caseworker | global::Fenrerix.Domain.Core.CaseFileRole.Administrator | global::Fenrerix.Domain.Core.CaseFileRole.LocalAssessor | global::Fenrerix.Domain.Core.CaseFileRole.SuperVisor)));
         __builder.AddAttribute(20, "ChildContent", (RenderFragment)(__builder2 =>
         {
             __builder2.OpenComponent<SytenexInputCheckbox>(21);
