@@ -50,7 +50,7 @@ public partial class ConversationModal : ComponentBase
             Context = new EditContext(Conversation);
 
         var conversationRoles = (CaseFileRole.InjuredParty | CaseFileRole.Caseworker | CaseFileRole.LocalAssessor) & ~UserRole;
-        foreach (var role in Enum.GetValues<CaseFileRole>().Where(x => conversationRoles.HasFlag(x)))
+        foreach (var role in Enum.GetValues<CaseFileRole>().Where(x => conversationRoles.HasFlag(x) && x != CaseFileRole.None))
         {
             _participantOptions.Add(role);
         }
