@@ -295,56 +295,12 @@ public class CaseCardTests : IClassFixture<FenrerixServer>
         return assessmentId;
     }
 
-    /// <summary>
-    /// An insurance company, a declared loss event, a caseworker of the company for the event type, and a case filed
-    /// for the event by a citizen through the claim wizard's endpoint.
-    /// </summary>
+    /// <summary>The shared filed case (<see cref="FenrerixServer.FileCase"/>), with its caseworker's user id.</summary>
     private async Task<Case> NewCase()
     {
-        var n = Interlocked.Increment(ref _next);
-        Guid companyId, lossEventId;
-        using (var scope = _server.Services.CreateScope())
-        {
-            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
-            var company = new InsuranceCompany { Name = $"Havbrand {n}", CvrNumber = $"4{n:D7}", IsActive = true };
-            db.InsuranceCompanies.Add(company);
-            var lossEvent = scope.ServiceProvider.GetRequiredService<ILossEventRepository>()
-                .Add($"Skybrud {n}", LossEventType.Drought, DateTime.Today.AddDays(-10), DateTimeOffset.Now.AddDays(60), "2630");
-            await db.SaveChangesAsync();
-            (companyId, lossEventId) = (company.CompanyId, lossEvent.LossEventId);
-        }
-
-        var cpr = NextCpr();
-        var citizen = await _server.SignInCitizen(cpr, "Karen Skadelidt");
-        var response = await citizen.PostAsJsonAsync("api/CaseFiles/CreateCase", new CaseFileWizardModel
-        {
-            LossEventCaseCard = new() { IsDeclared = true, LossEventId = lossEventId },
-            LeadInsuranceCaseCard = new() { InsuranceCompanyId = companyId, InsurancePolicyNumber = "P-123", ClaimsFiledDate = DateTimeOffset.Now },
-            InjuredPartyCaseCard = new()
-            {
-                Name = "Karen Skadelidt", Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark",
-                PhoneNumber = "12345678", Email = "karen@example.dk", Cpr = cpr
-            },
-            DamageLocationCaseCard = new()
-            {
-                Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark", MunicipalityCode = "0169", MunicipalityName = "Høje-Taastrup"
-            },
-            DamagedObjectCaseCards = [new() { Title = "Kælder", DamageType = DamageType.Building, ExpectedDamageAssessment = 100000 }]
-        });
-        Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
-        var number = await response.Content.ReadAsStringAsync();
-
-        var shell = new Case(Guid.Empty, number, citizen, null!, Guid.Empty, companyId, Guid.Empty, Guid.Empty);
-        var caseworker = await Caseworker(shell, "Ida Sagsbehandler");
-        var caseFile = (await new CaseFileService(caseworker).GetCaseFileByCaseNumber(number))!;
-        Assert.Equal(CaseFileRole.Caseworker, caseFile.CaseFileRole);
-        var caseworkerId = Guid.Parse((await caseworker.GetFromJsonAsync<LoginState>("Authentication/LoginState"))!.UserIdentifier);
-        return shell with
-        {
-            Id = caseFile.CaseFileId, Caseworker = caseworker, CaseworkerId = caseworkerId,
-            DamagedObjectId = Assert.Single(caseFile.DamagedObjectCaseCards).CaseCardId,
-            InjuredPartyId = caseFile.InjuredPartyCaseCard!.CaseCardId
-        };
+        var c = await _server.FileCase();
+        var caseworkerId = Guid.Parse((await c.Caseworker.GetFromJsonAsync<LoginState>("Authentication/LoginState"))!.UserIdentifier);
+        return new Case(c.Id, c.Number, c.Citizen, c.Caseworker, caseworkerId, c.CompanyId, c.DamagedObjectId, c.InjuredPartyId);
     }
 
     /// <summary>A professional of the case's insurance company with the caseworker role for drought; signed in after the grant.</summary>

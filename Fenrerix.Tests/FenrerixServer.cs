@@ -44,7 +44,8 @@ public class FenrerixServer : WebApplicationFactory<Program>
     private int _next;
 
     /// <summary>A case file the claim wizard made, with the citizen who filed it and a caseworker of its company.</summary>
-    public record FiledCase(Guid Id, string Number, HttpClient Citizen, HttpClient Caseworker, Guid DamagedObjectId, Guid CompanyId, Guid InjuredPartyId);
+    public record FiledCase(Guid Id, string Number, HttpClient Citizen, HttpClient Caseworker, Guid DamagedObjectId, Guid CompanyId, Guid InjuredPartyId,
+        string Cpr);
 
     /// <summary>A case filed by a citizen for a declared drought, and a caseworker of its lead insurance company.</summary>
     public async Task<FiledCase> FileCase()
@@ -94,7 +95,7 @@ public class FenrerixServer : WebApplicationFactory<Program>
         var caseworker = await SignInProfessional(cvr, "Ida Sagsbehandler");
         var caseFile = (await new CaseFileService(caseworker).GetCaseFileByCaseNumber(number))!;
         return new FiledCase(caseFile.CaseFileId, number, citizen, caseworker, Assert.Single(caseFile.DamagedObjectCaseCards).CaseCardId,
-            companyId, caseFile.InjuredPartyCaseCard!.CaseCardId);
+            companyId, caseFile.InjuredPartyCaseCard!.CaseCardId, cpr);
     }
 
     public string NextCpr() => $"04{Interlocked.Increment(ref _next):D8}";

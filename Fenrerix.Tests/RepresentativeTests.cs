@@ -81,54 +81,7 @@ public class RepresentativeTests : IClassFixture<FenrerixServer>
         await Assert.ThrowsAsync<HttpRequestException>(() => new UserService(stranger).GetUserProfileInfoFromCprAsync(c.Id, c.Cpr));
     }
 
-    private record Case(Guid Id, string Number, string Cpr, HttpClient Caseworker);
-
-    /// <summary>A case filed by a citizen for a declared drought, and a caseworker of its lead insurance company.</summary>
-    private async Task<Case> NewCase()
-    {
-        var n = Interlocked.Increment(ref _next);
-        var caseworkerCvr = $"7{n:D7}";
-        var caseworkerId = Guid.Parse((await (await _server.SignInProfessional(caseworkerCvr, "Ida Sagsbehandler"))
-            .GetFromJsonAsync<LoginState>("Authentication/LoginState"))!.UserIdentifier);
-        Guid companyId, lossEventId;
-        using (var scope = _server.Services.CreateScope())
-        {
-            var db = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>();
-            var company = new InsuranceCompany { Name = $"Stormforsikring {n}", CvrNumber = $"8{n:D7}", IsActive = true };
-            db.InsuranceCompanies.Add(company);
-            var lossEvent = scope.ServiceProvider.GetRequiredService<ILossEventRepository>()
-                .Add($"Tørke {n}", LossEventType.Drought, DateTime.Today.AddDays(-10), DateTimeOffset.Now.AddDays(60), "2630");
-            await db.SaveChangesAsync();
-            db.UserCompanyRoles.Add(new UserCompanyRole { UserId = caseworkerId, CompanyId = company.CompanyId, RoleName = Role.CaseWorker(LossEventType.Drought).RoleName });
-            await db.SaveChangesAsync();
-            (companyId, lossEventId) = (company.CompanyId, lossEvent.LossEventId);
-        }
-
-        var cpr = NextCpr();
-        var citizen = await _server.SignInCitizen(cpr, "Karen Skadelidt");
-        var response = await citizen.PostAsJsonAsync("api/CaseFiles/CreateCase", new CaseFileWizardModel
-        {
-            LossEventCaseCard = new() { IsDeclared = true, LossEventId = lossEventId },
-            LeadInsuranceCaseCard = new() { InsuranceCompanyId = companyId, InsurancePolicyNumber = "P-1", ClaimsFiledDate = DateTimeOffset.Now },
-            InjuredPartyCaseCard = new()
-            {
-                Name = "Karen Skadelidt", Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark",
-                PhoneNumber = "12345678", Email = "karen@example.dk", Cpr = cpr
-            },
-            DamageLocationCaseCard = new()
-            {
-                Address = "Vejen 1", PostalCode = "2630", City = "Taastrup", Country = "Danmark", MunicipalityCode = "0169", MunicipalityName = "Høje-Taastrup"
-            },
-            DamagedObjectCaseCards = [new() { Title = "Kælder", DamageType = DamageType.Building, ExpectedDamageAssessment = 100000 }]
-        });
-        Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
-        var number = await response.Content.ReadAsStringAsync();
-
-        var caseworker = await _server.SignInProfessional(caseworkerCvr, "Ida Sagsbehandler");
-        var caseFile = (await new CaseFileService(caseworker).GetCaseFileByCaseNumber(number))!;
-        Assert.Equal(CaseFileRole.Caseworker, caseFile.CaseFileRole);
-        return new Case(caseFile.CaseFileId, number, cpr, caseworker);
-    }
+    private Task<FenrerixServer.FiledCase> NewCase() => _server.FileCase();
 
     /// <summary>The token of the accept link in the newest mail to the address.</summary>
     private string TokenFromOutbox(string to, string caseFileNumber)
