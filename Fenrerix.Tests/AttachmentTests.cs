@@ -190,7 +190,7 @@ public class AttachmentTests : IClassFixture<AttachmentServer>
     }
 
     [Fact]
-    public async Task The_cards_timeline_lists_its_attachment_changes_and_shows_its_attachments_as_they_were()
+    public async Task The_cards_timeline_lists_its_attachment_changes_and_shows_its_attachments_as_they_were_after_the_card_is_deleted()
     {
         var (caseFile, card, _, caseworker) = await CaseFileWithCaseworker("41100007", "0202801007");
         var attachments = new AttachmentService(caseworker);
@@ -198,6 +198,7 @@ public class AttachmentTests : IClassFixture<AttachmentServer>
         uploaded.FileName = "Tilbud fra tømrer";
         await attachments.ModifyAsync(caseFile.CaseFileId, card, uploaded);
         await attachments.DeleteAsync(caseFile.CaseFileId, card, uploaded.AttachmentId);
+        await new CaseCardCrudApiClient<DamagedObjectCaseCardModel>(caseworker, new CaseFileService(caseworker), "DamagedObject").DeleteAsync(caseFile.CaseFileId, card);
 
         var timeline = (await new CaseFileService(caseworker).GetHistoricCaseCardsByCaseCardIdAsync(caseFile.CaseFileId, card))!.ToList();
         var changes = timeline.Where(x => x.TimelineEntryType == TimelineEntryType.AttachmentChanged).ToList();

@@ -29,7 +29,8 @@ public class AttachmentsController(
     AttachmentRepository attachments,
     AttachmentFiles files,
     ICaseFileService caseFileService,
-    CurrentUser currentUser) : ControllerBase
+    CurrentUser currentUser,
+    FenrerixDbContext db) : ControllerBase
 {
     /// <summary>
     /// The file types and the size an attachment may have, as set in appsettings.json; the client loads it at start.
@@ -53,7 +54,7 @@ public class AttachmentsController(
     [HttpGet("{caseFileId:guid}/{caseCardId:guid}/temporal")]
     public async Task<ActionResult<IEnumerable<AttachmentModel>>> GetAttachmentsAsOf(Guid caseFileId, Guid caseCardId, long asOfTicks)
     {
-        var (_, refusal) = await FindCardAsync(caseFileId, caseCardId, change: false);
+        var (_, refusal) = await FindCardAsync(caseFileId, caseCardId, change: false, asOfTicks);
         if (refusal != null)
             return refusal;
         var found = await attachments.GetTemporalAttachmentsByCaseCardIdAsOfAsync(caseFileId, caseCardId, asOfTicks);
@@ -164,7 +165,8 @@ public class AttachmentsController(
     /// <summary>
     /// The case card, if the user may see (or change) its attachments in the user's role on the case file.
     /// </summary>
-    private async Task<(CaseCard? card, ActionResult? refusal)> FindCardAsync(Guid caseFileId, Guid caseCardId, bool change)
+    /// <summary>The card as it is, or as it was at the time (UTC ticks), as the user's role may read or change it.</summary>
+    private async Task<(CaseCard? card, ActionResult? refusal)> FindCardAsync(Guid caseFileId, Guid caseCardId, bool change, long? asOfTicks = null)
     {
         var user = await currentUser.GetUserAsync();
         if (user == null)
@@ -175,7 +177,9 @@ public class AttachmentsController(
         var role = CaseFileService.DetermineUserRole(caseFile, user);
         if (role == CaseFileRole.None)
             return (null, Answer(new(StatusCodes.Status403Forbidden, "Du har ikke adgang til sagen.")));
-        var card = caseFile.CaseCards.SingleOrDefault(x => x.CaseCardId == caseCardId);
+        var cards = asOfTicks == null ? caseFile.CaseCards
+            : (await new CaseCardHistory(db).CaseFileAsOfAsync(caseFileId, new DateTime(asOfTicks.Value, DateTimeKind.Utc)))!.CaseCards;
+        var card = cards.SingleOrDefault(x => x.CaseCardId == caseCardId);
         if (card == null)
             return (null, NotFound("Sagskortet findes ikke."));
         var refusal = change ? AttachmentRules.RefuseChanging(caseFile, card, role) : AttachmentRules.RefuseReading(card, role);
