@@ -75,7 +75,7 @@ public class SytenexInputEnum<TValue> : ComponentBase where TValue : struct, Enu
                 childBuilder.AddAttribute(17, "selected");
                 childBuilder.AddAttribute(18, "hidden");
                 childBuilder.AddAttribute(19, "disabled");
-                childBuilder.AddAttribute(20, "value", "0");
+                childBuilder.AddAttribute(20, "value", Value.ToString());
                 childBuilder.AddContent(21, Placeholder);
                 childBuilder.CloseElement();
             }
