@@ -63,7 +63,7 @@ public partial class ConversationPage : CaseFilePageBase
                 PageNotificationsDict["beskeder"].Remove(notification);
             }
 
-            if (notificationsToRemove.Count > 1) SetCaseFileNotifications();
+            if (notificationsToRemove.Count > 0) SetCaseFileNotifications();
         }
     }
 
