@@ -163,9 +163,9 @@ public class AttachmentsController(
     // Finding and checking.
 
     /// <summary>
-    /// The case card, if the user may see (or change) its attachments in the user's role on the case file.
+    /// The case card as it is (or as it was at the time, UTC ticks), if the user may see (or change) its attachments in the
+    /// user's role on the case file.
     /// </summary>
-    /// <summary>The card as it is, or as it was at the time (UTC ticks), as the user's role may read or change it.</summary>
     private async Task<(CaseCard? card, ActionResult? refusal)> FindCardAsync(Guid caseFileId, Guid caseCardId, bool change, long? asOfTicks = null)
     {
         var user = await currentUser.GetUserAsync();

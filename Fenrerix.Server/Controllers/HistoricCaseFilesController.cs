@@ -13,8 +13,8 @@ namespace Fenrerix.Server.Controllers;
 
 /// <summary>
 /// The history of a case file's cards: the timeline of the versions of all its cards or of one (with the changes of their
-/// attachments), newest first, and the
-/// case file as it was at a point in time ("Vis version"). Only the cards the user's case-file role may read.
+/// attachments), newest first, and the case file as it was at a point in time ("Vis version"). Only the cards the user's
+/// case-file role may read.
 /// </summary>
 [ApiController]
 [Authorize]

@@ -57,8 +57,8 @@ public class AttachmentVersion
 }
 
 /// <summary>
-/// Keeps a version row for every added, changed or deleted case card (and attachment) when the changes are saved, closing the period of
-/// the card's previous version. Several saves of one request (the domain events' own) make one version.
+/// Keeps a version row for every added, changed or deleted case card (and attachment) when the changes are saved, closing
+/// the period of the previous version. Several saves of one request (the domain events' own) make one version.
 /// </summary>
 public partial class FenrerixDbContext
 {
