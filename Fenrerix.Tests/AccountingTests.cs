@@ -45,6 +45,20 @@ public class AccountingTests : IClassFixture<FenrerixServer>
     }
 
     [Fact]
+    public async Task The_overview_is_answered_after_an_approval_is_edited()
+    {
+        var c = await NewCase();
+        await ApprovedAssessment(c, ("Gulve", 30000m));
+        var approvals = Api<CaseWorkerAssessmentApprovalCaseCardModel>(c.Caseworker, "CaseWorkerAssessmentApproval");
+        var approval = Assert.Single(await approvals.GetAllAsync(c.Id));
+        approval.Comment = "Godkendt efter gennemsyn";
+        await approvals.ModifyAsync(c.Id, approval);
+
+        var building = (await new AccountingService(c.Caseworker).GetAccounting(c.Id)).DamageTypeAccountingDict[DamageType.Building];
+        Assert.Equal((30000m, 20000m), (building.AssessedLoss, building.AssessedReimbursement));
+    }
+
+    [Fact]
     public async Task An_expense_and_a_payout_change_the_overview_and_a_cancelled_payout_changes_it_back()
     {
         var c = await NewCase();

@@ -60,8 +60,9 @@ public class CaseCardTests : IClassFixture<FenrerixServer>
         completed.VatIncluded = false;
         await Refused(HttpStatusCode.Conflict, () => assessments.ModifyAsync(c.Id, completed), "godkendt af sagsbehandler");
 
-        await Api<CaseCompletionCaseCardModel>(c.Caseworker, "CaseCompletion")
-            .AddAsync(c.Id, new() { Status = CaseStatusEnum.Closed, CompletionDate = DateTimeOffset.Now, Comment = "Afsluttet" });
+        var completions = Api<CaseCompletionCaseCardModel>(c.Caseworker, "CaseCompletion");
+        await completions.AddAsync(c.Id, new() { Status = CaseStatusEnum.Closed, Comment = "Afsluttet" });
+        Assert.Equal(DateTimeOffset.Now.Date, Assert.Single(await completions.GetAllAsync(c.Id)).CompletionDate?.Date);
         var caseFiles = new CaseFileService(c.Caseworker);
         Assert.True((await caseFiles.GetCaseFileByCaseNumber(c.Number))!.CaseClosed);
         await Refused(HttpStatusCode.Conflict, () => Api<DamagedObjectCaseCardModel>(c.Caseworker, "DamagedObject")

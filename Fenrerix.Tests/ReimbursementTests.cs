@@ -16,6 +16,7 @@ public class ReimbursementTests
         Assert.Equal(2000, Rule.CalculateDeductible(20000, nothingPaid, true));
         Assert.Equal(1000, Rule.CalculateDeductible(5000, nothingPaid, true));
         Assert.Equal(500, Rule.CalculateDeductible(5000, nothingPaid, false));
+        Assert.Equal(600.04m, Rule.CalculateDeductible(6000.38m, nothingPaid, false));
         Assert.Equal(5000, Rule.CalculateDeductible(100000, nothingPaid, false));
     }
 

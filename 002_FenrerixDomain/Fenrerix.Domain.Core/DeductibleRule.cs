@@ -7,7 +7,7 @@ public record DeductibleRule(decimal? Percent, decimal? MinDeductible, decimal? 
 {
     /// <summary>
     /// The deductible of a loss, given what earlier payments already took as deductible.
-    /// The minimum is only enforced when asked for; the maximum always is.
+    /// The minimum is only enforced when asked for; the maximum always is. The deductible is in whole øre.
     /// </summary>
     public decimal CalculateDeductible(decimal lossAmount, LossReimbursement accumulated, bool enforceMinimumDeductible)
     {
@@ -17,6 +17,6 @@ public record DeductibleRule(decimal? Percent, decimal? MinDeductible, decimal? 
             deductible = Math.Max(deductible, MinDeductible.Value - earlierDeductible);
         if (MaxDeductible.HasValue)
             deductible = Math.Min(deductible, MaxDeductible.Value - earlierDeductible);
-        return Math.Max(deductible, 0);
+        return Math.Round(Math.Max(deductible, 0), 2, MidpointRounding.AwayFromZero);
     }
 }

@@ -78,6 +78,7 @@ public class CaseCardsController(
             return Conflict("Kortet findes allerede.");
 
         var card = model.ToCaseCard(caseFile!.CaseFileId);
+        SetCompletionDate(card);
         var rule = CaseCardRules.RefusalToAdd(type, caseFile);
         var undo = CaseCardTypes.Attach(caseFile, card);
         var authorized = await IsAuthorizedToAdd(card, role);
@@ -130,6 +131,7 @@ public class CaseCardsController(
             return Conflict(rule);
 
         model!.CopyOnto(card, added => db.Add(added));
+        SetCompletionDate(card);
         if (card is LossEventCaseCard lossEvent)
             await LoadLossEvent(lossEvent);
         if (Check(() => card.IsAuthorizedToRead(role)) == null)
@@ -355,6 +357,13 @@ public class CaseCardsController(
         await db.SaveChangesAsync();
         await domainEventService.DispatchAllEvents();
         await db.SaveChangesAsync();
+    }
+
+    /// <summary>A case completion has its closing date while its status is Lukket, and none when the case is reopened.</summary>
+    private static void SetCompletionDate(CaseCard card)
+    {
+        if (card is CaseCompletionCaseCard completion)
+            completion.CompletionDate = completion.Status == CaseStatusEnum.Closed ? completion.CompletionDate ?? DateTimeOffset.Now : null;
     }
 
     private static CaseCard? Find(CaseFile caseFile, Type type, Guid caseCardId)

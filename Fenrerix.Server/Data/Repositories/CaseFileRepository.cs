@@ -10,8 +10,8 @@ public class CaseFileRepository(FenrerixDbContext db) : ICaseFileRepository
     public void Remove(CaseFile caseFile) => db.CaseFiles.Remove(caseFile);
 
     /// <summary>
-    /// The case files with all their case cards and the cards' own rows (items, loss event, users); the cards' last
-    /// changes are loaded for one case file at a time (<see cref="LoadUserTransactionsAsync"/>).
+    /// The case files with all their case cards and the cards' own rows (items, loss event, users); the last changes of
+    /// the cards and of the accounting transactions are loaded for one case file at a time (<see cref="LoadUserTransactionsAsync"/>).
     /// </summary>
     public IQueryable<CaseFile> GetCaseFiles()
     {
@@ -58,6 +58,7 @@ public class CaseFileRepository(FenrerixDbContext db) : ICaseFileRepository
     {
         var ids = caseFile.CaseCards.Select(x => (Guid?)x.UserTransactionId)
             .Concat(caseFile.CreditorCaseCards.SelectMany(x => new[] { x.CreatedTransactionId, x.ApprovedTransactionId }))
+            .Concat(caseFile.AccountingTransactions.Select(x => (Guid?)x.UserTransactionId))
             .OfType<Guid>().Distinct().ToList();
         await db.UserTransactions.Include(x => x.User).Where(x => ids.Contains(x.UserTransactionId)).LoadAsync();
     }
