@@ -124,6 +124,22 @@ public class AttachmentTests : IClassFixture<AttachmentServer>
     }
 
     [Fact]
+    public async Task A_file_uploaded_in_an_add_form_is_moved_onto_the_card_when_it_is_added()
+    {
+        var (caseFile, _, _, caseworker) = await CaseFileWithCaseworker("41100008", "0202801008");
+        var userId = (await new UserService(caseworker).GetUserProfileAsync())!.UserId;
+        var attachments = new AttachmentService(caseworker);
+        var model = new AdditionalInformationCaseCardModel { CaseCardId = Guid.NewGuid(), Title = "Revne", Comment = "Revne i soklen" };
+        var uploaded = await attachments.UploadTemporaryAsync(userId, model.CaseCardId, new BrowserFile("revne.png", "image/png", Picture(10, 10, SKEncodedImageFormat.Png)));
+
+        await new CaseCardCrudApiClient<AdditionalInformationCaseCardModel>(caseworker, new CaseFileService(caseworker), "AdditionalInformation")
+            .AddAsync(caseFile.CaseFileId, model);
+
+        Assert.Equal(uploaded.AttachmentId, Assert.Single(await attachments.GetAttachmentsAsync(caseFile.CaseFileId, model.CaseCardId)).AttachmentId);
+        Assert.Empty(await attachments.GetTemporaryAttachmentsAsync(userId, model.CaseCardId));
+    }
+
+    [Fact]
     public async Task A_file_of_a_refused_type_and_a_too_large_file_are_refused_with_their_messages()
     {
         var citizen = await _server.SignInCitizen("0202801003", "Frede Fil");

@@ -35,7 +35,7 @@ public class HistoryTests : IClassFixture<FenrerixServer>
 
         var history = new CaseFileService(c.Caseworker);
         var versions = (await history.GetHistoricCaseCardsByCaseCardIdAsync(c.Id, c.DamagedObjectId))!.ToList();
-        Assert.Equal([TimelineEntryType.Changed, TimelineEntryType.Changed, TimelineEntryType.Created], versions.Select(x => x.TimelineEntryType));
+        Assert.Equal([TimelineEntryType.Changed, TimelineEntryType.Changed, TimelineEntryType.Changed], versions.Select(x => x.TimelineEntryType));
         Assert.Equal("Ida Sagsbehandler", versions[0].ChangedByUser);
         Assert.All(versions, x => Assert.Equal(CaseCardType.DamagedObject, x.CaseCardType));
 
@@ -60,7 +60,7 @@ public class HistoryTests : IClassFixture<FenrerixServer>
         Assert.Equal(garageId, timeline[0].CaseCardId);
         Assert.Equal("Skade vedrørende: Garage", timeline[0].Description);
         Assert.Equal("Ida Sagsbehandler", timeline[0].ChangedByUser);
-        Assert.Contains(timeline, x => x.CaseCardId == c.DamagedObjectId && x.TimelineEntryType == TimelineEntryType.Created);
+        Assert.Contains(timeline, x => x.CaseCardId == c.DamagedObjectId && x.TimelineEntryType == TimelineEntryType.Changed);
         var beforeDeletion = await new CaseFileService(c.Caseworker).GetHistoricCaseFileAsync(c.Id, timeline[1].UtcPointInTime);
         Assert.Contains(beforeDeletion.CaseCardsModels(), x => x.CaseCardId == garageId);
         Assert.DoesNotContain((await new CaseFileService(c.Caseworker).GetHistoricCaseFileAsync(c.Id, timeline[0].UtcPointInTime)).CaseCardsModels(),

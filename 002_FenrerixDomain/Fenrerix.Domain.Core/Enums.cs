@@ -122,7 +122,6 @@ public enum EmailInvitationStatusType
 
 public enum TimelineEntryType
 {
-    [FenrerixDisplayName("Oprettet")] Created,
     [FenrerixDisplayName("Ændret")] Changed,
     [FenrerixDisplayName("Bilag ændret")] AttachmentChanged,
     [FenrerixDisplayName("Slettet")] Deleted,

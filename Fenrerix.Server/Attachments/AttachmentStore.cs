@@ -104,7 +104,7 @@ public class AttachmentStore(
         var transaction = await currentUserTransaction.CreateOrGetCurrentUserTransactionAsync();
         foreach (var attachment in temporary)
         {
-            caseFile.Attachments.Add(new Attachment
+            var moved = new Attachment
             {
                 AttachmentId = attachment.AttachmentId,
                 CaseFileId = caseFile.CaseFileId,
@@ -115,7 +115,9 @@ public class AttachmentStore(
                 Extension = attachment.Extension,
                 Thumbnail = attachment.Thumbnail,
                 LastChangeTransaction = transaction
-            });
+            };
+            caseFile.Attachments.Add(moved);
+            repository.Add(moved);
             repository.DeleteTemporary(attachment);
         }
     }

@@ -99,9 +99,16 @@ public class AttachmentsController(
         return refusal ?? Serve(attachment!, inline);
     }
 
+    /// <summary>An attachment deleted since (shown in a card as it was) is answered from its last version, on the card as it was then.</summary>
     [HttpGet("{caseFileId:guid}/{caseCardId:guid}/{attachmentId:guid}/thumbnail")]
     public async Task<ActionResult> GetThumbnail(Guid caseFileId, Guid caseCardId, Guid attachmentId)
     {
+        if (!await attachments.GetByCaseCard(caseFileId, caseCardId).AnyAsync(x => x.AttachmentId == attachmentId)
+            && (await attachments.GetAttachmentTemporalAll(caseFileId, caseCardId, attachmentId)).LastOrDefault() is { } version)
+        {
+            var (_, versionRefusal) = await FindCardAsync(caseFileId, caseCardId, change: false, version.PeriodStart.Ticks);
+            return versionRefusal ?? ServeThumbnail(version.Entity);
+        }
         var (attachment, refusal) = await FindAttachmentAsync(caseFileId, caseCardId, attachmentId, change: false);
         return refusal ?? ServeThumbnail(attachment!);
     }

@@ -63,9 +63,9 @@ public class CaseCardsController(
         return new JsonResult(card.ToModel(role));
     }
 
-    /// <summary>Adds a card from its model; answers the new card's id.</summary>
+    /// <summary>Adds a card from its model, with the files the user uploaded in its form; answers the new card's id.</summary>
     [HttpPost("{segment}")]
-    public async Task<IActionResult> Add(Guid caseFileId, string segment, [FromBody] JsonElement body)
+    public async Task<IActionResult> Add(Guid caseFileId, string segment, [FromBody] JsonElement body, [FromServices] Attachments.AttachmentStore attachments)
     {
         var (caseFile, role, refusal) = await Load(caseFileId);
         if (refusal != null)
@@ -100,6 +100,8 @@ public class CaseCardsController(
         if (card is LossEventCaseCard lossEvent)
             await LoadLossEvent(lossEvent);
         db.Add(card);
+        if (card.AllowAttachments())
+            await attachments.MoveTemporaryOntoCardsAsync(currentUser.UserId!.Value, caseFile, [card]);
         if (card is RepresentativeCaseCard representative)
             await RepresentativeInvitation.SendAsync(HttpContext, caseFile.CaseFileNumber, representative);
         await caseFileService.AddCaseCardCheckItems(card);

@@ -37,7 +37,7 @@ public class CaseCardVersion
 }
 
 /// <summary>
-/// One version of an attachment of a case card (its name and description), kept like <see cref="CaseCardVersion"/>: from
+/// One version of an attachment of a case card (its name, description and thumbnail), kept like <see cref="CaseCardVersion"/>: from
 /// <see cref="PeriodStart"/> until <see cref="PeriodEnd"/>; a deletion is a version of its own.
 /// </summary>
 [Index(nameof(CaseFileId), nameof(CaseCardId))]
@@ -50,6 +50,7 @@ public class AttachmentVersion
     public string? FileName { get; set; }
     public string? Description { get; set; }
     public string? Extension { get; set; }
+    public byte[]? Thumbnail { get; set; }
     public DateTime PeriodStart { get; set; }
     public DateTime PeriodEnd { get; set; } = DateTime.MaxValue;
     public Guid? UserTransactionId { get; set; }
@@ -117,7 +118,7 @@ public partial class FenrerixDbContext
                 {
                     CaseFileId = card.CaseFileId, CaseCardId = id, CaseCardType = card.GetCaseCardType(), CardTypeName = card.GetType().Name,
                     PeriodStart = now,
-                    TimelineEntryType = entry.State == EntityState.Added || previous == null ? TimelineEntryType.Created : TimelineEntryType.Changed
+                    TimelineEntryType = TimelineEntryType.Changed
                 };
                 CaseCardVersions.Add(version);
                 _versionsOfThisRequest[id] = version;
@@ -142,7 +143,7 @@ public partial class FenrerixDbContext
             AttachmentVersions.Add(new AttachmentVersion
             {
                 AttachmentId = attachment.AttachmentId, CaseFileId = attachment.CaseFileId, CaseCardId = attachment.CaseCardId,
-                FileName = attachment.FileName, Description = attachment.Description, Extension = attachment.Extension, PeriodStart = now,
+                FileName = attachment.FileName, Description = attachment.Description, Extension = attachment.Extension, Thumbnail = attachment.Thumbnail, PeriodStart = now,
                 UserTransactionId = _requestTransactionId ?? attachment.UserTransactionId, IsDeleted = entry.State == EntityState.Deleted
             });
         }

@@ -52,7 +52,7 @@ public class AttachmentRepository(FenrerixDbContext db) : IAttachmentRepository
                 Entity = new Attachment
                 {
                     AttachmentId = x.AttachmentId, CaseFileId = x.CaseFileId, CaseCardId = x.CaseCardId, FileName = x.FileName,
-                    Description = x.Description, Extension = x.Extension, UserTransactionId = x.UserTransactionId ?? Guid.Empty
+                    Description = x.Description, Extension = x.Extension, Thumbnail = x.Thumbnail, UserTransactionId = x.UserTransactionId ?? Guid.Empty
                 }
             }).ToList();
 }

@@ -85,6 +85,8 @@ public partial class ConversationModal : ComponentBase
         if (Conversation != null)
         {
             Conversation.ParticipantCaseFileRoles &= ~role;
+            if (Conversation.ParticipantCaseFileRoles == CaseFileRole.None)
+                Conversation.ParticipantCaseFileRoles = null;
         }
     }
         
@@ -121,7 +123,7 @@ public partial class ConversationModal : ComponentBase
     {
         foreach (CaseFileRole value in Enum.GetValues(input.GetType()))
         {
-            if (input.HasFlag(value))
+            if (input.HasFlag(value) && value != CaseFileRole.None)
                 yield return value;
         }
     }

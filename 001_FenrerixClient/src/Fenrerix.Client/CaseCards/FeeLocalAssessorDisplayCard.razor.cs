@@ -120,7 +120,7 @@ namespace Fenrerix.Client.CaseCards
                 if (!IsHistoricCard && !_feeApprovalExistsAndIsApproved)
                 {
                     __builder2.OpenComponent<Fenrerix.Client.Shared.CaseFile.CaseFileAuthorizeView>(59);
-                    __builder2.AddComponentParameter(60, "CaseFileRoles", (CaseFileRole?) CaseFileRole.LocalAssessor);
+                    __builder2.AddComponentParameter(60, "CaseFileRoles", (CaseFileRole?) CaseFileRole.Caseworker);
                     __builder2.AddAttribute(61, "ChildContent", (RenderFragment)((__builder3) =>
                     {
                         __builder3.OpenElement(62, "div");

@@ -134,7 +134,7 @@ public class UserProfileInformation : ComponentBase
 
             _previousCpr = Cpr;
         }
-        else
+        else if (UserId == null && Cpr == null)
         {
             _errorMessage = "Sagen har ikke nogen bruger tilknyttet, og der findes derfor ikke en brugerprofil";
         }

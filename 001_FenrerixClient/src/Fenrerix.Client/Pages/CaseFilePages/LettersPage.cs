@@ -71,7 +71,7 @@ namespace  Fenrerix.Client.Pages.CaseFilePages
                         builder.OpenComponent<NavLink>(15);
                         builder.AddComponentParameter(16, "class", "fw-bold mb-0");
                         builder.AddComponentParameter(17, "href", url);
-                        builder.AddComponentParameter(18, "onclick", new Func<Task>(() => OpenFileInNewTab(url)));
+                        builder.AddComponentParameter(18, "target", "_blank");
                         builder.AddAttribute(19, "ChildContent", new RenderFragment(title => title.AddContent(20, letter.Title)));
                         builder.CloseComponent();
 
@@ -102,14 +102,6 @@ namespace  Fenrerix.Client.Pages.CaseFilePages
             await base.OnInitializedAsync();
             _letters = await LetterService.GetLetters(CaseFile.CaseFileId);
         }
-
-        private async Task OpenFileInNewTab(string url)
-        {
-            await JSRuntime.InvokeVoidAsync("OpenFileInNewTab", url);
-        }
-
-        [Inject]
-        private IJSRuntime JSRuntime {get; set;}
 
         [Inject]
         private ILetterService LetterService {get; set;}
