@@ -2,6 +2,7 @@ using Fenrerix.Dawa;
 using Fenrerix.Domain;
 using Fenrerix.Mail;
 using Fenrerix.Server;
+using Fenrerix.Server.Accounting;
 using Fenrerix.Server.Attachments;
 using Fenrerix.Server.Authentication;
 using Fenrerix.Server.CaseFiles;
@@ -29,6 +30,7 @@ services.AddScoped<ICurrentUserTransaction, CurrentUserTransaction>();
 services.AddOutboxEmail(builder.Configuration);
 services.AddSingleton(builder.Configuration.GetSection("Attachments").Get<AttachmentConfigurationInfo>() ?? new());
 builder.AddFenrerixAttachments();
+services.AddHostedService<AccountingBatchSchedule>();
 
 services.AddHttpContextAccessor();
 services.AddScoped<CurrentUser>();

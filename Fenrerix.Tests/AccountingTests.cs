@@ -6,9 +6,11 @@ using Fenrerix.Domain.Core;
 using Fenrerix.Models;
 using Fenrerix.Models.CaseCards;
 using Fenrerix.Models.Dtos;
+using Fenrerix.Server.Accounting;
 using Fenrerix.Server.Data;
 using Fenrerix.Shared;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 
 namespace Fenrerix.Tests;
 
@@ -111,6 +113,17 @@ public class AccountingTests : IClassFixture<FenrerixServer>
         Assert.NotNull((await Api<ReimburseCaseCardModel>(c.Caseworker, "Reimburse").GetAllAsync(c.Id)).Single().SubmittedForPaymentAt);
     }
 
+
+    [Fact]
+    public async Task The_server_sends_an_approved_payout_in_a_batch_on_its_own()
+    {
+        var c = await NewCase();
+        await PaidOut(c);
+
+        await _server.Services.GetServices<IHostedService>().OfType<AccountingBatchSchedule>().Single().RunAsync();
+
+        Assert.NotNull((await Api<ReimburseCaseCardModel>(c.Caseworker, "Reimburse").GetAllAsync(c.Id)).Single().SubmittedForPaymentAt);
+    }
 
     [Fact]
     public async Task A_local_assessor_fee_priced_from_the_fee_rates_and_approved_is_booked_and_sent_in_a_batch()

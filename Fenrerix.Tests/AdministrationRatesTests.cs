@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Http.Json;
 using Fenrerix.Client.Services;
 using Fenrerix.Domain;
 using Fenrerix.Domain.Core;
@@ -14,7 +15,7 @@ namespace Fenrerix.Tests;
 
 /// <summary>
 /// Administration of rates and master data through the client's own services: fee rates (secretariat), damage-type
-/// settings, expense categories and checklist templates (system administrator).
+/// settings, expense categories, checklist templates and instruction texts (system administrator).
 /// </summary>
 public class AdministrationRatesTests : IClassFixture<FenrerixServer>
 {
@@ -168,6 +169,20 @@ public class AdministrationRatesTests : IClassFixture<FenrerixServer>
             () => checklists.AddAsync(new ChecklistItemModel { CaseCardType = CaseCardType.SiteSurvey, SortPriority = 0, Text = "Nul" }));
         Assert.Equal(HttpStatusCode.BadRequest, invalid.StatusCode);
         Assert.Contains("Prioritet skal angives som et tal mellem 1 og 1000.", invalid.Message);
+    }
+
+    [Fact]
+    public async Task Every_card_type_and_wizard_step_lists_an_instruction_text_that_the_administrator_writes()
+    {
+        var administrator = await _server.SignInAdministrator();
+        (await administrator.PutAsJsonAsync("api/instructions/casecard",
+            new CaseCardInstructionModel { Enum = CaseCardType.SiteSurvey, Text = "Aftal besigtigelsen med skadelidte." })).EnsureSuccessStatusCode();
+
+        var instructions = (await administrator.GetFromJsonAsync<InstructionsInfo>("api/instructions"))!;
+        Assert.Equal(Enum.GetValues<CaseCardType>(), instructions.CaseCardInstructions.Select(x => x.Enum));
+        Assert.Equal(Enum.GetValues<CreateStepEnum>(), instructions.CreationStepInstructions.Select(x => x.Enum));
+        Assert.Equal("Aftal besigtigelsen med skadelidte.", instructions.CaseCardInstructions.Single(x => x.Enum == CaseCardType.SiteSurvey).Text);
+        Assert.Equal("", instructions.CaseCardInstructions.Single(x => x.Enum == CaseCardType.Review).Text);
     }
 
     [Fact]

@@ -22,8 +22,6 @@ public class AuthenticationController(
     FenrerixDbContext db,
     IConfiguration configuration) : ControllerBase
 {
-    private const string SessionKeyClaim = "urn:sytenex:signonsessionkey";
-
     [HttpGet("Login")]
     public IActionResult Login(string? returnTo)
         => Redirect($"{configuration["SignIn:Url"]}?returnTo={Uri.EscapeDataString(LocalUrl(returnTo))}");
@@ -51,15 +49,11 @@ public class AuthenticationController(
         user.LastLogin = DateTimeOffset.Now;
         await db.SaveChangesAsync();
 
-        var sessionKey = Guid.NewGuid().ToString("N");
-        var expiry = DateTimeOffset.UtcNow.Add(Session.SessionLength);
         var identity = new ClaimsIdentity(
-            [new Claim(ClaimTypes.NameIdentifier, user.UserId.ToString()), new Claim(SessionKeyClaim, sessionKey),
+            [new Claim(ClaimTypes.NameIdentifier, user.UserId.ToString()), new Claim(Session.SessionKeyClaim, Guid.NewGuid().ToString("N")),
                 ..user.RoleNames.Select(role => new Claim(ClaimTypes.Role, role))],
             CookieAuthenticationDefaults.AuthenticationScheme);
-        await HttpContext.SignInAsync(new ClaimsPrincipal(identity));
-        Response.Cookies.Append(Session.UidCookie, $"{sessionKey}_{expiry:o}",
-            new CookieOptions { HttpOnly = false, Expires = expiry, SameSite = SameSiteMode.Lax, Path = "/" });
+        await Session.SignInAsync(HttpContext, new ClaimsPrincipal(identity));
 
         return LocalRedirect(LocalUrl(returnTo));
     }
@@ -80,7 +74,7 @@ public class AuthenticationController(
             UserName = user.Name,
             OrganizationName = company?.Name,
             InsuranceCompanyId = company?.CompanyId,
-            SignOnSessionKey = User.FindFirstValue(SessionKeyClaim),
+            SignOnSessionKey = User.FindFirstValue(Session.SessionKeyClaim),
             UserIdentifier = user.UserId.ToString(),
             IsProfileComplete = !string.IsNullOrEmpty(user.Email)
         };

@@ -25,12 +25,12 @@ public class InstructionsController(IInstructionsRepository repository, Fenrerix
     };
 
     [HttpGet("casecards")]
-    public async Task<List<CaseCardInstructionModel>> GetCaseCardInstructions()
-        => await repository.GetAllCaseCardInstructions().Select(x => new CaseCardInstructionModel { Enum = x.Enum, Text = x.Text }).ToListAsync();
+    public Task<List<CaseCardInstructionModel>> GetCaseCardInstructions()
+        => AllOf<CaseCardType, CaseCardInstructionModel>(repository.GetAllCaseCardInstructions());
 
     [HttpGet("createstep")]
-    public async Task<List<CreationStepInstructionModel>> GetCreateStepInstructions()
-        => await repository.GetAllCreateStepInstructions().Select(x => new CreationStepInstructionModel { Enum = x.Enum, Text = x.Text }).ToListAsync();
+    public Task<List<CreationStepInstructionModel>> GetCreateStepInstructions()
+        => AllOf<CreateStepEnum, CreationStepInstructionModel>(repository.GetAllCreateStepInstructions());
 
     [Authorize(Roles = nameof(BaseRole.SystemAdministrator))]
     [HttpPut("casecard")]
@@ -41,6 +41,17 @@ public class InstructionsController(IInstructionsRepository repository, Fenrerix
     [HttpPut("createstep")]
     public Task<IActionResult> PutCreateStepInstruction(CreationStepInstructionModel model)
         => Put(repository.GetAllCreateStepInstructions(), model.Enum, model.Text);
+
+    /// <summary>One row for each card type or wizard step, with its stored text or empty.</summary>
+    private static async Task<List<TModel>> AllOf<T, TModel>(IQueryable<Instruction<T>> instructions)
+        where T : struct, Enum where TModel : IInstructionModel<T>, new()
+    {
+        var stored = await instructions.ToListAsync();
+        return Enum.GetValues<T>().Select(key => new TModel
+        {
+            Enum = key, Text = stored.FirstOrDefault(x => EqualityComparer<T>.Default.Equals(x.Enum, key))?.Text ?? string.Empty
+        }).ToList();
+    }
 
     private async Task<IActionResult> Put<T>(IQueryable<Instruction<T>> instructions, T key, string? text) where T : struct, Enum
     {

@@ -135,6 +135,8 @@ public class UsersController(IUserRepository userRepository, CurrentUser current
         user.DisableEmailNotifications = model.DisableEmailNotifications;
         userRepository.UpdateUser(user);
         await db.SaveChangesAsync();
+        // The sign-in is renewed, so that the client reads whether the profile is complete again.
+        await Session.SignInAsync(HttpContext, User);
         return NoContent();
     }
 

@@ -167,7 +167,7 @@ namespace Fenrerix.Client.CaseCards
             builder.AddAttribute(30, "class", "button-panel align-items-center");
             builder.AddAttribute(31, CssScope);
 
-            if (_instructionText != null)
+            if (!_instructionText.IsNullOrWhiteSpace())
             {
                 builder.OpenComponent<InstructionButton>(32);
                 builder.AddComponentParameter(33, "Id", _instructionId);
