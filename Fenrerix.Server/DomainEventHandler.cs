@@ -11,8 +11,8 @@ using Microsoft.EntityFrameworkCore;
 namespace Fenrerix.Server;
 
 /// <summary>
-/// Takes the domain events that the domain's DomainEventService dispatches: each gives a notification to the users of the
-/// case whom it concerns (never to the user who acted), and a change of the case's cards works out its status messages
+/// Takes the domain events that the domain's DomainEventService dispatches: each gives a notification (and its mail) to
+/// the users of the case whom it concerns (never to the user who acted), and a change of the case's cards works out its status messages
 /// anew. Everything is only staged in the request's context; whoever dispatched the events saves after the dispatch.
 /// </summary>
 /// <remarks>
@@ -26,6 +26,7 @@ public class DomainEventHandler(
     ICaseFileRepository caseFileRepository,
     IUserRepository userRepository,
     INotificationRepository notifications,
+    CaseFileMails mails,
     CurrentUser currentUser) : IDomainEventHandler
 {
     private const int TextLength = 250;
@@ -71,7 +72,7 @@ public class DomainEventHandler(
             return;
         var text = caseFile.InjuredPartyName is { } name ? $"Ny sag er oprettet: {name}" : "Ny sag er oprettet";
         foreach (var (user, _) in (await Participants(caseFile)).Where(x => x.Role == CaseFileRole.Caseworker))
-            Notify(user, caseFile, text, PageType(CaseFilePageNames.Anmeldelse), null);
+            await Notify(user, caseFile, text, PageType(CaseFilePageNames.Anmeldelse), null);
         new StatusMessageService(new StatusMessageRepository(db)).Refresh(caseFile);
     }
 
@@ -87,7 +88,7 @@ public class DomainEventHandler(
         var entityId = type == null || change == "slettet" ? (Guid?)null : card.CaseCardId;
         var text = $"Sagskortet \"{Header(card)}\" er {change}";
         foreach (var (user, _) in (await Participants(caseFile)).Where(x => MayRead(card, x.Role)))
-            Notify(user, caseFile, text, type, entityId);
+            await Notify(user, caseFile, text, type, entityId);
         new StatusMessageService(new StatusMessageRepository(db)).Refresh(caseFile);
     }
 
@@ -104,7 +105,7 @@ public class DomainEventHandler(
         var text = string.IsNullOrWhiteSpace(conversation.Subject) ? "Ny besked" : $"Ny besked i \"{conversation.Subject}\"";
         foreach (var (user, _) in (await Participants(caseFile))
                      .Where(x => x.User.UserId != message.UserId && conversation.ParticipantCaseFileRoles.HasFlag(x.Role)))
-            Notify(user, caseFile, text, PageType(CaseFilePageNames.Beskeder), conversation.ConversationId);
+            await Notify(user, caseFile, text, PageType(CaseFilePageNames.Beskeder), conversation.ConversationId);
     }
 
     /// <summary>
@@ -117,7 +118,7 @@ public class DomainEventHandler(
             return;
         const CaseFileRole readers = CaseFileRole.Caseworker | CaseFileRole.SuperVisor | CaseFileRole.InjuredParty;
         foreach (var (user, _) in (await Participants(caseFile)).Where(x => readers.HasFlag(x.Role)))
-            Notify(user, caseFile, $"Nyt brev: {letter.Title}", PageType(CaseFilePageNames.Breve), null);
+            await Notify(user, caseFile, $"Nyt brev: {letter.Title}", PageType(CaseFilePageNames.Breve), null);
     }
 
     /// <summary>
@@ -132,7 +133,7 @@ public class DomainEventHandler(
         var type = PageType(CaseFilePage(card.GetCaseCardType()));
         var text = $"Nyt bilag \"{attachment.FileName}\" på sagskortet \"{Header(card)}\"";
         foreach (var (user, _) in (await Participants(caseFile)).Where(x => MayRead(card, x.Role)))
-            Notify(user, caseFile, text, type, type == null ? null : card.CaseCardId);
+            await Notify(user, caseFile, text, type, type == null ? null : card.CaseCardId);
     }
 
     /// <summary>
@@ -147,11 +148,16 @@ public class DomainEventHandler(
         var type = PageType(CaseFilePage(CaseCardType.Representative));
         foreach (var (user, _) in (await Participants(caseFile))
                      .Where(x => x.User.UserId != representative.UserId && MayRead(representative, x.Role)))
-            Notify(user, caseFile, $"Repræsentanten {who} har fået adgang til sagen", type, type == null ? null : representative.CaseCardId);
+            await Notify(user, caseFile, $"Repræsentanten {who} har fået adgang til sagen", type, type == null ? null : representative.CaseCardId);
     }
 
-    private void Notify(User user, CaseFile caseFile, string text, NotificationType? type, Guid? entityId)
-        => notifications.Add(user.UserId, caseFile.CaseFileId, text.Length > TextLength ? text[..(TextLength - 1)] + "…" : text, type, entityId);
+    /// <summary>The notification, and its mail to the user.</summary>
+    private async Task Notify(User user, CaseFile caseFile, string text, NotificationType? type, Guid? entityId)
+    {
+        text = text.Length > TextLength ? text[..(TextLength - 1)] + "…" : text;
+        notifications.Add(user.UserId, caseFile.CaseFileId, text, type, entityId);
+        await mails.SendNotificationAsync(user, caseFile, text, type, entityId);
+    }
 
     /// <summary>
     /// The users with a role on the case file other than the user who acted: the users with roles (secretariat,

@@ -26,6 +26,7 @@ services.AddFenrerixDomain();
 services.AddScoped<IDomainEventHandler, DomainEventHandler>();
 services.AddScoped<ICaseFileRepository, CaseFileRepository>();
 services.AddScoped<ICaseFileService, CaseFileService>();
+services.AddScoped<CaseFileMails>();
 services.AddScoped<ICurrentUserTransaction, CurrentUserTransaction>();
 services.AddOutboxEmail(builder.Configuration);
 services.AddSingleton(builder.Configuration.GetSection("Attachments").Get<AttachmentConfigurationInfo>() ?? new());

@@ -7,6 +7,7 @@ using Fenrerix.Domain;
 using Fenrerix.Domain.CaseCards;
 using Fenrerix.Domain.Core;
 using Fenrerix.Domain.DomainEvents;
+using Fenrerix.Mail;
 using Fenrerix.Models;
 using Fenrerix.Models.CaseCards;
 using Fenrerix.Server.Data;
@@ -204,6 +205,38 @@ public class NotificationAndStatusMessageTests : IClassFixture<FenrerixServer>
     }
 
     [Fact]
+    public async Task A_filed_claim_is_receipted_by_mail_and_a_notification_is_mailed_unless_the_user_turned_it_off()
+    {
+        var company = await AddInsuranceCompany("Kvittering Forsikring", "41000017");
+        var lossEvent = await AddLossEvent("Skybrud Valby", LossEventType.Flood, "2500");
+        var citizen = await _server.SignInCitizen("0101701130", "Per Post");
+        var caseFileNumber = (await new ClientCaseFileService(citizen).CreateWizardCaseFileAsync(Claim(company, lossEvent, "0101701130", "Per Post", "2500")))!;
+        var receipt = Assert.Single(Mails("skadelidt@example.dk"), x => x.Contains(caseFileNumber));
+        Assert.Contains("Sagen behandles af Kvittering Forsikring.", receipt);
+        Assert.Contains($"http://localhost/sager/{caseFileNumber}", receipt);
+
+        var users = new UserService(citizen);
+        var profile = (await users.GetUserProfileAsync())!;
+        profile.Email = "per.post@example.dk";
+        await users.UpdateUserProfileAsync(profile);
+        var caseFileId = await CaseFileId(caseFileNumber);
+        Func<CaseFile, CaseCard> carportAdded = caseFile =>
+        {
+            var card = new DamagedObjectCaseCard { Title = "Carport", DamageType = DamageType.Building };
+            caseFile.DamagedObjectCaseCards.Add(card);
+            return card;
+        };
+        var carport = await AddCard(caseFileId, carportAdded);
+        profile.DisableEmailNotifications = true;
+        await users.UpdateUserProfileAsync(profile);
+        await AddCard(caseFileId, carportAdded);
+
+        var mail = Assert.Single(Mails("per.post@example.dk"));
+        Assert.Contains("Sagskortet \"Skade vedrørende: Carport\" er tilføjet", mail);
+        Assert.Contains($"/sager/{caseFileNumber}/anmeldelse/{carport.CaseCardId}", mail);
+    }
+
+    [Fact]
     public async Task A_message_notifies_the_other_participants_of_the_conversation()
     {
         var company = await AddInsuranceCompany("Samtale Forsikring", "41000016");
@@ -332,6 +365,15 @@ public class NotificationAndStatusMessageTests : IClassFixture<FenrerixServer>
         var lossEvent = await AddLossEvent($"Hændelse {cpr}", LossEventType.Drought, null);
         var citizen = await _server.SignInCitizen(cpr, name);
         return (citizen, (await new ClientCaseFileService(citizen).CreateWizardCaseFileAsync(Claim(company, lossEvent, cpr, name, "2630")))!);
+    }
+
+    /// <summary>The mails to the address in the outbox.</summary>
+    private string[] Mails(string to)
+    {
+        var folder = ((OutboxEmailSender)_server.Services.GetRequiredService<IEmailSender>()).Folder;
+        return Directory.Exists(folder)
+            ? Directory.GetFiles(folder, "*.txt").Select(File.ReadAllText).Where(x => x.StartsWith($"To: {to}\n")).ToArray()
+            : [];
     }
 
     private async Task<Guid> AddInsuranceCompany(string name, string cvr)

@@ -39,10 +39,12 @@ public class CaseFilesController(
         => caseFileService.GetCaseFilesReadableByUser(await currentUser.GetUserAsync()).Any();
 
     /// <summary>
-    /// A claim filed through the wizard: the case file with its first case cards. Answers the case file number as text.
+    /// A claim filed through the wizard: the case file with its first case cards, and the receipt mailed to the injured
+    /// party. Answers the case file number as text.
     /// </summary>
     [HttpPost("CreateCase")]
-    public async Task<IActionResult> CreateCase(CaseFileWizardModel model, [FromServices] Attachments.AttachmentStore attachments)
+    public async Task<IActionResult> CreateCase(CaseFileWizardModel model, [FromServices] Attachments.AttachmentStore attachments,
+        [FromServices] CaseFileMails mails)
     {
         if (model.LossEventCaseCard == null || model.LeadInsuranceCaseCard == null || model.InjuredPartyCaseCard == null
             || model.DamageLocationCaseCard == null || model.DamagedObjectCaseCards.Count == 0)
@@ -61,6 +63,7 @@ public class CaseFilesController(
         await attachments.MoveWizardAttachmentsAsync(user, caseFile);
 
         await caseFileService.CreateCaseFileAsync(caseFile);
+        await mails.SendReceiptAsync(caseFile, (await db.InsuranceCompanies.FindAsync(caseFile.LeadInsuranceCaseCard.InsuranceCompanyId))?.Name);
         return Content(caseFile.CaseFileNumber, "text/plain");
     }
 

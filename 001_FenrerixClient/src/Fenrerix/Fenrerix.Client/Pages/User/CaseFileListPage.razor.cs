@@ -864,7 +864,7 @@ public class CaseFileListPage : ComponentBase
     {
         var options = new ModalOptions();
         var queryParams = Fenrerix.Client.Services.CaseFileService.CreateSearchParameterDictionary(SearchTerms, LossEventTypes, LossEvents, DamageTypes, InsuranceCompanies,
-            MyCases, MyCasesDeadline, SelectFlows, Caseworkers, LocalAssessors, StatusMessages, CaseStatuses);
+            MyCases, _deadlineOptionSelected == false ? null : MyCasesDeadline, SelectFlows, Caseworkers, LocalAssessors, StatusMessages, CaseStatuses);
         var parameters = new ModalParameters();
         parameters.Add("Count", _pagination.TotalCount);
         parameters.Add("QueryParameters", queryParams);
