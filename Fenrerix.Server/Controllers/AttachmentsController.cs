@@ -99,7 +99,9 @@ public class AttachmentsController(
         return refusal ?? Serve(attachment!, inline);
     }
 
-    /// <summary>An attachment deleted since (shown in a card as it was) is answered from its last version, on the card as it was then.</summary>
+    /// <summary>
+    /// An attachment deleted since (shown in a card as it was) is answered from its last version, on the card as it was then.
+    /// </summary>
     [HttpGet("{caseFileId:guid}/{caseCardId:guid}/{attachmentId:guid}/thumbnail")]
     public async Task<ActionResult> GetThumbnail(Guid caseFileId, Guid caseCardId, Guid attachmentId)
     {

@@ -37,8 +37,9 @@ public class CaseCardVersion
 }
 
 /// <summary>
-/// One version of an attachment of a case card (its name, description and thumbnail), kept like <see cref="CaseCardVersion"/>: from
-/// <see cref="PeriodStart"/> until <see cref="PeriodEnd"/>; a deletion is a version of its own.
+/// One version of an attachment of a case card (its name, description and thumbnail), kept like
+/// <see cref="CaseCardVersion"/>: from <see cref="PeriodStart"/> until <see cref="PeriodEnd"/>; a deletion is a version of
+/// its own.
 /// </summary>
 [Index(nameof(CaseFileId), nameof(CaseCardId))]
 public class AttachmentVersion
@@ -143,7 +144,8 @@ public partial class FenrerixDbContext
             AttachmentVersions.Add(new AttachmentVersion
             {
                 AttachmentId = attachment.AttachmentId, CaseFileId = attachment.CaseFileId, CaseCardId = attachment.CaseCardId,
-                FileName = attachment.FileName, Description = attachment.Description, Extension = attachment.Extension, Thumbnail = attachment.Thumbnail, PeriodStart = now,
+                FileName = attachment.FileName, Description = attachment.Description, Extension = attachment.Extension,
+                Thumbnail = attachment.Thumbnail, PeriodStart = now,
                 UserTransactionId = _requestTransactionId ?? attachment.UserTransactionId, IsDeleted = entry.State == EntityState.Deleted
             });
         }
