@@ -8,6 +8,7 @@ using Fenrerix.Models.CaseCards;
 using Fenrerix.Models.Dtos;
 using Fenrerix.Server.Accounting;
 using Fenrerix.Server.Data;
+using Fenrerix.Server.Letters;
 using Fenrerix.Shared;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -16,7 +17,8 @@ namespace Fenrerix.Tests;
 
 /// <summary>
 /// The accounting through the client's own AccountingService and card services against the real server: the case
-/// overview after an approved assessment, an expense and a payout; the payout sent to Navision Stat in a batch.
+/// overview and the case exports after an approved assessment, an expense and a payout; the payout sent to Navision Stat
+/// in a batch, which stores its letter; the assessment letters headed by the assessment's title.
 /// </summary>
 public class AccountingTests : IClassFixture<FenrerixServer>
 {
@@ -120,9 +122,40 @@ public class AccountingTests : IClassFixture<FenrerixServer>
         var c = await NewCase();
         await PaidOut(c);
 
+        Assert.DoesNotContain(await new LetterService(c.Citizen).GetLetters(c.Id), x => x.TemplateType == TemplateType.Reimbursement);
+
         await _server.Services.GetServices<IHostedService>().OfType<AccountingBatchSchedule>().Single().RunAsync();
 
         Assert.NotNull((await Api<ReimburseCaseCardModel>(c.Caseworker, "Reimburse").GetAllAsync(c.Id)).Single().SubmittedForPaymentAt);
+        Assert.Single(await new LetterService(c.Citizen).GetLetters(c.Id), x => x.TemplateType == TemplateType.Reimbursement);
+    }
+
+    [Fact]
+    public async Task Both_case_exports_carry_the_amounts_of_the_overview()
+    {
+        var c = await NewCase();
+        await PaidOut(c);
+        var caseworker = new CaseFileService(c.Caseworker);
+
+        var csv = await caseworker.GetCaseFilesAsCsv([c.Number], [], [], [], [], [], null, [], [], [], [], []);
+        var damageTypes = await caseworker.GetCaseFileDamageTypesAsCsv([c.Number], [], [], [], [], [], null, [], [], [], [], []);
+
+        Assert.EndsWith(";40000,00;10000,00;30000,00;12000,00;1200,00;10800,00\r\n", csv);
+        Assert.Contains(";40000,00;12000,00;28000,00;10000,00;1200,00;8800,00;30000,00;10800,00;19200,00\r\n", damageTypes);
+    }
+
+    [Fact]
+    public async Task The_hearing_and_approval_letters_are_headed_by_the_assessment_title()
+    {
+        var c = await NewCase();
+        var assessmentId = await ApprovedAssessment(c, ("Gulve", 1000m));
+        using var scope = _server.Services.CreateScope();
+        var caseFile = await scope.ServiceProvider.GetRequiredService<Fenrerix.Domain.ICaseFileService>().GetCaseFileByIdAsync(c.Id);
+        var title = Assert.Single(caseFile.DamageAssessmentCaseCards).Title;
+
+        Assert.False(string.IsNullOrEmpty(title));
+        Assert.Equal(title, LetterContent.ValuesOf(caseFile, new InjuredPartyAssessmentHearingCaseCardModel { DamageAssessmentCaseCardId = assessmentId }, "", _ => null)["Titel"]);
+        Assert.Equal(title, LetterContent.ValuesOf(caseFile, new CaseWorkerAssessmentApprovalCaseCardModel { DamageAssessmentCaseCardId = assessmentId }, "", _ => null)["Titel"]);
     }
 
     [Fact]

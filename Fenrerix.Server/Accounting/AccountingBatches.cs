@@ -8,6 +8,7 @@ using Fenrerix.Domain.Core;
 using Fenrerix.Navision;
 using Fenrerix.Server.CaseFiles;
 using Fenrerix.Server.Data;
+using Fenrerix.Server.Letters;
 using Microsoft.EntityFrameworkCore;
 
 namespace Fenrerix.Server.Accounting;
@@ -17,7 +18,7 @@ namespace Fenrerix.Server.Accounting;
 /// domain's AccountingBatch, its Payload the Navision Stat XML (records of table "Vendor" for new creditors and
 /// "Gen. Journal Line" for each side of each entry), transferred to Navision Stat (a stand-in here).
 /// </summary>
-public class AccountingBatches(FenrerixDbContext db, ICaseFileRepository caseFiles)
+public class AccountingBatches(FenrerixDbContext db, ICaseFileRepository caseFiles, IServiceProvider services)
 {
     /// <summary>The accounting system the client picks first.</summary>
     public const string DefaultAccountingSystem = "Selderix";
@@ -73,18 +74,39 @@ public class AccountingBatches(FenrerixDbContext db, ICaseFileRepository caseFil
         batch.Payload = (await PayloadAsync(batch, system, files)).ToString();
         db.AccountingBatches.Add(batch);
         await db.SaveChangesAsync();
-        Transfer(batch);
-        await db.SaveChangesAsync();
+        await TransferAsync(batch);
         return batch;
     }
 
-    /// <summary>Sends the batch's XML to Navision Stat and records the answer.</summary>
-    public void Transfer(AccountingBatch batch)
+    /// <summary>
+    /// Sends the batch's XML to Navision Stat and records the answer. When it is first created there, the letter of each
+    /// payout in it is stored, as the payout form says, from the caseworker who made the payout.
+    /// </summary>
+    public async Task TransferAsync(AccountingBatch batch)
     {
+        var transferred = batch.Status == AccountingBatchStatus.CreatedInAccountingSystem;
         var result = new NavisionStat().Transfer(batch.Name ?? batch.BatchId.ToString(), batch.Payload ?? "");
         batch.Status = result.CreatedInAccountingSystem ? AccountingBatchStatus.CreatedInAccountingSystem : AccountingBatchStatus.Failed;
         batch.StatusMessage = result.Message;
         batch.Completed = result.CreatedInAccountingSystem ? result.Completed : null;
+        if (!transferred && result.CreatedInAccountingSystem)
+            await StorePayoutLettersAsync(batch);
+        await db.SaveChangesAsync();
+        await services.GetRequiredService<IDomainEventService>().DispatchAllEvents();
+        await db.SaveChangesAsync();
+    }
+
+    private async Task StorePayoutLettersAsync(AccountingBatch batch)
+    {
+        var letters = ActivatorUtilities.GetServiceOrCreateInstance<LetterWriter>(services);
+        foreach (var caseFile in await caseFiles.GetCaseFiles().Where(x => x.AccountingTransactions.Any(t => t.BatchId == batch.BatchId)).ToListAsync())
+        {
+            await caseFiles.LoadUserTransactionsAsync(caseFile);
+            var paid = caseFile.AccountingTransactions.Where(x => x.BatchId == batch.BatchId).SelectMany(x => x.Entries)
+                .OfType<PaymentAccountingTransactionEntry>().Select(x => x.ReimburseCaseCardId).ToHashSet();
+            foreach (var payout in caseFile.ReimburseCaseCards.Where(x => paid.Contains(x.CaseCardId)))
+                await letters.Store(caseFile, payout.ToModel(CaseFileRole.Caseworker), payout.LastChangeTransaction?.User?.GetUserName() ?? "");
+        }
     }
 
     private async Task<XDocument> PayloadAsync(AccountingBatch batch, AccountingSystem system, List<CaseFile> files)

@@ -100,8 +100,7 @@ public class AccountingController(ICaseFileService caseFileService, CurrentUser 
         var batch = await db.AccountingBatches.SingleOrDefaultAsync(x => x.BatchId == batchId);
         if (batch == null)
             return NotFound("Overførslen findes ikke.");
-        Batches.Transfer(batch);
-        await db.SaveChangesAsync();
+        await Batches.TransferAsync(batch);
         return NoContent();
     }
 

@@ -14,7 +14,8 @@ namespace Fenrerix.Server.Controllers;
 [ApiController]
 [Authorize]
 [Route("api/casefiles")]
-public class CaseFileExportController(ICaseFileService caseFileService, CurrentUser currentUser) : ControllerBase
+public class CaseFileExportController(ICaseFileService caseFileService, ICaseFileRepository caseFileRepository, CurrentUser currentUser)
+    : ControllerBase
 {
     public static readonly BaseRole[] SearchAndFilterRoles =
         [BaseRole.CaseWorker, BaseRole.CaseFileParticipant, BaseRole.CompanyAdministrator, BaseRole.LocalAssessor];
@@ -45,7 +46,9 @@ public class CaseFileExportController(ICaseFileService caseFileService, CurrentU
         if (user == null)
             return Unauthorized("Du skal være logget ind.");
 
-        var found = CaseFileListing.Order(CaseFileListing.Find(caseFileService, user, search), order.Value, orderDesc);
+        var found = CaseFileListing.Order(CaseFileListing.Find(caseFileService, user, search), order.Value, orderDesc).ToList();
+        foreach (var caseFile in found)
+            await caseFileRepository.LoadUserTransactionsAsync(caseFile);
         return File(write(found), "text/csv; charset=utf-8", $"{fileName}-{DateTime.Now:yyyy-MM-dd}.csv");
     }
 }

@@ -48,12 +48,10 @@ public static class LetterContent
                 break;
             case InjuredPartyAssessmentHearingCaseCardModel hearing:
                 Assessment(values, caseFile, hearing.DamageAssessmentCaseCardId);
-                values["Titel"] = hearing.Title;
                 values["Kommentar"] = hearing.Comment;
                 break;
             case CaseWorkerAssessmentApprovalCaseCardModel approval:
                 Assessment(values, caseFile, approval.DamageAssessmentCaseCardId);
-                values["Titel"] = approval.Title;
                 values["Afgørelse"] = approval.IsApproved == true ? "godkendt" : "ikke godkendt";
                 values["Kommentar"] = approval.Comment;
                 break;
@@ -83,7 +81,7 @@ public static class LetterContent
         var assessment = caseFile.DamageAssessmentCaseCards.FirstOrDefault(x => x.CaseCardId == assessmentId);
         if (assessment == null)
             return;
-        values["Skadesopgørelse"] = Safe(() => assessment.Title);
+        values["Titel"] = values["Skadesopgørelse"] = Safe(() => assessment.Title);
         values["OpgjortTab"] = Kroner(assessment.TotalLossAmount);
     }
 
