@@ -3,6 +3,7 @@ using System.Net.Http.Json;
 using Fenrerix.Client.Services;
 using Fenrerix.Domain;
 using Fenrerix.Domain.Core;
+using Fenrerix.Mail;
 using Fenrerix.Models;
 using Fenrerix.Models.CaseCards;
 using Fenrerix.Models.Dtos;
@@ -10,6 +11,7 @@ using Fenrerix.Server.Accounting;
 using Fenrerix.Server.Data;
 using Fenrerix.Server.Letters;
 using Fenrerix.Shared;
+using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 
@@ -18,7 +20,8 @@ namespace Fenrerix.Tests;
 /// <summary>
 /// The accounting through the client's own AccountingService and card services against the real server: the case
 /// overview and the case exports after an approved assessment, an expense and a payout; the payout sent to Navision Stat
-/// in a batch, which stores its letter; the assessment letters headed by the assessment's title.
+/// in a batch, which stores its letter and mails its notification with a link on the server's address; the assessment
+/// letters headed by the assessment's title.
 /// </summary>
 public class AccountingTests : IClassFixture<FenrerixServer>
 {
@@ -123,11 +126,17 @@ public class AccountingTests : IClassFixture<FenrerixServer>
         await PaidOut(c);
 
         Assert.DoesNotContain(await new LetterService(c.Citizen).GetLetters(c.Id), x => x.TemplateType == TemplateType.Reimbursement);
+        var users = new UserService(c.Citizen);
+        var profile = (await users.GetUserProfileAsync())!;
+        profile.Email = $"{c.Cpr}@example.dk";
+        await users.UpdateUserProfileAsync(profile);
+        _server.Server.Features.Get<IServerAddressesFeature>()!.Addresses.Add("http://127.0.0.1:5104");
 
         await _server.Services.GetServices<IHostedService>().OfType<AccountingBatchSchedule>().Single().RunAsync();
 
         Assert.NotNull((await Api<ReimburseCaseCardModel>(c.Caseworker, "Reimburse").GetAllAsync(c.Id)).Single().SubmittedForPaymentAt);
         Assert.Single(await new LetterService(c.Citizen).GetLetters(c.Id), x => x.TemplateType == TemplateType.Reimbursement);
+        Assert.Contains($"\nhttp://127.0.0.1:5104/sager/{c.Number}", Assert.Single(Mails(profile.Email)));
     }
 
     [Fact]
@@ -234,6 +243,12 @@ public class AccountingTests : IClassFixture<FenrerixServer>
         return (Guid.Parse(state!.UserIdentifier), client);
     }
 
+    /// <summary>The mails to the address in the outbox.</summary>
+    private string[] Mails(string to)
+    {
+        var folder = ((OutboxEmailSender)_server.Services.GetRequiredService<IEmailSender>()).Folder;
+        return Directory.GetFiles(folder, "*.txt").Select(File.ReadAllText).Where(x => x.StartsWith($"To: {to}\n")).ToArray();
+    }
 
     private static CaseCardCrudApiClient<T> Api<T>(HttpClient client, string segment) where T : CaseCardModel, new()
         => new(client, new CaseFileService(client), segment);

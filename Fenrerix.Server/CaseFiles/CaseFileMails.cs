@@ -2,15 +2,18 @@ using Fenrerix.Client.Shared;
 using Fenrerix.Domain;
 using Fenrerix.Domain.Core;
 using Fenrerix.Mail;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
 
 namespace Fenrerix.Server.CaseFiles;
 
 /// <summary>
 /// The mails of a case file: the receipt for a filed claim to the e-mail given in the claim, and each notification to the
 /// user's profile e-mail, unless the user has turned e-mail notifications off on Min side. A mail that cannot be sent is
-/// logged; the request goes on.
+/// logged; the request goes on. A link in a mail sent outside a request, as by the scheduled accounting run, is on the
+/// address the server listens on.
 /// </summary>
-public class CaseFileMails(IEmailSender sender, IHttpContextAccessor httpContextAccessor, ILogger<CaseFileMails> logger)
+public class CaseFileMails(IEmailSender sender, IHttpContextAccessor httpContextAccessor, IServer server, ILogger<CaseFileMails> logger)
 {
     public Task SendReceiptAsync(CaseFile caseFile, string? insuranceCompany)
         => SendAsync(caseFile.InjuredPartyCaseCard?.Email, $"Kvittering for anmeldelse af sag {caseFile.CaseFileNumber}", $"""
@@ -36,7 +39,8 @@ public class CaseFileMails(IEmailSender sender, IHttpContextAccessor httpContext
     }
 
     private string Link(string path)
-        => httpContextAccessor.HttpContext?.Request is { } request ? $"{request.Scheme}://{request.Host}{request.PathBase}/{path}" : $"/{path}";
+        => httpContextAccessor.HttpContext?.Request is { } request ? $"{request.Scheme}://{request.Host}{request.PathBase}/{path}"
+            : $"{server.Features.Get<IServerAddressesFeature>()?.Addresses.FirstOrDefault()}/{path}";
 
     private async Task SendAsync(string? to, string subject, string body)
     {
