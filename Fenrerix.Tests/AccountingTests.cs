@@ -3,7 +3,6 @@ using System.Net.Http.Json;
 using Fenrerix.Client.Services;
 using Fenrerix.Domain;
 using Fenrerix.Domain.Core;
-using Fenrerix.Mail;
 using Fenrerix.Models;
 using Fenrerix.Models.CaseCards;
 using Fenrerix.Models.Dtos;
@@ -136,7 +135,7 @@ public class AccountingTests : IClassFixture<FenrerixServer>
 
         Assert.NotNull((await Api<ReimburseCaseCardModel>(c.Caseworker, "Reimburse").GetAllAsync(c.Id)).Single().SubmittedForPaymentAt);
         Assert.Single(await new LetterService(c.Citizen).GetLetters(c.Id), x => x.TemplateType == TemplateType.Reimbursement);
-        Assert.Contains($"\nhttp://127.0.0.1:5104/sager/{c.Number}", Assert.Single(Mails(profile.Email)));
+        Assert.Contains($"\nhttp://127.0.0.1:5104/sager/{c.Number}", Assert.Single(_server.Mails(profile.Email)));
     }
 
     [Fact]
@@ -241,13 +240,6 @@ public class AccountingTests : IClassFixture<FenrerixServer>
         var client = await _server.SignInProfessional(cvr ?? $"9{Interlocked.Increment(ref _next):D7}", name);
         var state = await client.GetFromJsonAsync<LoginState>("Authentication/LoginState");
         return (Guid.Parse(state!.UserIdentifier), client);
-    }
-
-    /// <summary>The mails to the address in the outbox.</summary>
-    private string[] Mails(string to)
-    {
-        var folder = ((OutboxEmailSender)_server.Services.GetRequiredService<IEmailSender>()).Folder;
-        return Directory.GetFiles(folder, "*.txt").Select(File.ReadAllText).Where(x => x.StartsWith($"To: {to}\n")).ToArray();
     }
 
     private static CaseCardCrudApiClient<T> Api<T>(HttpClient client, string segment) where T : CaseCardModel, new()

@@ -1,6 +1,7 @@
 using Fenrerix.Client.Services;
 using Fenrerix.Domain.Core;
 using Fenrerix.Domain;
+using Fenrerix.Mail;
 using Fenrerix.Models.CaseCards;
 using Fenrerix.Models;
 using Fenrerix.Server.Data;
@@ -96,6 +97,15 @@ public class FenrerixServer : WebApplicationFactory<Program>
         var caseFile = (await new CaseFileService(caseworker).GetCaseFileByCaseNumber(number))!;
         return new FiledCase(caseFile.CaseFileId, number, citizen, caseworker, Assert.Single(caseFile.DamagedObjectCaseCards).CaseCardId,
             companyId, caseFile.InjuredPartyCaseCard!.CaseCardId, cpr);
+    }
+
+    /// <summary>The mails to the address in the outbox.</summary>
+    public string[] Mails(string to)
+    {
+        var folder = ((OutboxEmailSender)Services.GetRequiredService<IEmailSender>()).Folder;
+        return Directory.Exists(folder)
+            ? Directory.GetFiles(folder, "*.txt").Select(File.ReadAllText).Where(x => x.StartsWith($"To: {to}\n")).ToArray()
+            : [];
     }
 
     public string NextCpr() => $"04{Interlocked.Increment(ref _next):D8}";

@@ -7,7 +7,6 @@ using Fenrerix.Domain;
 using Fenrerix.Domain.CaseCards;
 using Fenrerix.Domain.Core;
 using Fenrerix.Domain.DomainEvents;
-using Fenrerix.Mail;
 using Fenrerix.Models;
 using Fenrerix.Models.CaseCards;
 using Fenrerix.Server.Data;
@@ -211,7 +210,7 @@ public class NotificationAndStatusMessageTests : IClassFixture<FenrerixServer>
         var lossEvent = await AddLossEvent("Skybrud Valby", LossEventType.Flood, "2500");
         var citizen = await _server.SignInCitizen("0101701130", "Per Post");
         var caseFileNumber = (await new ClientCaseFileService(citizen).CreateWizardCaseFileAsync(Claim(company, lossEvent, "0101701130", "Per Post", "2500")))!;
-        var receipt = Assert.Single(Mails("skadelidt@example.dk"), x => x.Contains(caseFileNumber));
+        var receipt = Assert.Single(_server.Mails("skadelidt@example.dk"), x => x.Contains(caseFileNumber));
         Assert.Contains("Sagen behandles af Kvittering Forsikring.", receipt);
         Assert.Contains($"http://localhost/sager/{caseFileNumber}", receipt);
 
@@ -231,7 +230,7 @@ public class NotificationAndStatusMessageTests : IClassFixture<FenrerixServer>
         await users.UpdateUserProfileAsync(profile);
         await AddCard(caseFileId, carportAdded);
 
-        var mail = Assert.Single(Mails("per.post@example.dk"));
+        var mail = Assert.Single(_server.Mails("per.post@example.dk"));
         Assert.Contains("Sagskortet \"Skade vedrørende: Carport\" er tilføjet", mail);
         Assert.Contains($"/sager/{caseFileNumber}/anmeldelse/{carport.CaseCardId}", mail);
     }
@@ -365,15 +364,6 @@ public class NotificationAndStatusMessageTests : IClassFixture<FenrerixServer>
         var lossEvent = await AddLossEvent($"Hændelse {cpr}", LossEventType.Drought, null);
         var citizen = await _server.SignInCitizen(cpr, name);
         return (citizen, (await new ClientCaseFileService(citizen).CreateWizardCaseFileAsync(Claim(company, lossEvent, cpr, name, "2630")))!);
-    }
-
-    /// <summary>The mails to the address in the outbox.</summary>
-    private string[] Mails(string to)
-    {
-        var folder = ((OutboxEmailSender)_server.Services.GetRequiredService<IEmailSender>()).Folder;
-        return Directory.Exists(folder)
-            ? Directory.GetFiles(folder, "*.txt").Select(File.ReadAllText).Where(x => x.StartsWith($"To: {to}\n")).ToArray()
-            : [];
     }
 
     private async Task<Guid> AddInsuranceCompany(string name, string cvr)
