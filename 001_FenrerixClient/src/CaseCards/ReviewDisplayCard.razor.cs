@@ -117,8 +117,8 @@ public class ReviewDisplayCard : CaseCardComponent<ReviewCaseCardModel>
         return base.OnInitializedAsync();
     }
 
-    private void Delete(ReviewCaseCardModel model)
+    private async Task Delete(ReviewCaseCardModel model)
     {
-        CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 }
