@@ -197,8 +197,9 @@ namespace Fenrerix.Client.CaseCards
         protected override async Task OnInitializedAsync()
         {
             await base.OnInitializedAsync();
-            if (Model is not null)
-                _isDeactivated = Model.IsDeactivated;
+            if (Model is null)
+                return;
+            _isDeactivated = Model.IsDeactivated;
             _EditDisabledReason = Model.IsDeactivated ? "Kreditoren er deaktiveret og kan derfor ikke redigeres." : Model.IsApproved ? "Kreditoren er godkendt og kan derfor ikke redigeres." : null;
 
             await CheckCreatingUser();
