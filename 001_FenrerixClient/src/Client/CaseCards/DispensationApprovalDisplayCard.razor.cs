@@ -22,9 +22,9 @@ namespace Fenrerix.Client.CaseCards
             base.OnParametersSet();
         }
 
-        private void Delete(DispensationApprovalCaseCardModel model)
+        private async Task Delete(DispensationApprovalCaseCardModel model)
         {
-            CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+            await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
 
         private string IsApprovedString => CaseCard.IsApproved == true ? "Godkendt" : "Afvist";
