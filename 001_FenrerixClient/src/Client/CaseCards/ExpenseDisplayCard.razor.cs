@@ -267,9 +267,9 @@ public class ExpenseDisplayCard : CaseCardComponent<ExpenseCaseCardModel>
         await base.OnParametersSetAsync();
     }
 
-    private void Delete(ExpenseCaseCardModel model)
+    private async Task Delete(ExpenseCaseCardModel model)
     {
-        _ = _expenseCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await _expenseCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 
     public async Task Reimburse()
