@@ -121,8 +121,8 @@ public class RepresentativeDisplayCard : CaseCardComponent<RepresentativeCaseCar
         await base.OnInitializedAsync();
     }
 
-    private void Delete(RepresentativeCaseCardModel model)
+    private async Task Delete(RepresentativeCaseCardModel model)
     {
-        CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 }
