@@ -193,6 +193,7 @@ namespace Fenrerix.Client.Shared.GridTable
                 {
                     Log("SetEditMode");
                     Mode = GridMode.Edit;
+                    _deleted = false;
                     SetValue(CurrentValue ?? "");
                     if (Grid.Columns[ColIndex].ColumnType == ColumnType.Decimal)
                     {
