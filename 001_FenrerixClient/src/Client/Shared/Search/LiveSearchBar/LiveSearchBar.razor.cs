@@ -201,6 +201,7 @@ public class LiveSearchBar : ComponentBase
 
         SearchTerm = null;
         _entries.Clear();
+        _selectedButtonIndex = -1;
     }
 
     private async Task HandleSubmit()
