@@ -105,9 +105,9 @@ public class ComplaintDisplayCard : CaseCardComponent<ComplaintCaseCardModel>
 
     #region Code
 
-    private void Delete(ComplaintCaseCardModel model)
+    private async Task Delete(ComplaintCaseCardModel model)
     {
-        CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 
     #endregion
