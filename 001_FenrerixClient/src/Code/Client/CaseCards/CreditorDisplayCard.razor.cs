@@ -248,9 +248,9 @@ public class CreditorDisplayCard : CaseCardComponent<CreditorCaseCardModel>
 
     #region Code
 
-    private void Delete(CreditorCaseCardModel model)
+    private async Task Delete(CreditorCaseCardModel model)
     {
-        CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 
     private string ForeignCreditorString => CaseCard.IsForeign ? "Ja" : "Nej";
