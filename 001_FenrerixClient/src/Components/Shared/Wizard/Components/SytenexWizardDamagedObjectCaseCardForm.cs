@@ -98,7 +98,7 @@ namespace Fenrerix.Client.Shared.Wizard
         /// <inheritdoc />
         protected override async Task OnInitializedAsync()
         {
-            _id = "_Skade" + Count;
+            _id = "_Skade" + Guid.NewGuid().ToString("N");
 
             if (LossEventType != null) {
 
