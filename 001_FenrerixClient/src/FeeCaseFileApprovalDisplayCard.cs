@@ -162,9 +162,9 @@ namespace Fenrerix.Client.CaseCards
             base.OnParametersSet();
         }
 
-        private void Delete(FeeCaseFileApprovalCaseCardModel model)
+        private async Task Delete(FeeCaseFileApprovalCaseCardModel model)
         {
-            CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+            await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
 
         private string IsApprovedString
