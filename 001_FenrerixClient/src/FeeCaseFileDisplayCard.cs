@@ -86,9 +86,9 @@ namespace Fenrerix.Client.CaseCards
             _deleteText = _feeApprovalExists ? "Godtgørelsesanmodning kan ikke slettes, da der findes en tilknyttet godkendelse." : "Vil du slette godtgørelsesanmodningen?";
         }
 
-        private void Delete(FeeCaseFileCaseCardModel model)
+        private async Task Delete(FeeCaseFileCaseCardModel model)
         {
-            CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+            await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
     }
 }
