@@ -32,8 +32,8 @@ public partial class DispensationRequestDisplayCard : CaseCardComponent<Dispensa
                                      : $"Vil du slette anmodningen om dispensation?";
     }
 
-    private void Delete(DispensationRequestCaseCardModel model)
+    private async Task Delete(DispensationRequestCaseCardModel model)
     {
-        CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 }
