@@ -141,7 +141,7 @@ public class DamageAssessmentCaseCardForm : CaseCardForm<DamageAssessmentCaseCar
             ?? false;
 
         var injuredPartyItemsAreNotLocked = hearingIsApproved
-            || (CaseFile.CaseWorkerAssessmentApprovalCaseCards.SingleOrDefault(x => x.CaseCardId == Model?.CaseCardId)?.IsApproved
+            || (CaseFile.CaseWorkerAssessmentApprovalCaseCards.SingleOrDefault(x => x.DamageAssessmentCaseCardId == Model?.CaseCardId)?.IsApproved
             ?? false);
 
         CompletionToggleDisabled = injuredPartyItemsAreNotLocked;
