@@ -268,6 +268,7 @@ namespace Fenrerix.Client.CaseCards
         protected override async Task OnInitializedAsync()
         {
             _id = IsHistoricCard ? "_HistoricCardId" : "_" + $"{CaseCard?.CaseCardId}";
+            _collapsed = StartCollapsed;
 
             _instructionText = await InstructionsService.GetInstruction(CaseCard!.CaseCardType);
             await base.OnInitializedAsync();
