@@ -179,9 +179,9 @@ namespace Fenrerix.Client.CaseCards
             await base.OnParametersSetAsync();
         }
 
-        private void Delete(FeeLocalAssessorCaseCardModel model)
+        private async Task Delete(FeeLocalAssessorCaseCardModel model)
         {
-            CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, ((CaseCardModel)CaseCard).CaseCardId);
+            await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, ((CaseCardModel)CaseCard).CaseCardId);
         }
     }
 }
