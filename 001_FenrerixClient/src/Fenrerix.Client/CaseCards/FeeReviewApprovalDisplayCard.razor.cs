@@ -52,9 +52,9 @@ namespace Fenrerix.Client.CaseCards
             }
         }
 
-        private void Delete(FeeReviewApprovalCaseCardModel model)
+        private async Task Delete(FeeReviewApprovalCaseCardModel model)
         {
-            CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+            await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
     }
 }
