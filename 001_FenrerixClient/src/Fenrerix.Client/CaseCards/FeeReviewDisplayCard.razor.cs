@@ -122,9 +122,9 @@ namespace Fenrerix.Client.CaseCards
                 $"Tilsyn med startdato {_reviewCaseCard.ReviewStart?.ToSytenexDate()}";
         }
 
-        private void Delete(FeeReviewCaseCardModel model)
+        private async Task Delete(FeeReviewCaseCardModel model)
         {
-            CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+            await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
     }
 }
