@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Fenrerix.Domain.Core;
@@ -156,9 +157,9 @@ namespace Fenrerix.Client.CaseCards
             base.OnParametersSet();
         }
 
-        private void Delete(FeeSiteSurveyApprovalCaseCardModel model)
+        private async Task Delete(FeeSiteSurveyApprovalCaseCardModel model)
         {
-            CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+            await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
 
         private string IsApprovedString
