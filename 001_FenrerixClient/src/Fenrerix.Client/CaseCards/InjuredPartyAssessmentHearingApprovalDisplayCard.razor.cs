@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Fenrerix.Client.Commands;
@@ -98,9 +99,9 @@ namespace Fenrerix.Client.CaseCards
             builder.CloseElement();
         }
 
-        private void Delete(InjuredPartyAssessmentHearingApprovalCaseCardModel model)
+        private async Task Delete(InjuredPartyAssessmentHearingApprovalCaseCardModel model)
         {
-            _injuredPartyAssessmentApprovalCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+            await _injuredPartyAssessmentApprovalCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
 
         private string? IsApprovedString
