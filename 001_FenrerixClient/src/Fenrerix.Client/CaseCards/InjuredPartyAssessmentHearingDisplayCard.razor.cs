@@ -36,8 +36,8 @@ public partial class InjuredPartyAssessmentHearingDisplayCard : CaseCardComponen
         await base.OnInitializedAsync();
     }
 
-    void Delete(InjuredPartyAssessmentHearingCaseCardModel model)
+    async Task Delete(InjuredPartyAssessmentHearingCaseCardModel model)
     {
-        _injuredPartyAssessmentHearingCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await _injuredPartyAssessmentHearingCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 }
