@@ -54,9 +54,9 @@ namespace Fenrerix.Client.CaseCards
             }
         }
 
-        private void Delete(LocalAssessorCaseCardModel model)
+        private async Task Delete(LocalAssessorCaseCardModel model)
         {
-            _localAssessorCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+            await _localAssessorCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
     }
 }
