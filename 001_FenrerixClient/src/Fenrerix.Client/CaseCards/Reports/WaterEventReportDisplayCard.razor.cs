@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Blazored.Modal.Services;
 using Microsoft.AspNetCore.Components;
 using Fenrerix.Client.Commands;
@@ -20,9 +21,9 @@ public partial class WaterEventReportDisplayCard<TCaseCardModel> : CaseCardCompo
     public string TitleString { get; set; }
 
     public DelegateCommand EditCommand = new();
-    private void Delete(TCaseCardModel model)
+    private async Task Delete(TCaseCardModel model)
     {
-        CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 
     [Inject]
