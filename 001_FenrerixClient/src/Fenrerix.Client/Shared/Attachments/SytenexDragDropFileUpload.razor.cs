@@ -90,6 +90,13 @@ public class SytenexDragDropFileUpload : ComponentBase
         _uploading = true;
         _rejectedFiles = new Dictionary<string, string>();
 
+        if (arg.FileCount > 50)
+        {
+            _rejectedFiles.Add($"{arg.FileCount} filer", "Der kan højst uploades 50 filer ad gangen");
+            _uploading = false;
+            return;
+        }
+
         foreach (var file in arg.GetMultipleFiles(50))
         {
             var trustedFileName = GetTrustedFileName(file.Name);
