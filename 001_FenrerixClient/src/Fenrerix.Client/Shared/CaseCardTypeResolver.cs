@@ -124,6 +124,7 @@ public static class CaseCardTypeResolver
             CaseCardType.DispensationRequest => typeof(DispensationRequestDisplayCard),
             CaseCardType.DispensationApproval => typeof(DispensationApprovalDisplayCard),
             CaseCardType.InternalNotes => typeof(InternalNotesDisplayCard),
+            _ => null,
         };
     }
 }
