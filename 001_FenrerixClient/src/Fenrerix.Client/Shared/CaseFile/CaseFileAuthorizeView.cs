@@ -36,7 +36,7 @@ public class CaseFileAuthorizeView : LayoutComponentBase
 	{
 		base.OnParametersSet();
 		_isAuthorized = CaseFile is not null &&
-			(!CaseFileRoles.HasValue || CaseFileRoles.Value.HasFlag(CaseFile.CaseFileRole) &&
-			(!LossEventTypes.Any() || LossEventTypes.Contains(CaseFile.LossEventType)));
+			(!CaseFileRoles.HasValue || CaseFileRoles.Value.HasFlag(CaseFile.CaseFileRole)) &&
+			(!LossEventTypes.Any() || LossEventTypes.Contains(CaseFile.LossEventType));
 	}
 }
