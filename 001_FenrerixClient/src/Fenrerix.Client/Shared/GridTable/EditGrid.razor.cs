@@ -176,7 +176,9 @@ public class EditGrid<TRow> : ComponentBase where TRow : new()
 
     async Task SetFocusedCellAsync(int rowIndex, int colIndex)
     {
-        await Cells[rowIndex][colIndex].SetFocusAsync();
+        var cell = Cells[rowIndex][colIndex];
+        if (cell is not null)
+            await cell.SetFocusAsync();
     }
 
     protected override async Task OnAfterRenderAsync(bool firstRender)
