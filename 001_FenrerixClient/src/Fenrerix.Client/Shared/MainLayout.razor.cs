@@ -328,8 +328,15 @@ public class MainLayout : LayoutComponentBase
 
         if (await JsRuntime.InvokeAsync<bool>("getOnlineStatus"))
         {
-            //If an api call goes bad, i.e. internalservererror 500 then the page can not render
-            _operationAnnouncements = (await OperationAnnouncementService.GetActiveAsync()).ToList();
+            //If an api call goes bad, i.e. internalservererror 500 then no announcements are shown
+            try
+            {
+                _operationAnnouncements = (await OperationAnnouncementService.GetActiveAsync()).ToList();
+            }
+            catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException)
+            {
+                _operationAnnouncements = new List<OperationAnnouncementModel>();
+            }
         }
     }
 
