@@ -15,7 +15,7 @@ namespace Fenrerix.Client.Shared
             __builder.OpenElement(0, "button");
             __builder.AddAttribute(1, "onclick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OnClick));
             __builder.AddMultipleAttributes(2, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(ExtraAttributes));
-            __builder.AddAttribute(3, "disabled", Disabled);
+            __builder.AddAttribute(3, "disabled", Disabled || !_canExecute);
             __builder.AddContent(4, ChildContent);
             __builder.CloseElement();
         }
