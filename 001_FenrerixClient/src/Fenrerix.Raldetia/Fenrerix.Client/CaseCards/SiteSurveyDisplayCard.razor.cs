@@ -95,9 +95,9 @@ namespace Fenrerix.Client.CaseCards
             _disableDeleteText = _feeExists ? "Aftalen kan ikke slettes, da der er anmodet om godtgørelse for den." : "Vil du slette aftalen?";
         }
 
-        private void Delete(SiteSurveyCaseCardModel model)
+        private async Task Delete(SiteSurveyCaseCardModel model)
         {
-            CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+            await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
     }
 }
