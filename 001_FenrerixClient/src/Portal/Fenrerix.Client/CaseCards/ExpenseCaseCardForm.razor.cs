@@ -240,8 +240,10 @@ public class ExpenseCaseCardForm : CaseCardForm<ExpenseCaseCardModel>
         _damageAssessment = _allDamagedAssessments.SingleOrDefault(x => x.CaseCardId == Model.DamageAssessmentCaseCardId);
 
         var expenseCategories = await _expenseCategoryService.GetExpenseCategoriesAsync();
-        Categories = expenseCategories.Where(x => x.DamageType == _damageAssessment.DamageType)
-            .Select(x => x.ExpenseCategoryName).ToList();
+        Categories = _damageAssessment is null
+            ? new List<string>()
+            : expenseCategories.Where(x => x.DamageType == _damageAssessment.DamageType)
+                .Select(x => x.ExpenseCategoryName).ToList();
 
         Columns = GetColumns().ToList();
         _vatString = GetVatString();
