@@ -62,7 +62,13 @@ public class AttachmentService : IAttachmentService
   {
     using var content = new MultipartFormDataContent();
     var fileContent = new StreamContent(file.OpenReadStream(file.Size));
-    fileContent.Headers.ContentType = new MediaTypeHeaderValue(file.ContentType);
+    if (file.ContentType.IsNullOrWhiteSpace())
+    {
+      if (Path.GetExtension(file.Name).ToLowerInvariant() == ".msg")
+        fileContent.Headers.ContentType = new MediaTypeHeaderValue("application/vnd.ms-outlook");
+    }
+    else
+      fileContent.Headers.ContentType = new MediaTypeHeaderValue(file.ContentType);
     content.Add(content: fileContent, name: "\"file\"", fileName: file.Name);
     var uploadResponse = await _httpClient.PostAsync($"api/attachments/temp/{userId:D}/{caseCardId:D}", content);
     uploadResponse.SytenexEnsureSuccessStatusCode();
