@@ -79,8 +79,9 @@ public class AuthenticationService : IAuthenticationService, IDisposable
         try
         {
           var response = await _httpClient.GetAsync("Authentication/LoginState");
-          if (response.IsSuccessStatusCode 
-              && response.StatusCode != HttpStatusCode.NoContent)
+          if (!response.IsSuccessStatusCode)
+            return null;
+          if (response.StatusCode != HttpStatusCode.NoContent)
           {
             newLoginState = await response.Content.ReadFromJsonAsync<LoginState>();
 
@@ -91,7 +92,7 @@ public class AuthenticationService : IAuthenticationService, IDisposable
 
         catch (HttpRequestException)
         {
-          newLoginState = null;
+          return null;
         }
       }
     }
