@@ -90,7 +90,7 @@ public class SytenexAttachmentModal : ComponentBase
             __builder2.CloseComponent();
             __builder2.CloseElement();
             __builder2.CloseElement();
-            if (AttachmentNumber != (this.Attachments.Count - 1)) {
+            if (this.Attachments != null && AttachmentNumber != (this.Attachments.Count - 1)) {
             __builder2.OpenElement(64, "button");
             __builder2.AddAttribute(65, "class", "carousel-control-next");
             __builder2.AddAttribute(66, "type", "button");
@@ -244,6 +244,7 @@ public class SytenexAttachmentModal : ComponentBase
     {
         AttachmentNumber -= 1;
         _attachment = Attachments[AttachmentNumber];
+        Context = new EditContext(_attachment);
         StateHasChanged();
     }
     
@@ -251,6 +252,7 @@ public class SytenexAttachmentModal : ComponentBase
     {
         AttachmentNumber += 1;
         _attachment = Attachments[AttachmentNumber];
+        Context = new EditContext(_attachment);
         StateHasChanged();
     }
     
