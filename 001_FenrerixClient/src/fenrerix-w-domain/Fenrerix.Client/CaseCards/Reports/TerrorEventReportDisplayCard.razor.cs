@@ -1,5 +1,6 @@
 using System;
 using System.Linq.Expressions;
+using System.Threading.Tasks;
 using Fenrerix.Client.Commands;
 using Fenrerix.Client.Shared;
 using Fenrerix.Client.Shared.CaseFile;
@@ -373,9 +374,9 @@ namespace Fenrerix.Client.CaseCards.Reports
             builder.CloseComponent();
         }
 
-        private void Delete(TerrorEventReportCaseCardModel model)
+        private async Task Delete(TerrorEventReportCaseCardModel model)
         {
-            CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+            await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
 
     }
