@@ -46,8 +46,8 @@ public partial class DamagedObjectDisplayCard : CaseCardComponent<DamagedObjectC
         return "";
     }
 
-    private void Delete(DamagedObjectCaseCardModel model)
+    private async Task Delete(DamagedObjectCaseCardModel model)
     {
-        CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 }
