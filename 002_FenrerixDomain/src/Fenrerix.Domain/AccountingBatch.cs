@@ -15,6 +15,7 @@ public class AccountingBatch
         AccountingSystem = accountingSystem;
         AccountingSystemName = accountingSystem.AccountingSystemName;
         Transactions = [];
+        BlockCreditorTransactions = [];
         BatchNumber = null;
         EnvironmentIdentifier = environmentIdentifier;
         BatchChar = null;
@@ -47,7 +48,7 @@ public class AccountingBatch
 
     public XDocument PayloadAsXDocument => Payload == null ? null : XDocument.Parse(Payload);
     
-    public int RecordCount => PayloadAsXDocument.Descendants(ns + "Record").Count();
+    public int RecordCount => PayloadAsXDocument?.Descendants(ns + "Record").Count() ?? 0;
     public int? GenJournalLineCount => PayloadAsXDocument?.Descendants(ns + "Record").Count(x => x.Attribute("Table")?.Value == "Gen. Journal Line");
     
     public int AccountingTransactionCount => Transactions.Count;
