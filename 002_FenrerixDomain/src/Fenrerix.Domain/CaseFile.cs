@@ -240,7 +240,7 @@ public class CaseFile
 
     #region - Handling accounting -
 
-    public ICollection<AccountingTransaction> AccountingTransactions { get; set; }
+    public ICollection<AccountingTransaction> AccountingTransactions { get; set; } = new List<AccountingTransaction>();
 
     public bool CaseWorkerIsAuthorizedToCreateCaseFile(User user)
     {
