@@ -24,6 +24,6 @@ public class Conversation
     {
         Expression<Func<Conversation, bool>> ammendingExpression =
             conversation => conversation.ParticipantCaseFileRoles.HasFlag(caseFileRole);
-        return ammendingExpression.Or(_ => caseFileRole.HasFlag(CaseFileRole.Caseworker | CaseFileRole.SuperVisor));
+        return ammendingExpression.Or(_ => caseFileRole.HasFlag(CaseFileRole.Caseworker) || caseFileRole.HasFlag(CaseFileRole.SuperVisor));
     }
 }
