@@ -16,6 +16,6 @@ public class Letter
 
     public static Expression<Func<Letter, bool>> UserIsAuthorizedToRead(CaseFileRole caseFileRole)
     {
-        return c => caseFileRole.HasFlag(CaseFileRole.Caseworker | CaseFileRole.SuperVisor | CaseFileRole.InjuredParty);
+        return c => caseFileRole.HasFlag(CaseFileRole.Caseworker) || caseFileRole.HasFlag(CaseFileRole.SuperVisor) || caseFileRole.HasFlag(CaseFileRole.InjuredParty);
     }
 }
