@@ -43,6 +43,7 @@ public class DamageLocationCaseCardModel : CaseCardModel, IValidatableObject
         else if (municipalityName!.Equals(MUNICIPALITY_UNAVAILABLE_VALUE))
         {
             yield return ValidationResult.Success!;
+            yield break;
         }
 
         if (municipalityCode.IsNullOrWhiteSpace())
