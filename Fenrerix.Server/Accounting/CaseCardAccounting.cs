@@ -129,11 +129,20 @@ public class CaseCardAccounting(FenrerixDbContext db, ICurrentUserTransaction cu
         var transaction = new AccountingTransaction(caseFile)
         {
             LastChangeTransaction = await currentUserTransaction.CreateOrGetCurrentUserTransactionAsync(),
-            AccountingTransactionNumber = $"{caseFile.CaseFileNumber}-{caseFile.AccountingTransactions.Count + 1}"
+            AccountingTransactionNumber = $"{caseFile.CaseFileNumber}-{NextTransactionNumber(caseFile)}"
         };
         caseFile.AccountingTransactions.Add(transaction);
         db.Add(transaction);
         return transaction;
+    }
+
+    private static int NextTransactionNumber(CaseFile caseFile)
+    {
+        var prefix = $"{caseFile.CaseFileNumber}-";
+        var highest = caseFile.AccountingTransactions
+            .Select(x => x.AccountingTransactionNumber is string s && s.StartsWith(prefix) && int.TryParse(s.Substring(prefix.Length), out var n) ? n : 0)
+            .DefaultIfEmpty(0).Max();
+        return Math.Max(caseFile.AccountingTransactions.Count, highest) + 1;
     }
 
     private static string Describe(CaseCard card)
