@@ -29,9 +29,9 @@ public class DroughtEventReportDisplayCard() : CaseCardComponent<DroughtEventRep
             return CaseCard.InspectionDate.Value.ToSytenexDateWithTime();
         }
     }
-    void Delete(DroughtEventReportCaseCardModel model)
+    async Task Delete(DroughtEventReportCaseCardModel model)
     {
-        _ = CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

@@ -24,8 +24,8 @@ public partial class AdditionalInformationDisplayCard : CaseCardComponent<Additi
         }        
     }
 
-    private void Delete(AdditionalInformationCaseCardModel model)
+    private async Task Delete(AdditionalInformationCaseCardModel model)
     {
-        CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 }

@@ -18,9 +18,9 @@ public partial class CaseWorkerAssessmentApprovalDisplayCard
         await base.OnParametersSetAsync();
     }
 
-    private void Delete(CaseWorkerAssessmentApprovalCaseCardModel model)
+    private async Task Delete(CaseWorkerAssessmentApprovalCaseCardModel model)
     {
-        _caseWorkerAssessmentApprovalCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await _caseWorkerAssessmentApprovalCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 
     private string IsApprovedString

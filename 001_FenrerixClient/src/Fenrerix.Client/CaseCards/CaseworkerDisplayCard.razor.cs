@@ -137,9 +137,9 @@ namespace Fenrerix.Client.CaseCards
 
         public DelegateCommand EditCommand { get; } = new();
 
-        void Delete(CaseworkerCaseCardModel model)
+        async Task Delete(CaseworkerCaseCardModel model)
         {
-            _caseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+            await _caseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
     }
 }

@@ -10,9 +10,9 @@ namespace Fenrerix.Client.CaseCards
         [Inject] private ICaseCardCrudApi<InspectionAppointmentCaseCardModel> CaseCardCrudApi { get; set; } = null!;
         public DelegateCommand EditCommand = new();
 
-        private void Delete(InspectionAppointmentCaseCardModel model)
+        private async Task Delete(InspectionAppointmentCaseCardModel model)
         {
-            _ = CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+            await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
     }
 }

@@ -44,9 +44,9 @@ public partial class FeeLocalAssessorApprovalDisplayCard
         return base.OnParametersSetAsync();
     }
 
-    private void Delete(FeeLocalAssessorApprovalCaseCardModel model)
+    private async Task Delete(FeeLocalAssessorApprovalCaseCardModel model)
     {
-        CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 
     private string IsApprovedString => CaseCard.IsApproved switch

@@ -117,8 +117,8 @@ public class FeeSiteSurveyDisplayCard : CaseCardComponent<FeeSiteSurveyCaseCardM
             : "Vil du slette godtgørelsesanmodningen?";
     }
 
-    void Delete(FeeSiteSurveyCaseCardModel model)
+    async Task Delete(FeeSiteSurveyCaseCardModel model)
     {
-        CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+        await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
     }
 }

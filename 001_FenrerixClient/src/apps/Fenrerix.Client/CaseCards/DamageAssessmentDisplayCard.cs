@@ -283,9 +283,9 @@ namespace Fenrerix.Client.CaseCards
             return !CaseCard.IsCompleted.GetValueOrDefault() ? "Kladde" : "Færdig";
         }
 
-        private void Delete(DamageAssessmentCaseCardModel model)
+        private async Task Delete(DamageAssessmentCaseCardModel model)
         {
-            _ = _damageAssessmentCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
+            await _damageAssessmentCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
         public bool IsBuildingAssessment
         {
