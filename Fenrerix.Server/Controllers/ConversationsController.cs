@@ -18,8 +18,8 @@ namespace Fenrerix.Server.Controllers;
 /// their participant roles. Each new message becomes notifications for the other participants.
 /// </summary>
 /// <remarks>
-/// Who reads a conversation follows the intended meaning of Conversation.UserIsAuthorizedToRead (its second part is
-/// written backwards there, so that no single role passes it): the participant roles plus Caseworker and SuperVisor.
+/// Who reads a conversation follows Conversation.UserIsAuthorizedToRead: the participant roles plus Caseworker and
+/// SuperVisor.
 /// </remarks>
 [ApiController]
 [Authorize]

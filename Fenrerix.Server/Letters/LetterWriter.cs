@@ -82,8 +82,8 @@ public class LetterWriter(
     public string PathOf(Letter letter) => Path.Combine(LettersFolder, $"{letter.PdfId:N}.pdf");
 
     /// <summary>
-    /// Who may list and open the case's letters: the caseworkers, the supervision and the injured party. This is what
-    /// Letter.UserIsAuthorizedToRead means; as written it asks the role to hold all three flags at once, which no role does.
+    /// Who may list and open the case's letters: the caseworkers, the supervision and the injured party, as
+    /// Letter.UserIsAuthorizedToRead says.
     /// </summary>
     public static bool MayRead(CaseFileRole role)
         => role != CaseFileRole.None && (CaseFileRole.Caseworker | CaseFileRole.SuperVisor | CaseFileRole.InjuredParty).HasFlag(role);
