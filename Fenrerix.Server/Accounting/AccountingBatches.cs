@@ -60,7 +60,7 @@ public class AccountingBatches(FenrerixDbContext db, ICaseFileRepository caseFil
         if (transactions.Count == 0)
             return null;
 
-        var batch = new AccountingBatch(Guid.NewGuid(), system, CaseFileService.EnvironmentIdentifier) { BlockCreditorTransactions = [] };
+        var batch = new AccountingBatch(Guid.NewGuid(), system, CaseFileService.EnvironmentIdentifier);
         system.AssignNextBatch(batch);
         foreach (var transaction in transactions)
         {

@@ -18,7 +18,6 @@ public static class AccountingOverviewMapping
     /// </summary>
     public static AccountingOverviewInfo ToInfo(CaseFile caseFile, bool injuredPartyView)
     {
-        caseFile.AccountingTransactions ??= new List<AccountingTransaction>();
         var overview = caseFile.GetAccountingOverview();
         var info = new AccountingOverviewInfo();
         foreach (var type in Enum.GetValues<DamageType>())

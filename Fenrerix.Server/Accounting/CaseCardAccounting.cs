@@ -26,7 +26,6 @@ public class CaseCardAccounting(FenrerixDbContext db, ICurrentUserTransaction cu
 
     public async Task SyncAsync(CaseFile caseFile)
     {
-        caseFile.AccountingTransactions ??= new List<AccountingTransaction>();
         // Transactions the domain took off the case (a cancelled payout) and not yet sent.
         foreach (var gone in db.ChangeTracker.Entries<AccountingTransaction>().Select(x => x.Entity)
                      .Where(x => x.CaseFileId == caseFile.CaseFileId && x.BatchId == null && !caseFile.AccountingTransactions.Contains(x)).ToList())

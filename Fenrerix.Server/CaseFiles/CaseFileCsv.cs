@@ -122,7 +122,6 @@ public static class CaseFileCsv
     /// <summary>The domain's accounting overview of the case; empty when the case has no accounting to give one from.</summary>
     private static AccountingOverview Overview(CaseFile caseFile)
     {
-        caseFile.AccountingTransactions ??= new List<AccountingTransaction>();
         return CaseFileSearch.Safe(caseFile.GetAccountingOverview) ?? new AccountingOverview();
     }
 
