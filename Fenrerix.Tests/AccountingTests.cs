@@ -80,6 +80,22 @@ public class AccountingTests : IClassFixture<FenrerixServer>
     }
 
     [Fact]
+    public async Task A_transaction_booked_after_a_cancelled_payout_takes_a_number_of_its_own()
+    {
+        var c = await NewCase();
+        var payoutId = await PaidOut(c);
+        await ApprovedAssessment(c, ("Vægge", 5000m));
+
+        await Api<ReimburseCaseCardModel>(c.Caseworker, "Reimburse").DeleteAsync(c.Id, payoutId);
+        await ApprovedAssessment(c, ("Gulve", 1000m));
+
+        using var scope = _server.Services.CreateScope();
+        var numbers = scope.ServiceProvider.GetRequiredService<FenrerixDbContext>().AccountingTransactions
+            .Where(x => x.CaseFileId == c.Id).Select(x => x.AccountingTransactionNumber).ToList();
+        Assert.Equal(3, numbers.Distinct().Count());
+    }
+
+    [Fact]
     public async Task A_closed_case_has_no_remaining_reimbursement()
     {
         var c = await NewCase();
