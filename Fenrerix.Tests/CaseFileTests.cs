@@ -36,6 +36,19 @@ public class CaseFileTests : IClassFixture<FenrerixServer>
     }
 
     [Fact]
+    public async Task A_claim_is_filed_when_the_municipality_of_the_damage_location_is_not_available()
+    {
+        var (company, lossEvent) = await CompanyAndLossEvent("21000004");
+        var claim = Claim(company, lossEvent, "0606801234");
+        claim.DamageLocationCaseCard!.MunicipalityName = DamageLocationCaseCardModel.MUNICIPALITY_UNAVAILABLE_VALUE;
+        claim.DamageLocationCaseCard.MunicipalityCode = null;
+
+        var caseFileNumber = await new CaseFileService(await _server.SignInCitizen("0606801234", "Per Prip")).CreateWizardCaseFileAsync(claim);
+
+        Assert.Matches(@"^N-\d\d-\d{5}$", caseFileNumber);
+    }
+
+    [Fact]
     public async Task Only_the_case_file_s_participants_open_it_each_in_their_role()
     {
         var (company, lossEvent) = await CompanyAndLossEvent("21000002");
