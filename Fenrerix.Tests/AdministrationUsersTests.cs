@@ -15,7 +15,7 @@ using Microsoft.Extensions.DependencyInjection;
 namespace Fenrerix.Tests;
 
 /// <summary>
-/// Users and roles, invitations to companies and accepting them (jobs 45, 46 and 47), through the client's services.
+/// Users and roles, invitations to companies and accepting them, through the client's services.
 /// </summary>
 public class AdministrationUsersTests : IClassFixture<FenrerixServer>
 {

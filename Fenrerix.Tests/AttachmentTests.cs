@@ -61,7 +61,7 @@ public class AttachmentTests : IClassFixture<AttachmentServer>
 
     public AttachmentTests(AttachmentServer server) => _server = server;
 
-    // Job 5: the claim wizard.
+    // The claim wizard.
 
     [Fact]
     public async Task A_picture_uploaded_in_the_claim_wizard_is_moved_onto_its_damaged_object_card()
@@ -85,7 +85,7 @@ public class AttachmentTests : IClassFixture<AttachmentServer>
         Assert.Equal(picture, await citizen.GetByteArrayAsync($"api/Attachments/{caseFile.CaseFileId}/{damagedObjectId}/{moved.AttachmentId}/true"));
     }
 
-    // Job 42: the attachments of a case card.
+    // The attachments of a case card.
 
     [Fact]
     public async Task A_caseworker_uploads_a_picture_and_a_pdf_lists_renames_downloads_and_deletes_them()

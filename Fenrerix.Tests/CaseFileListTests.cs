@@ -15,7 +15,7 @@ using Microsoft.Extensions.DependencyInjection;
 namespace Fenrerix.Tests;
 
 /// <summary>
-/// The case-file list: browsing (job 6), the live search (job 7), filters (job 8) and the export (job 9), through the
+/// The case-file list: browsing, the live search, filters and the export, through the
 /// client's own services against the real server. Every test makes its own insurance company, so a caseworker of it sees
 /// only that test's case files.
 /// </summary>
