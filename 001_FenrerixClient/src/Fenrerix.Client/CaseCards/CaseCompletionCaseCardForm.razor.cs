@@ -41,7 +41,7 @@ namespace Fenrerix.Client.CaseCards
             var letterId = await LetterService.GetCaseCompletionPreview(CaseFile.CaseFileId, Model);
 
             var url = $"api/letters/preview/{letterId}/true";
-            await JSRuntime.InvokeVoidAsync("OpenFileInNewTab", new object[] { url });
+            await JSRuntime.InvokeVoidAsync("OpenFileInNewTab", url);
         }
     }
 }

@@ -97,9 +97,8 @@ namespace Fenrerix.Client.CaseCards
         {
             var fileItemId =
                 await LetterService.GetCaseFilingReceiptPreview(CaseFile.CaseFileId, Model);
-            var strigFileItemId =
-                $"api/letters/preview/{fileItemId}/true";
-            await JSRuntime.InvokeVoidAsync("OpenFileInNewTab", strigFileItemId);
+            var url = $"api/letters/preview/{fileItemId}/true";
+            await JSRuntime.InvokeVoidAsync("OpenFileInNewTab", url);
         }
 
         protected override async Task OnParametersSetAsync()

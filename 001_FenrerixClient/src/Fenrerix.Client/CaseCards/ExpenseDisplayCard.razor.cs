@@ -126,7 +126,7 @@ public class ExpenseDisplayCard : CaseCardComponent<ExpenseCaseCardModel>
                     && _reimburseCaseCards.TryGetValue(item.ReimburseCaseCardId.Value, out var reimburse))
                 {
                     content.OpenElement(63, "a");
-                    content.AddAttribute(64, "href", $"/sager/{CaseFile.CaseFileNumber}/udbetalinger/{((CaseCardModel)reimburse).CaseCardId}");
+                    content.AddAttribute(64, "href", $"/sager/{CaseFile.CaseFileNumber}/udbetalinger/{reimburse.CaseCardId}");
                     content.AddContent(65, DisplayDateExtensions.ToSytenexListDate(reimburse.RegisteredAt));
                     content.CloseElement();
                 }
@@ -182,7 +182,7 @@ public class ExpenseDisplayCard : CaseCardComponent<ExpenseCaseCardModel>
 
                     buttons.OpenComponent<SytenexDeleteCaseCardCommand<ExpenseCaseCardModel, ExpenseCaseCardForm>>(89);
                     buttons.AddComponentParameter(90, "Command", EditCommand);
-                    buttons.AddComponentParameter(91, "CaseCardId", (Guid?)((CaseCardModel)CaseCard).CaseCardId);
+                    buttons.AddComponentParameter(91, "CaseCardId", (Guid?)CaseCard.CaseCardId);
                     buttons.AddComponentParameter(92, "DialogTitle", "Redigér omkostning");
                     buttons.AddComponentParameter(93, "Delete", EventCallback.Factory.Create<ExpenseCaseCardModel>(this, Delete));
                     buttons.AddComponentParameter(94, "DeleteButtonText", "Slet omkostning");
@@ -289,7 +289,7 @@ public class ExpenseDisplayCard : CaseCardComponent<ExpenseCaseCardModel>
                 Category = item.Category,
                 ExpenseAmount = item.Expense.GetValueOrDefault(),
                 ExpenseItemId = item.ExpenseItemId,
-                ExpenseCaseCardId = ((CaseCardModel)CaseCard).CaseCardId,
+                ExpenseCaseCardId = CaseCard.CaseCardId,
                 ReimburseItemId = Guid.NewGuid()
             });
         }

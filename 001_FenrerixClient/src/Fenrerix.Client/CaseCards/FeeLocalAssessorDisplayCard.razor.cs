@@ -127,7 +127,7 @@ namespace Fenrerix.Client.CaseCards
                         __builder3.AddAttribute(63, "class", "d-flex justify-content-end");
                         __builder3.OpenComponent<SytenexDeleteCaseCardCommand<FeeLocalAssessorCaseCardModel, FeeLocalAssessorCaseCardForm>>(64);
                         __builder3.AddComponentParameter(65, "Command", EditCommand);
-                        __builder3.AddComponentParameter(66, "CaseCardId", (System.Guid?)((CaseCardModel)CaseCard).CaseCardId);
+                        __builder3.AddComponentParameter(66, "CaseCardId", (System.Guid?)CaseCard.CaseCardId);
                         __builder3.AddComponentParameter(67, "DialogTitle", "Redigér godtgørelsesanmodning");
                         __builder3.AddComponentParameter(68, "Delete", EventCallback.Factory.Create<FeeLocalAssessorCaseCardModel>(this, Delete));
                         __builder3.AddComponentParameter(69, "DeleteButtonText", "Slet godtgørelsesanmodning");
@@ -156,7 +156,7 @@ namespace Fenrerix.Client.CaseCards
 
         protected override Task OnInitializedAsync()
         {
-            if (CaseFile.FeeLocalAssessorApprovalCaseCards.TrySingle(x => x.FeeLocalAssessorCaseCardId == ((CaseCardModel)CaseCard).CaseCardId, out var feeApprovalCaseCard))
+            if (CaseFile.FeeLocalAssessorApprovalCaseCards.TrySingle(x => x.FeeLocalAssessorCaseCardId == CaseCard.CaseCardId, out var feeApprovalCaseCard))
             {
                 _feeApprovalExists = true;
                 _feeApprovalExistsAndIsApproved = feeApprovalCaseCard.IsApproved.HasValue && feeApprovalCaseCard.IsApproved.Value;
@@ -171,17 +171,16 @@ namespace Fenrerix.Client.CaseCards
 
         protected override async Task OnParametersSetAsync()
         {
-            _damageAssessmentCaseCard = CaseFile.DamageAssessmentCaseCards.Single(x => ((CaseCardModel)x).CaseCardId == CaseCard.DamageAssessmentCaseCardId);
+            _damageAssessmentCaseCard = CaseFile.DamageAssessmentCaseCards.Single(x => x.CaseCardId == CaseCard.DamageAssessmentCaseCardId);
 
-            var localAssessor = await UserService.GetUserInfoAsync(CaseCard.LocalAssessorUserId.Value);
-            _localAssessor = localAssessor;
+            _localAssessor = await UserService.GetUserInfoAsync(CaseCard.LocalAssessorUserId.Value);
 
             await base.OnParametersSetAsync();
         }
 
         private async Task Delete(FeeLocalAssessorCaseCardModel model)
         {
-            await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, ((CaseCardModel)CaseCard).CaseCardId);
+            await CaseCardCrudApi.DeleteAsync(CaseFile.CaseFileId, CaseCard.CaseCardId);
         }
     }
 }

@@ -58,7 +58,7 @@ namespace Fenrerix.Client.CaseCards
 
                         authorized.OpenComponent<SytenexDeleteCaseCardCommand<SiteSurveyCaseCardModel, SiteSurveyCaseCardForm>>(21);
                         authorized.AddAttribute(22, "Command", EditCommand);
-                        authorized.AddAttribute(23, "CaseCardId", (Guid?)((CaseCardModel)CaseCard).CaseCardId);
+                        authorized.AddAttribute(23, "CaseCardId", (Guid?)CaseCard.CaseCardId);
                         authorized.AddAttribute(24, "DialogTitle", "Redigér aftale med skadestedsundersøger");
                         authorized.AddAttribute(25, "Delete", EventCallback.Factory.Create<SiteSurveyCaseCardModel>(this, Delete));
                         authorized.AddAttribute(26, "DeleteButtonText", "Slet aftale");

@@ -71,7 +71,7 @@ namespace Fenrerix.Client.CaseCards
 
                         authorized.OpenComponent<SytenexEditCaseCardCommand<SupervisoryApprovalCaseCardModel, SupervisoryApprovalCaseCardForm>>(23);
                         authorized.AddAttribute(24, "Command", EditCommand);
-                        authorized.AddAttribute(25, "CaseCardId", (Guid?)((CaseCardModel)CaseCard).CaseCardId);
+                        authorized.AddAttribute(25, "CaseCardId", (Guid?)CaseCard.CaseCardId);
                         authorized.AddAttribute(26, "DialogTitle", "Redigér sekretariatgodkendelse");
                         authorized.CloseComponent();
 
