@@ -1,6 +1,5 @@
 using System;
 using System.Linq.Expressions;
-using System.Threading.Tasks;
 using Fenrerix.Client.Commands;
 using Fenrerix.Client.Shared;
 using Fenrerix.Client.Shared.CaseFile;

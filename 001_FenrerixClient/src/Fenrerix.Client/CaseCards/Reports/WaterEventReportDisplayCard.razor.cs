@@ -1,5 +1,4 @@
 using System;
-using System.Threading.Tasks;
 using Blazored.Modal.Services;
 using Microsoft.AspNetCore.Components;
 using Fenrerix.Client.Commands;
