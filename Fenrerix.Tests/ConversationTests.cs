@@ -1,4 +1,6 @@
 using System.Net;
+using Bunit;
+using Fenrerix.Client.Pages.CaseFilePages.Conversation;
 using System.Net.Http.Json;
 using Fenrerix.Client.Services;
 using Fenrerix.Client.Shared;
@@ -89,6 +91,34 @@ public class ConversationTests : IClassFixture<FenrerixServer>
         });
         Assert.DoesNotContain(await new ConversationService(c.Citizen).GetConversations(c.Id), x => x.ConversationId == internalId);
         await Refused(HttpStatusCode.Forbidden, () => new ConversationService(c.Citizen).GetConversation(c.Id, internalId));
+    }
+
+    [Fact]
+    public async Task The_conversation_page_shows_a_thread_of_another_case_file_it_is_moved_to()
+    {
+        var first = await NewCase();
+        var second = await _server.FileCase(first);
+        var ids = new List<Guid>();
+        foreach (var c in new[] { first, second })
+            ids.Add(await new ConversationService(first.Citizen).CreateConversation(new()
+            {
+                CaseFileId = c.Id, ParticipantCaseFileRoles = CaseFileRole.Caseworker, Subject = $"Emne {c.Number}", Message = "Hej"
+            }));
+
+        using var context = new BunitContext();
+        context.JSInterop.Mode = JSRuntimeMode.Loose;
+        context.AddAuthorization().SetAuthorized("Karen Skadelidt");
+        context.Services.AddSingleton(first.Citizen);
+        context.Services.AddHttpClient("InstructionsClient", x => x.BaseAddress = _server.ClientOptions.BaseAddress)
+            .ConfigurePrimaryHttpMessageHandler(() => _server.Server.CreateHandler());
+        context.Services.AddScoped<Client.Services.ICaseFileService, CaseFileService>().AddScoped<IConversationService, ConversationService>()
+            .AddScoped<INotificationService, NotificationService>().AddScoped<IInstructionsService, InstructionsService>()
+            .AddScoped<IClientStatusMessageService, ClientStatusMessageService>().AddScoped<ClientStatusMessages>();
+
+        var page = context.Render<ConversationPage>(p => p.Add(x => x.CaseFileNumber, first.Number).Add(x => x.ConversationId, ids[0]));
+        page.WaitForAssertion(() => Assert.Contains($"Emne {first.Number}", page.Markup));
+        page.Render(p => p.Add(x => x.CaseFileNumber, second.Number).Add(x => x.ConversationId, ids[1]));
+        page.WaitForAssertion(() => Assert.Contains($"Emne {second.Number}", page.Markup));
     }
 
     private Task<FenrerixServer.FiledCase> NewCase() => _server.FileCase();

@@ -48,8 +48,8 @@ public class FenrerixServer : WebApplicationFactory<Program>
     public record FiledCase(Guid Id, string Number, HttpClient Citizen, HttpClient Caseworker, Guid DamagedObjectId, Guid CompanyId, Guid InjuredPartyId,
         string Cpr);
 
-    /// <summary>A case filed by a citizen for a declared drought, and a caseworker of its lead insurance company.</summary>
-    public async Task<FiledCase> FileCase()
+    /// <summary>A case filed by a citizen (the one of <paramref name="sameCitizen"/> if given) for a declared drought, and a caseworker of its lead insurance company.</summary>
+    public async Task<FiledCase> FileCase(FiledCase? sameCitizen = null)
     {
         var n = Interlocked.Increment(ref _next);
         Guid companyId, lossEventId;
@@ -64,8 +64,8 @@ public class FenrerixServer : WebApplicationFactory<Program>
             (companyId, lossEventId) = (company.CompanyId, lossEvent.LossEventId);
         }
 
-        var cpr = NextCpr();
-        var citizen = await SignInCitizen(cpr, "Karen Skadelidt");
+        var cpr = sameCitizen?.Cpr ?? NextCpr();
+        var citizen = sameCitizen?.Citizen ?? await SignInCitizen(cpr, "Karen Skadelidt");
         var response = await citizen.PostAsJsonAsync("api/CaseFiles/CreateCase", new CaseFileWizardModel
         {
             LossEventCaseCard = new() { IsDeclared = true, LossEventId = lossEventId },

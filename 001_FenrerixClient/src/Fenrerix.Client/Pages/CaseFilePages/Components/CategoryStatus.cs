@@ -29,7 +29,7 @@ public class CategoryStatus : ComponentBase
             __builder.AddMarkupContent(8, "\r\n        ");
             __builder.OpenElement(9, "td");
             __builder.OpenComponent<SytenexDecimal>(10);
-            __builder.AddComponentParameter(11, "Decimal", row.AssessedLoss);
+            __builder.AddComponentParameter(11, "Decimal", row.Remaining);
             __builder.CloseComponent();
             __builder.CloseElement();
             

@@ -41,6 +41,7 @@ public partial class ConversationPage : CaseFilePageBase
     
     protected override async Task OnParametersSetAsync()
     {
+        await base.OnParametersSetAsync();
         if (_conversationId == null || _conversationId != ConversationId)
         {
             _conversationId = ConversationId;
@@ -48,7 +49,6 @@ public partial class ConversationPage : CaseFilePageBase
             ResetMessage();
         }
 
-        await base.OnParametersSetAsync();
         await MarkNotificationsAsRead();
     }
 
