@@ -1,7 +1,7 @@
 using System.Net;
+using System.Net.Http.Json;
 using Bunit;
 using Fenrerix.Client.Pages.CaseFilePages.Conversation;
-using System.Net.Http.Json;
 using Fenrerix.Client.Services;
 using Fenrerix.Client.Shared;
 using Fenrerix.Domain;
